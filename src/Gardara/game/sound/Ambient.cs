@@ -1,0 +1,48 @@
+using game.actor;
+using game.common;
+using game.logger;
+using game.util;
+
+namespace game.sound
+{
+    public class Ambient
+    {
+        private static readonly Logger Logger = LogManager.GetLogger(typeof(Ambient));
+
+        private readonly string _path;
+
+        private readonly string _name;
+        
+        private readonly string _fileName;
+        
+        private bool _isExisting;
+
+        public Ambient(string name, string fileName)
+        {
+            _name = name;
+            _fileName = fileName;
+            string testPath = System.IO.Path.Combine(string.Format(SoundMusicComponent.FOLDER_MEDIA, SettingsGlobal.ContentDirectory), SoundMusicComponent.FOLDER_AMBIENT, fileName);
+            if (FileUtil.FileExists(testPath))
+            {
+                _isExisting = true;
+                _path = System.IO.Path.Combine(SoundMusicComponent.FOLDER_AMBIENT, fileName);
+                return;
+            }
+            _path = null;
+            Logger.Warn("Ambient file {0} is not existing at path {1}", name, testPath);
+        }
+
+        public string Path => _path;
+
+        public string FileName => _fileName;
+
+        public string Name => _name;
+
+        public bool IsExisting => _isExisting;
+
+        public override string ToString()
+        {
+            return string.Format("{0} - {1}", _name, _path);
+        }
+    }
+}

@@ -1,0 +1,6 @@
+namespace game.level.custo
+{
+	public class DefaultMap : CustomMap
+	{
+	}
+}

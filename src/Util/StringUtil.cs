@@ -1,0 +1,39 @@
+using System;
+
+namespace game.util
+{
+	/// <summary>
+	///     Provides many methods for processing strings
+	/// </summary>
+	public abstract class StringUtil
+	    {
+		public static string CapitalizeFirstLetter(string text)
+		    {
+			if ( string.IsNullOrEmpty(text) ) return text;
+			if ( text.Length == 1 ) return text.ToUpperInvariant();
+			return text.Substring(0, 1).ToUpperInvariant() + text.Substring(1);
+		    }
+
+
+		public static string ReplaceFirstOccurrence(
+			string source,
+			string find,
+			string replace)
+		    {
+			int place = source.IndexOf(find, StringComparison.Ordinal);
+			string result = source.Remove(place, find.Length).Insert(place, replace);
+			return result;
+		    }
+
+
+		public static string ReplaceLastOccurrence(
+			string source,
+			string find,
+			string replace)
+		    {
+			int place = source.LastIndexOf(find, StringComparison.Ordinal);
+			string result = source.Remove(place, find.Length).Insert(place, replace);
+			return result;
+		    }
+	    }
+}

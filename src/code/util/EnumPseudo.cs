@@ -1,0 +1,6 @@
+namespace game.util
+{
+    public abstract class EnumPseudo
+    {
+    }
+}

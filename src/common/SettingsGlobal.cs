@@ -1,0 +1,12 @@
+namespace game.common
+{
+    public class SettingsGlobal
+    {
+        public static string ContentDirectory = "content";
+
+        public SettingsGlobal()
+        {
+
+        }
+    }
+}

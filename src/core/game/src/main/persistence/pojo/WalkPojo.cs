@@ -1,0 +1,9 @@
+using System;
+
+namespace game.persistence.pojo
+{
+    [Serializable]
+    public abstract class WalkPojo : Pojo
+    {
+    }
+}

@@ -1,0 +1,10 @@
+using System;
+
+namespace game.persistence.pojo
+{
+    [Serializable]
+    public class WalkStillPojo : WalkPojo
+    {
+        
+    }
+}

@@ -1,0 +1,11 @@
+using game.fsm.core;
+
+namespace game.fsm.move.hero
+{
+    public class HeroStateChangingItem : HeroState
+    {
+        public HeroStateChangingItem(HeroStateMachine stateMachine) : base(stateMachine)
+        {
+        }
+    }
+}

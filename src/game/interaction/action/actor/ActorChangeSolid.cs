@@ -1,0 +1,42 @@
+using game.interactive;
+using game.xml;
+
+namespace game.interaction.action.actor
+{
+    public class ActorChangeSolid : InteractionAction
+	{
+		
+		public string Id;
+		
+		public int Solid;
+		
+		public ActorChangeSolid()
+			: base(InteractionActionType.ACTOR_CHANGE_SOLID)
+		{
+		}
+		
+		public override void Resolve(actor.Actor activator, actor.Actor activated)
+		{
+			InteractiveObject interactiveObject = GetInteractiveObjectForId(Id, activator, activated);
+			if (interactiveObject != null) 
+			{
+				interactiveObject.SetSolid(Solid);
+			}
+			base.Resolve(activator, activated);
+		}
+		
+		public override void ImportFromXmlAttributes(Xmlnode node)
+		{
+			Id = node.GetAttribute(Interaction.ID, null);
+			string solid = node.GetAttribute("value", "true");
+			if ("true" == solid || "false" == solid) 
+			{
+				Solid = InteractiveObject.SolidTrue;
+			} 
+			else 
+			{
+				Solid = int.Parse(solid);
+			}
+		}
+	}
+}

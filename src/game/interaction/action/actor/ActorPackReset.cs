@@ -1,0 +1,51 @@
+using game.fsm.move.actor;
+using game.fsm.move.interactiveObject;
+using game.interactive;
+using game.xml;
+
+namespace game.interaction.action.actor
+{
+    public class ActorPackReset : InteractionAction
+    {
+        public string Id;
+
+        private InteractiveObject _interactiveObject;
+        
+        public ActorPackReset()
+            : base(InteractionActionType.ACTOR_PACK_RESET)
+        {
+        }
+
+        public override void Resolve(actor.Actor activator, actor.Actor activated)
+        {
+            if (Id != null)
+            {
+                _interactiveObject = GetInteractiveObjectForId(Id, activator, activated);
+                if (_interactiveObject != null)
+                {
+                    actor.Actor parentActor = _interactiveObject.Actor;
+                    if (parentActor.ActorStateMachine.CurrentState.CanTriggerTransition(ActorTransitions.STOP))
+                    {
+                        parentActor.ActorStateMachine.TriggerTransition(ActorTransitions.STOP);
+                    }
+                    else
+                    {
+                        parentActor.ActorStateMachine.ResetToDefaultState();
+                        parentActor.ActorStateMachine.CurrentState.OnEntry(_interactiveObject.Actor.ActorStateMachine.CurrentState);
+                    }
+                    parentActor.TimeBetweenFrame = actor.Actor.AnimateSpeed;
+                    parentActor.ResetStopAnimation();
+                    parentActor.Loop = true;
+                    parentActor.LoopCount = -1;
+
+                    base.Resolve(activator, activated);
+                }
+            }
+        }
+
+        public override void ImportFromXmlAttributes(Xmlnode node)
+        {
+            Id = node.GetAttribute(Interaction.ID, null);
+        }
+    }
+}

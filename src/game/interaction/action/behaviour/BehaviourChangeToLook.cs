@@ -1,0 +1,59 @@
+using game.actor;
+using game.interaction.behaviour;
+using game.xml;
+
+namespace game.interaction.action.behaviour;
+
+public class BehaviourChangeToLook : InteractionAction
+{
+    public string Id;
+    string _lookTarget;
+    bool _seeThrough;
+
+    public BehaviourChangeToLook() : base(InteractionActionType.BEHAVIOUR_CHANGE_TO_LOOK) { }
+
+    public override void Resolve(Actor activator, Actor activated)
+    {
+        var interactive = GetInteractiveObjectForId(Id, activator, activated);
+
+        if (interactive != null)
+        {
+            if (interactive.Actor is Being being)
+            {
+                var behaviour = being.Behaviour;
+                var speedType = SpeedType.NORMAL;
+                var moodType = MoodType.OBJECT;
+                var sightType = SightType.MEDIUM;
+                if (behaviour != null)
+                {
+                    speedType = behaviour.SpeedType;
+                    moodType = behaviour.MoodType;
+                    sightType = behaviour.SightType;
+                }
+                else if (interactive.Actor is Hero)
+                {
+                    moodType = MoodType.FRIEND;
+                    speedType = interactive.Actor.SpeedType;
+                }
+
+                var newBehaviour = Behaviour.GetBehaviour(interactive.Actor as Being, WalkType.LOOK);
+                newBehaviour.ImportFromXmlAttributes(null);
+                newBehaviour.SpeedType = speedType;
+                newBehaviour.MoodType = moodType;
+                newBehaviour.SightType = sightType;
+                ((WalkLook) newBehaviour.Walk).LookTarget = _lookTarget;
+                ((WalkLook) newBehaviour.Walk).SeeThrough = _seeThrough;
+                being.Behaviour = newBehaviour;
+            }
+        }
+
+        base.Resolve(activator, activated);
+    }
+
+    public override void ImportFromXmlAttributes(Xmlnode node)
+    {
+        Id = node.GetAttribute(ID);
+        _lookTarget = node.GetAttribute(WalkLook.LOOK_TARGET, "hero");
+        _seeThrough = node.GetBoolAttribute(WalkLook.SEE_THROUGH);
+    }
+}

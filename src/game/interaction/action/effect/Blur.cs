@@ -1,0 +1,33 @@
+using game.actor;
+using game.component;
+using game.xml;
+
+namespace game.interaction.action.effect;
+
+public class Blur : InteractionAction
+{
+    public int Value;
+    public float Strength;
+
+    public Blur() : base(InteractionActionType.EFFECT_BLUR)
+    {
+    }
+
+    public override void Resolve(Actor activator, Actor activated)
+    {
+        if (Value > 0 || Strength > 0)
+        {
+            SceneComponent.Instance.Blur(Value, Strength, () => { base.Resolve(activator, activated); });
+        }
+        else
+        {
+            SceneComponent.Instance.ResetAllEffects(false, false, false);
+        }
+    }
+
+    public override void ImportFromXmlAttributes(Xmlnode node)
+    {
+        Value = node.GetIntAttribute("value");
+        Strength = node.GetFloatAttribute("strength");
+    }
+}

@@ -1,0 +1,10 @@
+using game.actor;
+
+namespace game.interaction.action.general;
+
+public class SendStat : InteractionAction
+{
+    public SendStat() : base(InteractionActionType.GENERAL_STAT)
+    {
+    }
+}

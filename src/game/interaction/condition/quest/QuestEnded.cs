@@ -1,0 +1,14 @@
+using game.actor;
+using game.component;
+using game.quest;
+
+namespace game.interaction.condition.quest {
+    public class QuestEnded : Condition {
+        public QuestEnded() : base(ConditionType.QUEST_ENDED) {
+        }
+
+        public override bool Test(Actor activator, Actor activated) {
+            return false;
+        }
+    }
+}

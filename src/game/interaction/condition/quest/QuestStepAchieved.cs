@@ -1,0 +1,14 @@
+using game.actor;
+using game.component;
+using game.quest;
+
+namespace game.interaction.condition.quest {
+    public class QuestStepAchieved : Condition {
+        public QuestStepAchieved() : base(ConditionType.QUEST_STEP_ACHIEVED) {
+        }
+
+        public override bool Test(Actor activator, Actor activated) {
+            return false;
+        }
+    }
+}

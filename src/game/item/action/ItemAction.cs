@@ -1,0 +1,9 @@
+namespace game.item.action {
+    
+    public abstract class ItemAction {
+
+        public abstract string Text { get; }
+
+        public abstract bool ExecuteAction();
+    }
+}

@@ -1,0 +1,7 @@
+using System.Collections.Generic;
+
+namespace game.text;
+
+public class TextBundle : Dictionary<string, string>
+{
+}
