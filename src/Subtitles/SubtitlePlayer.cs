@@ -1,6 +1,4 @@
 using System.Collections.Generic;
-using game.assets.types;
-using game.screen;
 using game.font;
 using game.text;
 using game.timer;

@@ -17,7 +17,6 @@ using game.tile;
 using game.zone;
 using game.manager;
 using game.sound;
-using game.item.simple;
 using Microsoft.Xna.Framework;
 using game.util;
 using System.Linq;
@@ -553,7 +552,7 @@ namespace game.component
         /// </summary>
         public bool IsLineClearBetweenActors(Actor startActor, int startPointX, int startPointY, Actor endActor, int endPointX, int endPointY, int precision, bool testVisibility, bool testSolidity, out Point collisionPoint)
         {
-            if (Game.DrawDebug)
+            if (global::game.Game.DrawDebug)
             {
                 TimerComponent.Instance.AddLastingCallback(500, true, false,
                     () => VisualDebugComponent.Instance.DrawLine(
@@ -624,7 +623,7 @@ namespace game.component
                         continue;
                     }
 
-                    if (Game.DrawDebug)
+                    if (global::game.Game.DrawDebug)
                     {
                         VisualDebugComponent.Instance.DrawTileSolid(i, j, new Color(0, 0, 1, 0.1f));
                     }
@@ -658,7 +657,7 @@ namespace game.component
                         continue;
                     }
 
-                    if (Game.DrawDebug)
+                    if (global::game.Game.DrawDebug)
                     {
                         other.VisualDebug(0, 0, false, Color.Blue);
                     }
@@ -668,7 +667,7 @@ namespace game.component
                     break;
                 }
 
-                if (Game.DrawDebug)
+                if (global::game.Game.DrawDebug)
                 {
                     VisualDebugComponent.Instance.DrawPoint(stepPointX, stepPointY,
                         clear ? Color.Yellow : Color.Magenta);

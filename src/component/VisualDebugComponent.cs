@@ -330,7 +330,7 @@ namespace game.component
         }
 
         public bool DrawDebug {
-            get => _drawDebug && Game.Debug;
+            get => _drawDebug && global::game.Game.Debug;
             set => _drawDebug = value;
         }
 

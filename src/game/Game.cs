@@ -394,7 +394,7 @@ public class Game : CommonGame
         }
     }
 
-    protected override void OnExiting(object sender, EventArgs args) {
+    protected override void OnExiting(object sender, ExitingEventArgs args) {
         Logger.Info("Request game exiting");
         base.OnExiting(sender, args);
     }

@@ -5,7 +5,6 @@ using game.input;
 using game.ninepatch;
 using game.sound;
 using game.texture;
-using game.texture.image;
 using game.font;
 using game.logger;
 using game.manager;

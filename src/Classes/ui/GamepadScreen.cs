@@ -2,7 +2,6 @@ using System;
 using game.input;
 using game.ninepatch;
 using game.texture;
-using game.texture.image;
 using game.font;
 using game.text;
 using Microsoft.Xna.Framework;

@@ -13,7 +13,7 @@ namespace game.logger
         public NLogTextWriter(LogLevel logLevel)
         {
             _logLevel = logLevel;
-            _logger = LogManager.GetLogger("System Console");
+            _logger = NLog.LogManager.GetLogger("System Console");
         }
 
         public override void WriteLine(string text)

@@ -7,7 +7,6 @@ using game.sound;
 using game.sprite;
 using game.text;
 using game.texture;
-using game.tools;
 using Microsoft.Xna.Framework;
 
 namespace game.ui

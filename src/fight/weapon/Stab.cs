@@ -1,4 +1,5 @@
 using System.Linq;
+using game.actor;
 using game.actor.revil;
 using game.fight.callback;
 using game.fsm.move.being;

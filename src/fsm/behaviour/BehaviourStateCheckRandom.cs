@@ -1,4 +1,5 @@
 using game.expression;
+using game.component;
 using game.fsm.core;
 using game.logger;
 using game.util;

@@ -320,7 +320,7 @@ namespace game.input
       public void KeyPressed(KeyEvent e)
       {
          if (_inputable
-             || Game.Debug)
+             || global::game.Game.Debug)
          {
             // Action
             if (!e.AutoRepeat)
@@ -332,7 +332,7 @@ namespace game.input
 
       public void KeyLongPressed(KeyEvent e)
       {
-         if (_inputable || Game.Debug)
+         if (_inputable || global::game.Game.Debug)
          {
             // Action
             if (!e.AutoRepeat)
@@ -344,7 +344,7 @@ namespace game.input
 
       public void KeyReleased(KeyEvent e)
       {
-         if (_inputable || Game.Debug)
+         if (_inputable || global::game.Game.Debug)
          {
             ActionToDispatch = FindActionForKey(e, false);
          }
@@ -554,7 +554,7 @@ namespace game.input
                }
             }
 
-            if (Game.Debug)
+            if (global::game.Game.Debug)
             {
                if (evnt.Key == Keys.F10)
                {
@@ -675,7 +675,7 @@ namespace game.input
                }
             }
          }
-         else if (Game.Debug) // Special keys
+         else if (global::game.Game.Debug) // Special keys
          {
             if (!evnt.AutoRepeat)
             {
@@ -796,13 +796,13 @@ namespace game.input
                {
                   if (_debugCount % 2 == 0)
                   {
-                     Game.Debug = true;
+                     global::game.Game.Debug = true;
                      Logger.Info("Enabling Debug");
                      UiComponent.Instance.ShowToast("Debug Enabled");
                   }
                   else
                   {
-                     Game.Debug = false;
+                     global::game.Game.Debug = false;
                      Logger.Info("Disabling Debug");
                      UiComponent.Instance.ShowToast("Debug Disabled");
                   }

@@ -9,18 +9,15 @@ using game.interaction.evnt;
 using game.persistence;
 using game.sound;
 using game.input;
-using game.trigger;
 using game.light;
 using game.story;
 using game.manager;
 using game.logger;
-using game.persistence.actor;
 using game.interaction.evnt.map;
 using game.timer;
 using game.ui;
 using game.util;
 using game.item;
-using game.Scripting;
 using Microsoft.Xna.Framework;
 
 namespace game.level
@@ -94,7 +91,7 @@ namespace game.level
                 }
             }
 
-            if (Game.DrawDebug && _currentMap != null)
+            if (global::game.Game.DrawDebug && _currentMap != null)
             {
                 for (var i = 0; i < _currentMap.Zones.Count; i++)
                 {
@@ -244,7 +241,7 @@ namespace game.level
                     SoundMusicComponent.Instance.StopAllSounds();
                     SoundMusicComponent.Instance.ClearPreventSounds();
 
-                    if (Game.Debug)
+                    if (global::game.Game.Debug)
                     {
                         VisualDebugComponent.Instance.Enabled = false;
                     }
@@ -459,7 +456,7 @@ namespace game.level
                 FadeAfterLoad(startOnStartAction, fadeAfterLoad ? 500 : 0);
 
                 // reactive debug elements
-                if (Game.Debug)
+                if (global::game.Game.Debug)
                 {
                     VisualDebugComponent.Instance.Enabled = true;
                 }

@@ -4,7 +4,6 @@ using System.Diagnostics;
 using System.IO;
 using System.Text;
 using game.logger;
-using game.native;
 using game.persistence;
 using game.persistence.compact;
 using game.persistence.pojo;

@@ -1,7 +1,5 @@
 using game.input;
 using game.texture;
-using game.physics;
-using game.tweening;
 using game.ninepatch;
 using game.sprite;
 

@@ -1,10 +1,6 @@
-using game.assets;
-using game.assets.types;
-using game.dump;
 using game.font;
 using game.logger;
 using game.ninepatch;
-using game.screen;
 using game.texture;
 using game.timer;
 namespace game.ui

@@ -1,12 +1,8 @@
-using game.assets.types;
-using game.dump;
 using game.font;
 using game.ninepatch;
-using game.screen;
 using game.texture;
 using game.timer;
 using Microsoft.Xna.Framework;
-using game.assets;
 
 namespace game.ui {
 

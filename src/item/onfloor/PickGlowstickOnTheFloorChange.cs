@@ -9,7 +9,6 @@ using game.item;
 using game.item.equip;
 using game.light;
 using game.persistence;
-using game.persistence.item;
 using game.sound;
 using game.texture;
 

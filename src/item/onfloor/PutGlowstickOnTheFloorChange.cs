@@ -7,7 +7,6 @@ using game.item;
 using game.item.equip;
 using game.light;
 using game.persistence;
-using game.persistence.item;
 using game.sound;
 using game.sprite;
 using game.texture;

@@ -753,7 +753,7 @@ namespace game.level
                         if (interactionElement != null)
                         {
                             interactionElement.ParentActor = (Actor) _currentTile;
-                            if (interactionElement is OnJavaEvent javaEvent)
+                            if (interactionElement is game.interaction.evnt.tile.OnJavaEvent javaEvent)
                             {
                                 javaEvent.map = _map;
                             }

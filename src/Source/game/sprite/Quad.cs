@@ -1,6 +1,7 @@
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 using game.texture;
+using Texture = game.texture.Texture;
 
 namespace game.sprite
 {

@@ -4,7 +4,6 @@ using game.actor;
 using game.component;
 using game.interaction;
 using game.interaction.action.actor;
-using game.interaction.action.advanced.custom;
 using game.interaction.action.general;
 using game.interaction.evnt;
 using game.interactive;

@@ -5,7 +5,6 @@ using game.actor.mine;
 using game.actor.spider;
 using game.component;
 using game.interaction.action.advanced;
-using game.interaction.action.advanced.custom;
 using game.logger;
 using game.zone;
 using System.Collections.Generic;

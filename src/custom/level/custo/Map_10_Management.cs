@@ -4,7 +4,6 @@ using game.fsm;
 using game.fsm.behaviour;
 using game.interaction;
 using game.interaction.action.advanced;
-using game.interaction.action.advanced.custom;
 using game.interaction.behaviour;
 using game.interaction.evnt;
 using game.interactive;

@@ -8,7 +8,6 @@ using game.sprite;
 using game.text;
 using game.texture;
 using game.timer;
-using game.timer.task;
 using game.ui;
 using game.zone;
 

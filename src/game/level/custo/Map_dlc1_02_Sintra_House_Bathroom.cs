@@ -1,4 +1,3 @@
-using Steamworks;
 using game.actor;
 using game.actor.security;
 using game.component;
@@ -7,21 +6,14 @@ using game.interaction;
 using game.interaction.action;
 using game.interaction.action.actor;
 using game.interaction.action.advanced;
-using game.interaction.action.advanced.custom;
 using game.interaction.action.general;
-using game.interaction.action.inventory;
 using game.interaction.action.media;
-using game.interaction.action.security;
 using game.interaction.evnt;
 using game.interactive;
 using game.level;
 using game.logger;
-using game.scenario;
-using game.script;
-using game.script.sintra;
 using game.sound;
 using game.texture;
-using game.ui.hud.video;
 using game.zone;
 
 namespace game.level.custo

@@ -5,7 +5,6 @@ using game.actor;
 using game.component;
 using game.interactive;
 using game.logger;
-using game.sequence;
 using game.sprite;
 using game.tile;
 using Microsoft.Xna.Framework;

@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using game.io;
 using game.item;
 using game.item.equip;
 using game.persistence.pojo;

@@ -3,7 +3,6 @@ using game.component;
 using game.fsm.move.being;
 using game.interaction;
 using game.interaction.action.behaviour;
-using game.interaction.action.move;
 using game.interaction.behaviour;
 using game.interactive;
 using game.logger;

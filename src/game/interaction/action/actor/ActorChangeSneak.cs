@@ -17,7 +17,7 @@ namespace game.interaction.action.actor
 		{
 		}
 
-		public override void Resolve(actor.Actor activator, actor.Actor activated)
+		public override void Resolve(global::game.actor.Actor activator, global::game.actor.Actor activated)
 		{
 			InteractiveObject interactiveObject = GetInteractiveObjectForId(Id, activator, activated);
 			if (interactiveObject is InteractiveCharacter) 

@@ -9,11 +9,11 @@ namespace game.interaction.action.actor
 {
     public class ActorInputMoveAction : InteractionAction
     {
-        private static readonly Dictionary<actor.Actor, LastingCallback> LastingCallbackMap =
-            new Dictionary<actor.Actor, LastingCallback>();
+        private static readonly Dictionary<global::game.actor.Actor, LastingCallback> LastingCallbackMap =
+            new Dictionary<global::game.actor.Actor, LastingCallback>();
 
-        private static readonly Dictionary<actor.Actor, TimedCallback> TimedCallbackMap =
-            new Dictionary<actor.Actor, TimedCallback>();
+        private static readonly Dictionary<global::game.actor.Actor, TimedCallback> TimedCallbackMap =
+            new Dictionary<global::game.actor.Actor, TimedCallback>();
 
         public GameActionType Action;
 
@@ -26,12 +26,12 @@ namespace game.interaction.action.actor
         {
         }
 
-        public override void Resolve(actor.Actor activator, actor.Actor activated)
+        public override void Resolve(global::game.actor.Actor activator, global::game.actor.Actor activated)
         {
             InteractiveObject interactiveObject = GetInteractiveObjectForId(Id, activator, activated);
             if (interactiveObject != null)
             {
-                actor.Actor parentActor = interactiveObject.Actor;
+                global::game.actor.Actor parentActor = interactiveObject.Actor;
                 GameAction action = GameAction.ActionTypeMap[Action];
                 LastingCallback lastingCallback = TimerComponent.Instance.AddLastingCallback(Duration, true, false,
                     () => { parentActor.ReceiveAction(action);});

@@ -1,5 +1,4 @@
 using game.fsm.move.actor;
-using game.fsm.move.interactiveObject;
 using game.interactive;
 using game.xml;
 
@@ -16,14 +15,14 @@ namespace game.interaction.action.actor
         {
         }
 
-        public override void Resolve(actor.Actor activator, actor.Actor activated)
+        public override void Resolve(global::game.actor.Actor activator, global::game.actor.Actor activated)
         {
             if (Id != null)
             {
                 _interactiveObject = GetInteractiveObjectForId(Id, activator, activated);
                 if (_interactiveObject != null)
                 {
-                    actor.Actor parentActor = _interactiveObject.Actor;
+                    global::game.actor.Actor parentActor = _interactiveObject.Actor;
                     if (parentActor.ActorStateMachine.CurrentState.CanTriggerTransition(ActorTransitions.STOP))
                     {
                         parentActor.ActorStateMachine.TriggerTransition(ActorTransitions.STOP);
@@ -33,7 +32,7 @@ namespace game.interaction.action.actor
                         parentActor.ActorStateMachine.ResetToDefaultState();
                         parentActor.ActorStateMachine.CurrentState.OnEntry(_interactiveObject.Actor.ActorStateMachine.CurrentState);
                     }
-                    parentActor.TimeBetweenFrame = actor.Actor.AnimateSpeed;
+                    parentActor.TimeBetweenFrame = global::game.actor.Actor.AnimateSpeed;
                     parentActor.ResetStopAnimation();
                     parentActor.Loop = true;
                     parentActor.LoopCount = -1;

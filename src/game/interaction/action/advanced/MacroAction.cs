@@ -1,6 +1,5 @@
 using game.interaction.evnt;
 using game.logger;
-using game.serial;
 using game.xml;
 
 namespace game.interaction.action.advanced
@@ -20,7 +19,7 @@ namespace game.interaction.action.advanced
 		{
 		}
 		
-		public override void Resolve(actor.Actor activator, actor.Actor activated)
+		public override void Resolve(global::game.actor.Actor activator, global::game.actor.Actor activated)
 		{
 			Logger.Debug("Trying to resolve macro with id {0}", Id);
 			InteractionMacro macro = InteractionMacro.GetMacro(Id);

@@ -1,6 +1,5 @@
 using game.actor;
 using game.component;
-using game.quest;
 
 namespace game.interaction.condition.quest {
     public class QuestEnded : Condition {

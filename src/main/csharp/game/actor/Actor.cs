@@ -1,4 +1,3 @@
-using Steamworks;
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -13,11 +12,7 @@ using game.light;
 using game.logger;
 using game.physic;
 using game.sprite;
-using game.texturepack;
 using game.util;
-using game.widget;
-using game.widget.subtitle;
-using game.widget.textbox;
 using game.zone;
 using Microsoft.Xna.Framework;
 using LogManager = game.logger.LogManager;

@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using game.component;
 using game.fight.weapon;
 using game.interaction.behaviour;

@@ -1,0 +1,25 @@
+// SceneEffectFadedEdges: a vignette, darker towards the corners (more with EffectStrength).
+#ifdef GL_ES
+precision mediump float;
+precision mediump int;
+#endif
+
+uniform sampler2D RenderTarget;
+uniform float GlobalTime;
+uniform float EffectAmplitude;
+uniform float EffectSpeed;
+uniform float EffectStrength;
+uniform float BlurGaussianArray[15];
+uniform float BlurOffsetXArray[15];
+uniform float BlurOffsetYArray[15];
+
+varying vec4 vColor;
+varying vec2 vTexCoord;
+
+void main()
+{
+    vec4 c = texture2D(RenderTarget, vTexCoord);
+    vec2 d = vTexCoord * 2.0 - 1.0;
+    c.rgb *= clamp(1.0 - 0.35 * dot(d, d) * (1.0 + EffectStrength), 0.0, 1.0);
+    gl_FragColor = c;
+}

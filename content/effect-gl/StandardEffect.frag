@@ -1,0 +1,15 @@
+// StandardEffect: tiles, blood border and video quad, texture times vertex colour.
+#ifdef GL_ES
+precision mediump float;
+precision mediump int;
+#endif
+
+uniform sampler2D ModelTexture;
+
+varying vec4 vColor;
+varying vec2 vTexCoord;
+
+void main()
+{
+    gl_FragColor = texture2D(ModelTexture, vTexCoord) * vColor;
+}

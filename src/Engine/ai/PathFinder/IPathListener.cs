@@ -1,0 +1,9 @@
+namespace game.ai
+{
+    public interface IPathListener
+    {
+        void StartComputing(PathFindingAction pathFindingAction);
+
+        void DoneComputing(Path path);
+    }
+}

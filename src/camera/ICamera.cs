@@ -1,0 +1,6 @@
+namespace game.camera
+{
+    public interface ICamera
+    {
+    }
+}

@@ -1,0 +1,9 @@
+using Microsoft.Xna.Framework;
+
+namespace game.common
+{
+    public interface IMonogameComponent
+    {
+        void Resize(Rectangle windowRectangle);
+    }
+}

@@ -1,0 +1,10 @@
+namespace game.persistence.pojo
+{
+    public enum PojoDataType
+    {
+        STRING,
+        INTEGER,
+        LONG,
+        FLOAT
+    }
+}

@@ -1,0 +1,6 @@
+namespace game.fsm.core
+{
+    public interface ITransition
+    {
+    }
+}

@@ -1,0 +1,11 @@
+namespace game.component
+{
+    public interface ICallbackListener
+    {
+        void OnStart();
+
+        void OnChange();
+
+        void OnFinish();
+    }
+}

@@ -1,0 +1,9 @@
+namespace game.interaction.behaviour
+{
+    public enum MoodType
+    {
+        FOE,
+        FRIEND,
+        OBJECT
+    }
+}

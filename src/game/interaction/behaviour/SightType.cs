@@ -1,0 +1,9 @@
+namespace game.interaction.behaviour
+{
+    public enum SightType
+    {
+        SMALL,
+        MEDIUM,
+        LARGE
+    }
+}

@@ -1,0 +1,10 @@
+namespace game.item
+{
+    public enum ItemType
+    {
+        EQUIP,
+        USE,
+        HEALTH,
+        MISC
+    }
+}

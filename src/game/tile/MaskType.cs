@@ -1,0 +1,8 @@
+namespace game.tile
+{
+    public enum MaskType
+    {
+        BLOCK,
+        BLOCK_DOWN
+    }
+}

@@ -1,0 +1,10 @@
+namespace game.fsm.core;
+
+public enum ChangeState
+{
+    INIT,
+    RUNNING,
+    DONE,
+    ERROR,
+    INTERRUPTED
+}

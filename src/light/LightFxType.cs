@@ -1,0 +1,10 @@
+namespace game.light
+{
+    public enum LightFxType
+    {
+        BLINK,
+        COLOR_CHANGE,
+        MOVE,
+        PULSE
+    }
+}

@@ -1,0 +1,9 @@
+namespace game.actor
+{
+    public enum ActorType
+    {
+        CHARACTER,
+        CONTAINER,
+        OBJECT
+    }
+}

@@ -1,0 +1,10 @@
+namespace game.fx
+{
+    public enum ActorFxType
+    {
+        BLINK,
+        COLOR_CHANGE,
+        MOVE,
+        PULSE
+    }
+}

@@ -1,0 +1,9 @@
+using game.action;
+
+namespace game.input
+{
+    public interface IActionListener
+    {
+        void ReceiveAction(GameAction action);
+    }
+}

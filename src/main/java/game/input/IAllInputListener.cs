@@ -1,0 +1,6 @@
+namespace game.input
+{
+    public interface IAllInputListener : IMouseListener, IKeyListener, IGamepadListener
+    {
+    }
+}

@@ -1,0 +1,10 @@
+namespace game.zone
+{
+    public enum ZoneShape
+    {
+        CIRCLE,
+        SQUARE,
+        TILE,
+        TRIANGLE
+    }
+}

@@ -1,0 +1,11 @@
+namespace game.zone
+{
+    public enum ZoneType
+    {
+        NONE,
+        SOLID,
+        COLLIDE,
+        HIT,
+        DEFENSE
+    }
+}
