@@ -83,7 +83,7 @@ public class BitmapText : UiItem
 	private int _revealEndIndex;
 	private int _revealTimeLeft;
 
-	public BitmapText(string id, BitmapFontData font, string text, int x, int y, int z, int width, int height, bool build)
+	public BitmapText(string id, BitmapFontData font, string text, int x = 0, int y = 0, int z = 0, int width = 0, int height = 0, bool build = true)
 		: base(id, x, y, z, width, height, 1)
 	{
 		this._previousX = x;
@@ -771,7 +771,7 @@ public class BitmapText : UiItem
 		this.StopReveal();
 	}
 
-	public void ScrollDown(int lineCount, bool force)
+	public void ScrollDown(int lineCount, bool force = false)
 	{
 		if (!this.HasTextDown) return;
 		for (int i = 0; i < lineCount; i++)
@@ -825,7 +825,7 @@ public class BitmapText : UiItem
 		return max - min;
 	}
 
-	public void SetShadow(Color shadowColor, int shadowOffsetX, int shadowOffsetY)
+	public void SetShadow(Color shadowColor, int shadowOffsetX = 1, int shadowOffsetY = 0)
 	{
 		this._shadowed = true;
 		this._shadowColor = shadowColor;

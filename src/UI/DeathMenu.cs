@@ -74,7 +74,7 @@ namespace game.ui
                 Inputable = false;
                 TimerComponent.Instance.AddTimedCallback(UiComponent.FadeTimer, 1, true, true, () =>
                 {
-                    UiComponent.Instance.QuitGame(executeAfter: () =>
+                    UiComponent.Instance.QuitGame(postQuitAction: () =>
                     {
                         PersistenceManager.Instance.RestoreLastState();
                     });
@@ -87,7 +87,7 @@ namespace game.ui
             _buttons.Add(_loadButton);
             _loadButton.Callback = () =>
             {
-                UiComponent.Instance.ShowLoadMenu(returnToCallback: () =>
+                UiComponent.Instance.ShowLoadMenu(closeCallback: () =>
                 {
                     UiComponent.Instance.ShowDeathMenu();
                 });
@@ -252,7 +252,7 @@ namespace game.ui
 
             new Task(() =>
             {
-                BlendComponent.Instance.ShiftToBlackAndWhite(2000, on: false);
+                BlendComponent.Instance.ShiftToBlackAndWhite(2000, inverted: false, callback: null);
                 for (byte i = 0; i < 255;)
                 {
                     Thread.Sleep(10);

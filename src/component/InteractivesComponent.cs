@@ -433,7 +433,7 @@ namespace game.component
         }
 
         public void GetInteractiveObjectsIntersectingActor(Actor tester, float offsetX, float offsetY, bool onlyFirst,
-            List<InteractiveObject> interactiveObjects, bool clearList)
+            List<InteractiveObject> interactiveObjects, bool clearList = true)
         {
             if (clearList)
             {
@@ -532,8 +532,8 @@ namespace game.component
         /// <summary>
         /// Test collisions check (point is essentially the zone.CenterX, zone.CenterY)
         /// </summary>
-        public bool IsLineClearBetweenActors(Actor startActor, Actor endActor, int precision, bool testVisibility,
-            bool testSolidity)
+        public bool IsLineClearBetweenActors(Actor startActor, Actor endActor, int precision, bool testVisibility = false,
+            bool testSolidity = false)
         {
             return IsLineClearBetweenActors(startActor, startActor.Zones[0].CenterX, startActor.Zones[0].CenterY, endActor, endActor.Zones[0].CenterX, endActor.Zones[0].CenterY, precision, testVisibility, testSolidity);
         }

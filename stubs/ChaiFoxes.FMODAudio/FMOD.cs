@@ -49,7 +49,8 @@ namespace FMOD
             handle = ptr;
         }
 
-        // Only the handle of the running core system is valid; FMOD refuses a negative scale or a distance factor <= 0.
+        // Checks the call as FMOD does (the running system's handle, no negative scale, a distance factor > 0); with no
+        // audio output there is nothing to attenuate.
         public RESULT set3DSettings(float dopplerscale, float distancefactor, float rolloffscale)
         {
             if (handle == IntPtr.Zero || handle != ChaiFoxes.FMODAudio.CoreSystem.Native.handle)
@@ -62,7 +63,6 @@ namespace FMOD
                 return RESULT.ERR_INVALID_PARAM;
             }
 
-            ChaiFoxes.FMODAudio.CoreSystem.Settings3D = new[] { dopplerscale, distancefactor, rolloffscale };
             return RESULT.OK;
         }
     }

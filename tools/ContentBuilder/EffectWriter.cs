@@ -27,8 +27,8 @@ namespace ContentBuilder
 
         private sealed class Param
         {
-            public string Type;
-            public string Name;
+            public string Type = "";
+            public string Name = "";
             public int Count; // array length, 0 = not an array
             public int Register; // first vec4 register in its stage's buffer
         }
@@ -36,8 +36,8 @@ namespace ContentBuilder
         private sealed class Stage
         {
             public bool Vertex;
-            public string Source;
-            public string Buffer;
+            public string Source = "";
+            public string Buffer = "";
             public int Registers;
             public List<Param> Constants = new List<Param>();
             public List<Param> Samplers = new List<Param>();
@@ -109,7 +109,7 @@ namespace ContentBuilder
                 }
                 var attributes = AttributeRegex.Matches(stage.Vertex ? source : "");
                 w.Write((byte)attributes.Count);
-                foreach (var a in attributes)
+                foreach (Match a in attributes)
                 {
                     var usage = Array.IndexOf(Usages, a.Groups[1].Value);
                     if (usage < 0)
@@ -183,7 +183,7 @@ namespace ContentBuilder
             x.Seek(6, SeekOrigin.Begin);
             x.Write((int)xnb.Length);
             x.Flush();
-            Directory.CreateDirectory(Path.GetDirectoryName(Path.GetFullPath(outputXnbPath)));
+            Directory.CreateDirectory(Path.GetDirectoryName(Path.GetFullPath(outputXnbPath))!);
             File.WriteAllBytes(outputXnbPath, xnb.ToArray());
         }
 

@@ -6,7 +6,7 @@ namespace game.timer
 	{
 		private Action _action;
 
-		public TimedCallbackImpl(int timer, int loopCount, bool local, Action action = null) : base(timer, loopCount, local)
+		public TimedCallbackImpl(int timer, int loopCount, bool local = true, Action action = null) : base(timer, loopCount, local)
 		{
 			_action = action;
 		}

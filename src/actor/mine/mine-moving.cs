@@ -16,7 +16,7 @@ namespace game.actor.mine
 
         private SpeedType _originalSpeed;
 
-        public MineMoving(string id, int tileX, int tileY, float z) : base(id, tileX, tileY, z)
+        public MineMoving(string id, int tileX, int tileY, float z = 0) : base(id, tileX, tileY, z)
         {
         }
 

@@ -10,7 +10,7 @@ namespace game.actor.security
 {
     public  class Cablecam : Security
     {
-        public Cablecam(string id, int tileX, int tileY, float z) : base(id, tileX, tileY, z)
+        public Cablecam(string id, int tileX, int tileY, float z = 0) : base(id, tileX, tileY, z)
         {
             HeadlightTexturePackName = "foe_cablecam_light";
             SoundName = "Cablecam sound";

@@ -26,7 +26,7 @@ namespace game.video
 
 		private CutsceneComponent()
 		{
-			CutscenePlayer = GetCutscenePlayer(Game);
+			CutscenePlayer = GetCutscenePlayer((CommonGame) Game);
 		}
 
 		public override void Initialize()

@@ -950,7 +950,7 @@ namespace game.input
          }
       }
 
-      public void FreezeInput(int freezeTime)
+      public void FreezeInput(int freezeTime = 100)
       {
          _timeBeforeInputable = freezeTime;
          if (freezeTime > 0)
@@ -959,7 +959,7 @@ namespace game.input
          }
       }
 
-      public void FreezeInputForDialog(bool freeze)
+      public void FreezeInputForDialog(bool freeze = true)
       {
          if (freeze)
          {

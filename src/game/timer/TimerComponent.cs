@@ -97,7 +97,7 @@ public class TimerComponent : MonogameComponent
         }
     }
 
-    public void AddUpdatableCallback(UpdatableCallback updatableCallback, bool important)
+    public void AddUpdatableCallback(UpdatableCallback updatableCallback, bool important = false)
     {
         if (important)
         {

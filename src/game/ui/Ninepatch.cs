@@ -35,7 +35,7 @@ namespace game.ui
         // Temporary object for optimisation purpose
         private Quad _tmpQuad;
 
-        public Ninepatch(string id, NinepatchData ninepatchData, int x, int y, int z, int width, int height, bool adjustToContentSize) : base(id, x, y, z, width + (adjustToContentSize ? (ninepatchData.InsetLeft + ninepatchData.InsetRight) : 0), height + (adjustToContentSize ? (ninepatchData.InsetTop + ninepatchData.InsetBottom) : 0), 1, false)
+        public Ninepatch(string id, NinepatchData ninepatchData, int x, int y, int z, int width, int height, bool adjustToContentSize = false) : base(id, x, y, z, width + (adjustToContentSize ? (ninepatchData.InsetLeft + ninepatchData.InsetRight) : 0), height + (adjustToContentSize ? (ninepatchData.InsetTop + ninepatchData.InsetBottom) : 0), 1, false)
         {
             _adjustToContentSize = adjustToContentSize;
             _ninepatchData = ninepatchData;

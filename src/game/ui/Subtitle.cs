@@ -129,7 +129,7 @@ namespace game.ui
             };
         }
 
-        public void Setup(string text, bool respondToUserAction)
+        public void Setup(string text, bool respondToUserAction = true)
         {
             _text = text;
             _respondToUserAction = respondToUserAction;

@@ -36,7 +36,7 @@ namespace game.ui
 
                     XmlSaxParser.Parse(
                         TitleContainer.OpenStream(subtitleDescriptorPath),
-                        nodeAction, exceptionCallback: delegate (string s, Exception exception) {
+                        nodeAction, onError: delegate (string s, Exception exception) {
                             Logger.Error(exception, s);
                         });
                 }

@@ -392,7 +392,7 @@ namespace game.sound
             return result;
         }
 
-        public void Play(AmbientPlay ambient, Action finishedCallback)
+        public void Play(AmbientPlay ambient, Action finishedCallback = null)
         {
             _soundPlayer.Play(ambient, finishedCallback);
         }

@@ -164,12 +164,12 @@ namespace game.level
 			return Resolve(GetEventForType(MapEventType.ON_END), activator, null);
 		}
 
-		public bool OnItemEquip(Actor activator, Actor activated)
+		public bool OnItemEquip(Actor activator, Actor activated = null)
 		{
 			return Resolve(GetEventForType(MapEventType.ON_ITEM_EQUIP), activator, activated);
 		}
 
-		public bool OnItemUnequip(Actor activator, Actor activated)
+		public bool OnItemUnequip(Actor activator, Actor activated = null)
 		{
 			return Resolve(GetEventForType(MapEventType.ON_ITEM_UNEQUIP), activator, activated);
 		}
@@ -179,7 +179,7 @@ namespace game.level
 			return Resolve(GetEventForType(MapEventType.ON_ITEM_USE), activator, activated);
 		}
 
-		public bool OnItemEat(Actor activator, Actor activated)
+		public bool OnItemEat(Actor activator, Actor activated = null)
 		{
 			return Resolve(GetEventForType(MapEventType.ON_ITEM_EAT), activator, activated);
 		}

@@ -38,7 +38,7 @@ namespace game.sprite
         {
         }
 
-        public Quad(float x, float y, float z, float width, float height, Texture texture, Color color)
+        public Quad(float x, float y, float z, float width, float height, Texture texture = null, Color color = default)
         {
             Init(x, y, z, width, height, texture, color);
         }

@@ -50,7 +50,7 @@ public abstract class UiItem : Batches, IAllInputListener
     private IGamepadListener _gamepadListener;
     private IMouseListener _mouseListener;
 
-    protected UiItem(string id, int x, int y, int z, int width, int height, int batchPoolInitialSize = 1,
+    protected UiItem(string id, int x = 0, int y = 0, int z = 0, int width = 0, int height = 0, int batchPoolInitialSize = 1,
         bool logPool = false) : base($"UiItem_{id}", batchPoolInitialSize, 512, false, false, logPool)
     {
         _id = id;
@@ -101,7 +101,7 @@ public abstract class UiItem : Batches, IAllInputListener
         }
     }
 
-    public virtual void UpdateGeometry(int elapsedMilliseconds)
+    public virtual void UpdateGeometry(int elapsedMilliseconds = 0)
     {
         if (_quads.Count != 0 && _scale != _quads[0].Scale)
         {

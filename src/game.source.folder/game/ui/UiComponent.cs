@@ -636,7 +636,7 @@ public class UiComponent : MonogameDrawableComponent
         return _saveDialog;
     }
 
-    public Inventory ShowInventory(Action closeCallback)
+    public Inventory ShowInventory(Action closeCallback = null)
     {
         Logger.Debug("Showing inventory");
         if (_inventory == null)

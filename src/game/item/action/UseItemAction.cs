@@ -38,7 +38,7 @@ namespace game.item.action {
             if (hero != null && hero.ActivableInteractiveObject != null) {
                 InteractiveObject heroContext = hero.ActivableInteractiveObject;
                 Interaction activationEvent = heroContext.GetEventForType(TileEventType.ON_ACTIVATE);
-                var conditionUseItem = activationEvent.FindFirstChildrenInteractionOfType(ConditionType.ITEM_USED.ToString());
+                var conditionUseItem = ((InteractionContainer) activationEvent).FindFirstChildrenInteractionOfType(ConditionType.ITEM_USED.ToString());
                 if (conditionUseItem != null) {
                     UiComponent.Instance.HideCurrentComponent();
                     TimerComponent.Instance.AddTimedCallback(1, 1, true, false, () => {

@@ -31,7 +31,7 @@ namespace game.actor.spider
         
         private static readonly Logger Logger = LogManager.GetLogger(typeof(Spider));
         
-        public Spider(string id, int tileX, int tileY, float z) : base(id, tileX, tileY, z)
+        public Spider(string id, int tileX, int tileY, float z = 0) : base(id, tileX, tileY, z)
         {
             Weapon = new Claws(this);
         }

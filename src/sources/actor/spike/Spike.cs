@@ -8,7 +8,7 @@ namespace game.actor
     {
         private readonly Spikes _spikes;
         
-        public Spike(string id, int tileX, int tileY, float z) : base(id, tileX, tileY, z)
+        public Spike(string id, int tileX, int tileY, float z = 0) : base(id, tileX, tileY, z)
         {
             _spikes = new Spikes(this);
             Weapon = _spikes;

@@ -16,7 +16,7 @@ namespace game.actor
         protected readonly List<SoundFx> Sounds;
         protected TimedCallback SoundTimedCallback;
         
-        public Spitter(string id, int tileX, int tileY, float z) : base(id, tileX, tileY, z)
+        public Spitter(string id, int tileX, int tileY, float z = 0) : base(id, tileX, tileY, z)
         {
             Spits = new Spits(this);
             Weapon = Spits;

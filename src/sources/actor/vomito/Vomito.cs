@@ -13,7 +13,7 @@ namespace game.actor
         protected bool PushedStart;
         protected bool PushedEnd;
         
-        public Vomito(string id, int tileX, int tileY, float z) : base(id, tileX, tileY, z)
+        public Vomito(string id, int tileX, int tileY, float z = 0) : base(id, tileX, tileY, z)
         {
             Vomit = new Vomit(this);
             Weapon = Vomit;

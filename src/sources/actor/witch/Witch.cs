@@ -63,7 +63,7 @@ namespace game.actor
 
         private static readonly Logger Logger = LogManager.GetLogger(typeof(Witch));
 
-        public Witch(string id, int tileX, int tileY, float z) : base(id, tileX, tileY, z)
+        public Witch(string id, int tileX, int tileY, float z = 0) : base(id, tileX, tileY, z)
         {
             StillTexturePacks = new[]
             {

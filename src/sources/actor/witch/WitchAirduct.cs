@@ -4,7 +4,7 @@ namespace game.actor
 {
     public  class WitchAirduct : Witch
     {
-        public WitchAirduct(string id, int tileX, int tileY, float z) : base(id, tileX, tileY, z)
+        public WitchAirduct(string id, int tileX, int tileY, float z = 0) : base(id, tileX, tileY, z)
         {
             StillTexturePacks = new[]
             {

@@ -405,7 +405,7 @@ namespace game.actor
             return true;
         }
 
-        public void ChangeLife(Actor hitter, int lifeOffset, FightCallback callback)
+        public void ChangeLife(Actor hitter, int lifeOffset, FightCallback callback = null)
         {
             Logger.Info("{0} is {1} by {2} for {3} points", Id, (lifeOffset > 0 ? "healed" : "damaged"), (hitter != null ? hitter.Id : "no one"), lifeOffset);
             if (health > 0)

@@ -14,7 +14,7 @@ namespace game.actor
         private SoundFx _sound;
         private InteractiveObject _blockingObject;
 
-        public Cabinet(string id, int tileX, int tileY, float z) : base(id, tileX, tileY, z)
+        public Cabinet(string id, int tileX, int tileY, float z = 0) : base(id, tileX, tileY, z)
         {
             _charge = new CabinetCharge(this);
             Weapon = _charge;

@@ -39,7 +39,7 @@ namespace game.actor
             }
         }
 
-        public BeingDefault(string id, int tileX, int tileY, float z) : base(id, tileX, tileY, z)
+        public BeingDefault(string id, int tileX, int tileY, float z = 0) : base(id, tileX, tileY, z)
         {
         }
 

@@ -12,7 +12,7 @@ namespace game.actor
     {
         private Flamer _flamer;
 
-        public Diablo(string id, int tileX, int tileY, float z) : base(id, tileX, tileY, z)
+        public Diablo(string id, int tileX, int tileY, float z = 0) : base(id, tileX, tileY, z)
         {
             _flamer = new Flamer(this);
             Weapon = _flamer;

@@ -36,7 +36,7 @@ namespace game.actor
         private readonly int _timeAction = 500;
         private readonly int _timeInput = 700;
 
-        public ElevatorButton(string id, float x, float y, float z, params string[] textures) : base(id, 0, 0, z)
+        public ElevatorButton(string id, float startX, float startY, float startZ, params string[] textures) : base(id, 0, 0, startZ)
         {
             _normalTexture = TextureManager.Instance.GetTexture(textures[0]);
             _normalBlockedTexture = TextureManager.Instance.GetTexture(textures[1]);

@@ -14,7 +14,7 @@ namespace game.actor
             CIRCLE_ZONE.UpdateCoordinates(0, 0);
         }
 
-        public EmployeeBoxInitiation(string id, int tileX, int tileY, float z) : base(id, tileX, tileY, z)
+        public EmployeeBoxInitiation(string id, int tileX, int tileY, float z = 0) : base(id, tileX, tileY, z)
         {
         }
 

@@ -32,7 +32,7 @@ namespace game.actor.mimic
         private SoundFx sound;
         protected string soundName = "Mimic_sound";
 
-        public Mimic(string id, int tileX, int tileY, float z) : base(id, tileX, tileY, z)
+        public Mimic(string id, int tileX, int tileY, float z = 0) : base(id, tileX, tileY, z)
         {
             sound = SoundMusicComponent.Instance.GetSound(soundName);
             imageAttack = new Image("image_mimic_attack", TextureManager.Instance.GetTexture("mimic_attack_01"));

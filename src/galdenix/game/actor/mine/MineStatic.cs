@@ -26,7 +26,7 @@ namespace game.actor.mine
         protected Action<MineStatic> onDeactivatedCallback;
         private MineStateMachine mineStateMachine;
 
-        public MineStatic(string id, int tileX, int tileY, float z) : base(id, tileX, tileY, z)
+        public MineStatic(string id, int tileX, int tileY, float z = 0) : base(id, tileX, tileY, z)
         {
             InitTexturePacks();
 

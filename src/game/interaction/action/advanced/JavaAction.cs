@@ -25,7 +25,7 @@ public class JavaAction : InteractionAction
         }
     }
 
-    public void ResolveChildActions(Actor activator, Actor activated)
+    public void ResolveChildActions(Actor activator, Actor activated = null)
     {
         base.Resolve(activator, activated);
     }

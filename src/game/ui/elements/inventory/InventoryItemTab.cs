@@ -15,6 +15,14 @@ namespace game.ui
         private readonly InventoryItemContent itemInventoryContent;
         private readonly List<ItemType> itemTypes;
 
+        public InventoryItemTab(Inventory inventory, List<ItemType> itemTypes, Texture tabOnTexture, Texture tabOffTexture,
+            Texture tabHoverTexture, int x, int y, int z)
+            : base("tab-" + string.Join("-", itemTypes), inventory, tabOnTexture, tabOffTexture, tabHoverTexture, x, y, z)
+        {
+            this.itemTypes = itemTypes;
+            itemInventoryContent = inventory.ItemInventoryContent;
+        }
+
         public override void Display()
         {
             base.Display();

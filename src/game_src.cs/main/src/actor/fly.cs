@@ -16,7 +16,7 @@ namespace game.actor
         public int Timer;
         public int HIT_TIMER = 500;
 
-        public Fly(string id, int tileX, int tileY, float z) : base(id, tileX, tileY, z)
+        public Fly(string id, int tileX, int tileY, float z = 0) : base(id, tileX, tileY, z)
         {
 
             Light light = new Light(this);

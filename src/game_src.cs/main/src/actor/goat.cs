@@ -68,14 +68,14 @@ namespace game.actor
 
     public class Goat01 : Goat
     {
-        public Goat01(string id, int tileX, int tileY, float z) : base(id, tileX, tileY, z)
+        public Goat01(string id, int tileX, int tileY, float z = 0) : base(id, tileX, tileY, z)
         {
         }
     }
 
     public class Goat02 : Goat
     {
-        public Goat02(string id, int tileX, int tileY, float z) : base(id, tileX, tileY, z)
+        public Goat02(string id, int tileX, int tileY, float z = 0) : base(id, tileX, tileY, z)
         {
         }
     }
@@ -84,7 +84,7 @@ namespace game.actor
     {
         private readonly ExpressionPack _amuletExpressionPack;
 
-        public Goat03(string id, int tileX, int tileY, float z) : base(id, tileX, tileY, z)
+        public Goat03(string id, int tileX, int tileY, float z = 0) : base(id, tileX, tileY, z)
         {
             _amuletExpressionPack =
                 new ExpressionPack(this, TexturePackManager.Instance.GetTexturePack("amulet_goat"));

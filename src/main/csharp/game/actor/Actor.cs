@@ -61,7 +61,7 @@ namespace game.actor
         protected Zones PendingZones;
         private InteractiveObject _interactive;
 
-        public Actor(string id, int tileX, int tileY, float z) : base(32*tileX, 32*tileY, z, 0)
+        public Actor(string id, int tileX, int tileY, float z = 0) : base(32*tileX, 32*tileY, z, 0)
         {
             TimeBetweenFrame = AnimateSpeed;
             TileX = tileX;
@@ -255,7 +255,7 @@ namespace game.actor
             return res;
         }
 
-        protected bool TestMoveHere(float[] move, bool useX, bool useY)
+        protected bool TestMoveHere(float[] move, bool useX = true, bool useY = true)
         {
             float tx = useX ? move[0] : 0;
             float ty = useY ? move[1] : 0;

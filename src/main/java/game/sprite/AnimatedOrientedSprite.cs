@@ -21,7 +21,7 @@ namespace game.sprite
         private Dictionary<OrientationType, Texture[]> _orientationTextures;
         private Dictionary<OrientationType, int[]> _orientationOffsets;
 
-        public AnimatedOrientedSprite(float x, float y, float z, int timeBetweenFrame) : base(x, y, z, null, timeBetweenFrame)
+        public AnimatedOrientedSprite(float x, float y, float z = 0, int timeBetweenFrame = 150) : base(x, y, z, null, timeBetweenFrame)
         {
             _currentOrientation = OrientationType.DOWN;
             _orientationTextures = new Dictionary<OrientationType, Texture[]>(4);
@@ -153,7 +153,7 @@ namespace game.sprite
             }
         }
 
-        public virtual TexturePack InitTexturePack(string textureName, params int[] frames)
+        public virtual TexturePack InitTexturePack(string textureName = null, params int[] frames)
         {
             Logger.Debug("Init texture pack for sprite with id #{0} using texture name : {1}", Id, textureName);
             

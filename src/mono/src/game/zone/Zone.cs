@@ -50,7 +50,7 @@ namespace game.zone
 
 		public abstract Zone Clone();
 
-		public bool IntersectZone(float offsetX1, float offsetY1, Zone zone, float offsetCircleX, float offsetCircleY)
+		public bool IntersectZone(float offsetX1, float offsetY1, Zone zone, float offsetCircleX = 0, float offsetCircleY = 0)
 		{
 			if (zone is SquareZone squareZone)
 			{

@@ -190,7 +190,7 @@ namespace game.zone
 			Sort(zoneYSolidSorter);
 		}
 
-		public void VisualDebug(int offsetX, int offsetY)
+		public void VisualDebug(int offsetX = 0, int offsetY = 0)
 		{
 			if (Game.DrawDebug)
 			{
@@ -331,7 +331,7 @@ namespace game.zone
 			return false;
 		}
 
-		public static bool Intersect(Zones zones1, float offsetX1, float offsetY1, Zones zones2, float offsetX2, float offsetY2)
+		public static bool Intersect(Zones zones1, float offsetX1, float offsetY1, Zones zones2, float offsetX2 = 0, float offsetY2 = 0)
 		{
 			if (zones1 == null || zones2 == null)
 			{

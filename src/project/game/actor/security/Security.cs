@@ -48,7 +48,7 @@ public class Security : Foe
     private string NO_SOUND = "no_sound";
     private bool _noSound = true;
 
-    public Security(string id, int tileX, int tileY, float z) : base(id, tileX, tileY, z)
+    public Security(string id, int tileX, int tileY, float z = 0) : base(id, tileX, tileY, z)
     {
         _scan = new Scan(this);
         Weapon = _scan;

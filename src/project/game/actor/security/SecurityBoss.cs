@@ -75,7 +75,7 @@ public class SecurityBoss : Foe
 
     #region constructors
 
-    public SecurityBoss(string id, int tileX, int tileY, float z) : base(id, tileX, tileY, z)
+    public SecurityBoss(string id, int tileX, int tileY, float z = 0) : base(id, tileX, tileY, z)
     {
         TimeBetweenFrame = 120;
         SpeedType = SpeedType.STOP;

@@ -35,7 +35,7 @@ namespace game.actor
 {
     public class Hero: FightingBeing
     {
-        public Hero(int tileX, int tileY, float z) : base(ID, tileX, tileY, z)
+        public Hero(int tileX, int tileY, float z = 0) : base(ID, tileX, tileY, z)
         {
             _heroTexturePackOptions = new List<string> {"plain", "glowstick", "flashlight_01", "lantern"};
             _heroTexturePackTypeDefault = PACK_TYPE_NORMAL;
@@ -459,7 +459,7 @@ namespace game.actor
             _canPickGlowstick = canPickUp;
         }
 
-        public bool CheckCanPutGlowstickOnTheFloor(bool checkIfEquipped)
+        public bool CheckCanPutGlowstickOnTheFloor(bool checkIfEquipped = false)
         {
             bool isAimingSomething = MoveVectors.Any(vector => vector is AngleMoveVector);
 

@@ -512,15 +512,15 @@ namespace game.input
             }
 
             // Precompute if at least one button or direction is pressed
-            stateToUpdate.HasPressedButton = stateToUpdate.A.State + stateToUpdate.B.State + stateToUpdate.X.State +
-                                                stateToUpdate.Y.State +
-                                                stateToUpdate.LeftStick.State + stateToUpdate.RightStick.State +
-                                                stateToUpdate.Select.State +
-                                                stateToUpdate.Start.State + stateToUpdate.LB.State + stateToUpdate.RB.State + stateToUpdate.LT.State + stateToUpdate.RT.State >=
+            stateToUpdate.HasPressedButton = (int)stateToUpdate.A.State + (int)stateToUpdate.B.State + (int)stateToUpdate.X.State +
+                                                (int)stateToUpdate.Y.State +
+                                                (int)stateToUpdate.LeftStick.State + (int)stateToUpdate.RightStick.State +
+                                                (int)stateToUpdate.Select.State +
+                                                (int)stateToUpdate.Start.State + (int)stateToUpdate.LB.State + (int)stateToUpdate.RB.State + (int)stateToUpdate.LT.State + (int)stateToUpdate.RT.State >=
                                               1;
 
-            stateToUpdate.HasPressedDirection = stateToUpdate.Up.State + stateToUpdate.Down.State +
-                                                   stateToUpdate.Left.State + stateToUpdate.Right.State >=
+            stateToUpdate.HasPressedDirection = (int)stateToUpdate.Up.State + (int)stateToUpdate.Down.State +
+                                                   (int)stateToUpdate.Left.State + (int)stateToUpdate.Right.State >=
                                                  1;
         }
 

@@ -442,7 +442,7 @@ public class Sprite : Quad
             _tileX, _tileY, base.ToString());
     }
 
-    public void SetOffset(float offsetX, float offsetY, float offsetZ)
+    public void SetOffset(float offsetX, float offsetY, float offsetZ = 0)
     {
         OffsetX = offsetX;
         OffsetY = offsetY;

@@ -20,7 +20,7 @@ public class AnimationPackChange : Change
     public AnimationPackChange(StateMachine parentStateMachine, AnimatedOrientedSprite targetSprite,
         Func<TexturePack> getAnimationTexturesCallback, bool restoreTextureAfterwards,
         ITransition initialTransition, Action initialTransitionCallback,
-        ITransition endTransition, Action endTransitionCallback, Action breakTransitionCallback) :
+        ITransition endTransition, Action endTransitionCallback, Action breakTransitionCallback = null) :
         base(parentStateMachine, initialTransition, null, endTransition, null)
     {
         _targetSprite = targetSprite;

@@ -78,7 +78,7 @@ namespace game.persistence.pojo
                         serializable?.Import(deserializer);
                         pojos[j] = (Pojo) serializable;
                     }
-                    complexs.Add(id, pojos, type);
+                    complexs.Add(id, (ISerializable[]) pojos, type);
                 }
             }
             
