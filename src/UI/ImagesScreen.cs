@@ -585,6 +585,28 @@ namespace game.ui
 
         public string Name => _name;
 
+        public ImageItem(ImagesScreen screen, string name, int index)
+            : base("image-" + name, NinepatchManager.Instance.GetNinepatchData("ui_box_white"), 0, 0, 1, screen.ContentNinepatch.ContentItem.Width, 0)
+        {
+            _name = name;
+            _index = index;
+            Height = screen.simpleFont.UiHeight + CONTENT_PADDING * 2 + NinepatchData.InsetBottom + NinepatchData.InsetTop;
+            ColorSet(Pink, false);
+
+            var label = new Label("label-" + name, screen.simpleFont, (index + 1) + ". " + TextManager.Instance.GetText(name));
+            label.X = CONTENT_PADDING;
+            label.Y = CONTENT_PADDING;
+            AddChildComponent(label);
+            UpdateGeometry();
+
+            MouseListener = new MouseAdapter
+            {
+                MouseEnteredAction = evnt => screen.SelectItem(this, false),
+                MouseClickedAction = evnt => screen.ShowImage(this)
+            };
+        }
+
+
         public bool Selected
         {
             get

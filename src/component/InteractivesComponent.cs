@@ -541,7 +541,7 @@ namespace game.component
         /// <summary>
         /// Test collisions check (point is essentially the zone.CenterX, zone.CenterY)
         /// </summary>
-        public bool IsLineClearBetweenActors(Actor startActor, int startPointX, int startPointY, Actor endActor, int endPointX, int endPointY, int precision, bool testVisibility, bool testSolidity)
+        public bool IsLineClearBetweenActors(Actor startActor, int startPointX, int startPointY, Actor endActor, int endPointX, int endPointY, int precision, bool testVisibility = false, bool testSolidity = false)
         {
             return IsLineClearBetweenActors(startActor, startPointX, startPointY, endActor, endPointX, endPointY, precision,
                 testVisibility, testSolidity, out _);

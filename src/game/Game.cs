@@ -41,7 +41,7 @@ public class Game : CommonGame
     public static bool UnlockVideos { get; set; }
     public static bool Debug { get; set; }
     public static bool NoSteam { get; set; }
-    public static bool NoSound { get; set; }
+    public static bool NoSound { get => sound.SoundMusicComponent.DISABLED; set => sound.SoundMusicComponent.DISABLED = value; }
     public static bool NoVideo { get; set; }
     public static bool NoGC { get; set; }
 

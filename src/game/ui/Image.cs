@@ -72,7 +72,7 @@ public class Image : UiItem
         }
     }
 
-    public override void UpdateGeometry(int elapsedMilliseconds)
+    public override void UpdateGeometry(int elapsedMilliseconds = 0)
     {
         Quads.Clear();
         if (_imageQuad != null)

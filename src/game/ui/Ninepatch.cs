@@ -48,7 +48,7 @@ namespace game.ui
             UpdateGeometry(0);
         }
 
-        public override void UpdateGeometry(int elapsedMilliseconds)
+        public override void UpdateGeometry(int elapsedMilliseconds = 0)
         {
             Quads.Clear();
 

@@ -1,3 +1,5 @@
+using game.input;
+using game.ninepatch;
 using game.sound;
 using game.sprite;
 using System;
@@ -13,6 +15,34 @@ namespace game.ui
         private Label _playLabel;
         private bool _selected;
         private bool _playing;
+
+        public OstItem(OstScreen screen, string musicName, int index)
+            : base("ost-" + musicName, NinepatchManager.Instance.GetNinepatchData("ui_box_white"), 0, 0, 1, screen.ContentNinepatch.ContentItem.Width, 0)
+        {
+            _musicName = musicName;
+            _index = index;
+            Height = screen.SimpleFont.UiHeight + CONTENT_PADDING * 2 + NinepatchData.InsetBottom + NinepatchData.InsetTop;
+            ColorSet(Pink);
+
+            var label = new Label("label-" + musicName, screen.SimpleFont, (index + 1) + ". " + musicName);
+            label.X = CONTENT_PADDING;
+            label.Y = CONTENT_PADDING;
+            AddChildComponent(label);
+
+            _playLabel = new Label("play-" + musicName, screen.SimpleFont, ">");
+            _playLabel.X = Width - NinepatchData.InsetLeft - NinepatchData.InsetRight - _playLabel.Width - CONTENT_PADDING;
+            _playLabel.Y = CONTENT_PADDING;
+            _playLabel.Visible = false;
+            AddChildComponent(_playLabel);
+            UpdateGeometry();
+
+            MouseListener = new MouseAdapter
+            {
+                MouseEnteredAction = evnt => screen.SelectItem(this, false),
+                MouseClickedAction = evnt => screen.PlayItem(this, false)
+            };
+        }
+
 
         public void Play()
         {

@@ -585,6 +585,29 @@ namespace game.ui
         private bool _selected;
         private readonly bool _watched;
         public bool Watched { get => _watched; }
+
+        public VideoItem(VideosScreen screen, string videoName, bool watched, int index)
+            : base("video-" + videoName, NinepatchManager.Instance.GetNinepatchData("ui_box_white"), 0, 0, 1, screen.ContentNinepatch.ContentItem.Width, 0)
+        {
+            _videoName = videoName;
+            _watched = watched;
+            _index = index;
+            Height = screen.simpleFont.UiHeight + CONTENT_PADDING * 2 + NinepatchData.InsetBottom + NinepatchData.InsetTop;
+            ColorSet(_watched ? Pink : Gray);
+
+            var label = new Label("label-" + videoName, screen.simpleFont, index + ". " + (_watched ? TextManager.Instance.GetText(videoName) : "???"));
+            label.X = CONTENT_PADDING;
+            label.Y = CONTENT_PADDING;
+            AddChildComponent(label);
+            UpdateGeometry();
+
+            MouseListener = new MouseAdapter
+            {
+                MouseEnteredAction = evnt => screen.SelectItem(this, false),
+                MouseClickedAction = evnt => screen.PlayItem(this)
+            };
+        }
+
         public string VideoName { get => _videoName; }
         public bool Selected
         {
