@@ -1,4 +1,5 @@
-// UiEffect: texture times colour inside the scissor rectangle (window pixels, y up), Alpha, Gamma,
+// UiEffect: texture times colour inside the scissor rectangle (window pixels, y down from the top, as UiComponent
+// computes it; a render target is drawn flipped), Alpha, Gamma,
 // and alternate dark lines when Effect is 1 (CRT).
 #ifdef GL_ES
 precision mediump float;
@@ -11,13 +12,16 @@ uniform float Alpha;
 uniform float Gamma;
 uniform float Effect;
 uniform vec4 ViewportScissoring;
+uniform float ViewportHeight;
 
 varying vec4 vColor;
 varying vec2 vTexCoord;
+varying float vFlip;
 
 void main()
 {
-    vec2 p = gl_FragCoord.xy - ViewportScissoring.xy;
+    float yDown = vFlip > 0.0 ? ViewportHeight - gl_FragCoord.y : gl_FragCoord.y;
+    vec2 p = vec2(gl_FragCoord.x, yDown) - ViewportScissoring.xy;
     if (p.x < 0.0 || p.y < 0.0 || p.x >= ViewportScissoring.z || p.y >= ViewportScissoring.w)
     {
         discard;

@@ -19,12 +19,14 @@ attribute vec4 TextureCoordinate;
 
 varying vec4 vColor;
 varying vec2 vTexCoord;
+varying float vFlip;
 
 void main()
 {
     gl_Position = Position * World * View * Projection;
     vColor = Color;
     vTexCoord = TextureCoordinate.xy;
+    vFlip = posFixup.y;
     gl_Position.y = gl_Position.y * posFixup.y;
     gl_Position.xy += posFixup.zw * gl_Position.ww;
     gl_Position.z = gl_Position.z * 2.0 - gl_Position.w;
