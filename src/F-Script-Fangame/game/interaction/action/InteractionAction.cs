@@ -83,6 +83,8 @@ namespace game.interaction.action
                     return new PlayMusicChain();
                 case InteractionActionType.MEDIA_PLAY_SOUND:
                     return new PlaySound();
+                case InteractionActionType.MEDIA_PREVENT_SOUND:
+                    return new PreventSound();
                 case InteractionActionType.MEDIA_SET_SOUND_CAMERA_POSITION:
                     return new SetSoundCameraHeight();
                 case InteractionActionType.MEDIA_STOP_ALL:
