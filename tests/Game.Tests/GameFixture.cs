@@ -1,0 +1,93 @@
+using System;
+using System.Collections.Concurrent;
+using System.Collections.Generic;
+using System.Linq;
+using System.Threading;
+using System.Threading.Tasks;
+using game;
+using game.logger;
+using game.ui;
+using Microsoft.Xna.Framework;
+using Xunit;
+
+// The game's managers are process-wide singletons: one test at a time.
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+namespace Game.Tests
+{
+    /// <summary>
+    /// The game started as Program.Main starts it (windowed, no MSAA: Xvfb's llvmpipe has none), on its own thread;
+    /// tests run their work inside its update loop. It records the screens the start sequence shows.
+    /// </summary>
+    public sealed class GameFixture : IDisposable
+    {
+        public game.Game Game;
+        public readonly List<Type> Screens = new List<Type>();
+        private readonly ConcurrentQueue<Action> _work = new ConcurrentQueue<Action>();
+        private readonly Thread _thread;
+
+        public GameFixture()
+        {
+            _thread = new Thread(() =>
+            {
+                LogManager.LogManagr = new NLogManager(false);
+                game.manager.NativeManager.Instance.NativeManagerImpl = new DesktopNativeManager();
+                MonogameProgram.Run(new[] { "-windowed", "-msaa", "false" }, g =>
+                {
+                    Game = g;
+                    g.Components.Add(new Pump(this));
+                });
+            }) { IsBackground = true };
+            _thread.Start();
+            WaitFor(() => Screens.Contains(typeof(StartMenu)), 60000);
+        }
+
+        public T Run<T>(Func<T> work)
+        {
+            var result = new TaskCompletionSource<T>();
+            _work.Enqueue(() =>
+            {
+                try { result.SetResult(work()); }
+                catch (Exception e) { result.SetException(e); }
+            });
+            Assert.True(result.Task.Wait(20000), "the game loop did not run the work");
+            return result.Task.Result;
+        }
+
+        public bool WaitFor(Func<bool> condition, int milliseconds)
+        {
+            for (var end = DateTime.UtcNow.AddMilliseconds(milliseconds); DateTime.UtcNow < end; Thread.Sleep(50))
+            {
+                if (Game != null && Run(condition)) return true;
+            }
+            return false;
+        }
+
+        public void Dispose()
+        {
+            Run(() => { Game.Exit(); return 0; });
+            _thread.Join(10000);
+        }
+
+        private sealed class Pump : GameComponent
+        {
+            private static readonly Type[] StartScreens = { typeof(EpilepsyWarningScreen), typeof(SplashScreen), typeof(StartMenu) };
+            private readonly GameFixture _fixture;
+
+            public Pump(GameFixture fixture) : base(fixture.Game) => _fixture = fixture;
+
+            public override void Update(GameTime gameTime)
+            {
+                var ui = Game.Components.OfType<UiComponent>().FirstOrDefault();
+                var shown = StartScreens.FirstOrDefault(t => ui != null && ui.CurrentUiComponentInstanceOf(t));
+                if (shown != null && _fixture.Screens.LastOrDefault() != shown) _fixture.Screens.Add(shown);
+                while (_fixture._work.TryDequeue(out var work)) work();
+            }
+        }
+    }
+
+    [CollectionDefinition("game")]
+    public class GameCollection : ICollectionFixture<GameFixture>
+    {
+    }
+}
