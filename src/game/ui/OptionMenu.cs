@@ -671,7 +671,7 @@ namespace game.ui
                                 }
                                 else if (button == _langLeftArrow)
                                 {
-                                    _langRightArrow.OnMouseReleased();
+                                    _langRightArrow.OnUse();
                                 }
                             }
                             e.Consumed = true;
