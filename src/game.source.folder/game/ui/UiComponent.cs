@@ -1314,6 +1314,7 @@ public class UiComponent : MonogameDrawableComponent
         if (item != null)
         {
             _mainItem.AddChildComponent(item);
+            if (_frontItem != null) ShowFrontComponent(_frontItem);
         }
     }
 
