@@ -196,6 +196,7 @@ namespace game.manager
         {
             // lock it to database
             UnlockedAchievements.Remove(code);
+            Save();
 
             // lock it to collection
             _achievements[code] = false;
