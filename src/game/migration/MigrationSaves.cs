@@ -363,7 +363,7 @@ namespace game
 
                     if (xmlnode.Name == "behaviour")
                     {
-                        if (currentActorPojo is BeingPojo)
+                        if (currentActorPojo is BeingPojo currentBeingPojo)
                         {
                             currentBehaviourPojo = new BehaviourPojo
                             {
@@ -371,6 +371,7 @@ namespace game
                                 SightType = xmlnode.GetAttribute("sight_type"),
                                 SpeedType = xmlnode.GetAttribute("speed_type")
                             };
+                            currentBeingPojo.Behaviour = currentBehaviourPojo;
                         }
                         else
                         {
@@ -431,6 +432,7 @@ namespace game
                                 walkRandomPojo.WalkTime = xmlnode.GetIntAttribute("walk_time", 0);
                                 walkRandomPojo.WaitTime = xmlnode.GetIntAttribute("wait_time", 0);
                             }
+                            currentBehaviourPojo.WalkPojo = currentWalkPojo;
 
                         }
                         else
