@@ -64,6 +64,7 @@ namespace game.component
         }
 
         private void ResetRenderTarget() {
+            _renderTarget?.Dispose();
             _renderTarget = new RenderTarget2D(GraphicsDevice, DisplayManager.Instance.WindowFrame.Width,
                 DisplayManager.Instance.WindowFrame.Height);
         }

@@ -123,6 +123,7 @@ namespace game.light;
         private void ResetRenderTarget()
         {
             // Light render target   
+            _renderTarget?.Dispose();
             _renderTarget = new RenderTarget2D(GraphicsDevice, DisplayManager.Instance.WindowFrame.Width, DisplayManager.Instance.WindowFrame.Height);
         }
 

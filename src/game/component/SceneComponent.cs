@@ -117,6 +117,7 @@ namespace game.component
 
         private void ResetRenderTarget()
         {
+            _renderTarget?.Dispose();
             _renderTarget = new RenderTarget2D(base.GraphicsDevice, DisplayManager.Instance.WindowFrame.Width, DisplayManager.Instance.WindowFrame.Height);
         }
         
