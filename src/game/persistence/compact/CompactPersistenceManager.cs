@@ -221,6 +221,7 @@ namespace game.persistence.compact
                 pojo.ItemsData = Array.Empty<byte>();
                 pojo.VariablesData = Array.Empty<byte>();
                 _records[pojo.Name] = pojo;
+                Save();
                 Logger.Info("Saved state : {0} ", stateName);
             }
             catch (Exception e)
@@ -242,16 +243,6 @@ namespace game.persistence.compact
                     Logger.Debug("-writing pojo");
                     storage.StorageManager.Instance.WriteBytes(pojo.Name, st.ToArray());
                     Logger.Debug("-written pojo");
-                }
-
-                using (var st = new MemoryStream())
-                {
-                    Logger.Debug("-serializing save data");
-                    PersistenceManager.Serialize(st, _records);
-                    Logger.Debug("-serialized save data");
-                    Logger.Debug("-writing save data");
-                    storage.StorageManager.Instance.WriteBytes(SAVE_FILE, st.ToArray(), false);
-                    Logger.Debug("-written save data");
                 }
             }
             catch (Exception e)
