@@ -53,7 +53,8 @@ public class TextureManager
 
     public Texture GetTexture(String textureName)
     {
-        if (!_textureMap.TryGetValue(textureName, out var texture) && textureName is { })
+        Texture texture = null;
+        if (textureName is { } && !_textureMap.TryGetValue(textureName, out texture))
         {
             if (!textureName.EndsWith("_look"))
                 Logger.Warn("Texture not found : {0}", textureName);
