@@ -32,7 +32,7 @@ public class BeingStateHit : BeingState
     }
 
 
-    public override TexturePack TexturePack => ((FightingBeing)Parent).HitTexturePack;
+    public override TexturePack TexturePack => Parent is FightingBeing fightingBeing ? fightingBeing.HitTexturePack : base.TexturePack;
 
     public override bool OnUpdate(int elapsedMilliseconds)
     {
