@@ -7,7 +7,7 @@ namespace game.interaction.condition.behaviour
 	{
 		public string Id;
 
-		public IsObject() : base(ConditionType.BEHAVIOUR_IS_FRIEND)
+		public IsObject() : base(ConditionType.BEHAVIOUR_IS_OBJECT)
 		{
 		}
 
