@@ -243,6 +243,16 @@ namespace game.ai
             return 0;
         }
 
+        public override bool Equals(object obj)
+        {
+            return obj is PathNode node && node.X == X && node.Y == Y;
+        }
+
+        public override int GetHashCode()
+        {
+            return HashCode.Combine(X, Y);
+        }
+
         public override string ToString()
         {
             return $"Node [{X},{Y}] - F:{F}   G:{G}   H:{H}";

@@ -79,7 +79,7 @@ namespace game.actor.printer
                 .SetTransition(PrinterGrabTransitions.STOP, stateStop);
 
             AddState(stateRelease)
-                .SetTransition(PrinterGrabTransitions.IDLE, stateRelease)
+                .SetTransition(PrinterGrabTransitions.IDLE, stateIdle)
                 .SetTransition(PrinterGrabTransitions.STOP, stateStop);
             
             return base.InitStates();
