@@ -1,0 +1,113 @@
+using System.Linq;
+using game.actor;
+using game.component;
+using game.interaction.action.actor;
+using game.interaction.action.advanced;
+using game.level;
+using game.level.custo;
+using game.persistence;
+using game.sprite;
+using game.ui;
+using Xunit;
+
+namespace Game.Tests
+{
+    /// <summary>Custom maps with a rule of their own, each in its level loaded as a door loads it.</summary>
+    [Collection("game")]
+    public class CustomMapTests
+    {
+        private readonly GameFixture _game;
+
+        public CustomMapTests(GameFixture game) => _game = game;
+
+        private T Load<T>(string level, int x, int y) where T : CustomMap
+        {
+            _game.Run(() => { LevelComponent.Instance.LoadLevel(level, x, y, 0, 0, false, false); return 0; });
+            Assert.True(_game.WaitFor(() => LevelComponent.Instance.CurrentMap?.CustomMap is T && InteractivesComponent.Instance.Enabled, 20000), level);
+            _game.Run(() => { UiComponent.Instance.UnfreezeGame(); return 0; });
+            return _game.Run(() => (T)LevelComponent.Instance.CurrentMap.CustomMap);
+        }
+
+        private static void Act(CustomMap map, string id) => map.CustomActions[id](new JavaAction { Id = id }, null);
+
+        [Fact]
+        public void ElevatorShowsAndSelectsTheFloorOfTheVariable()
+        {
+            _game.Run(() => { PersistenceManager.Instance.VariablePersistenceManager.SetVariable("FLOOR", "5"); return 0; });
+            var map = Load<Map_elevator>("elevator", 5, 3);
+
+            var (five, zero, selected) = _game.Run(() =>
+            {
+                Act(map, "DISPLAY_PANEL");
+                return (
+                InteractivesComponent.Instance.GetInteractiveObject("number_5").Visible,
+                InteractivesComponent.Instance.GetInteractiveObject("number_0").Visible,
+                InteractivesComponent.Instance.InteractiveObjects.Select(i => i.Actor).OfType<ElevatorButton>().Single(b => b.Selected).Id);
+            });
+            Assert.True(_game.WaitFor(() => !InteractivesComponent.Instance.GetHero().Enabled, 5000), "the panel is shown");
+            _game.Run(() => { Act(map, "HIDE_PANEL"); return 0; });
+            Assert.True(_game.WaitFor(() => InteractivesComponent.Instance.GetHero().Enabled, 5000), "the panel is hidden");
+            Assert.True(five);
+            Assert.False(zero);
+            Assert.Equal("button_5", selected);
+        }
+
+        [Fact]
+        public void UnderwaterAirTimerHurtsTheHeroOutOfTheAirPocketOnly()
+        {
+            var map = Load<Map_02_Water_Hall>("02_Water_Hall", 2, 2);
+
+            var (outOfAir, inAir) = _game.Run(() =>
+            {
+                var hero = InteractivesComponent.Instance.GetHero();
+                var before = hero.Health;
+                map.Update(20001);
+                var afterOutOfAir = hero.Health;
+                var air = InteractivesComponent.Instance.GetInteractiveObject("air_pocket").Actor;
+                hero.SetPosition(air.X + 20, air.Y + 20, true);
+                hero.Zones.UpdateCoordinates();
+                map.Update(30000);
+                return (before - afterOutOfAir, afterOutOfAir - hero.Health);
+            });
+            Assert.Equal(10, outOfAir);
+            Assert.Equal(0, inAir);
+        }
+
+        [Fact]
+        public void InnerElevatorConditionsAnswerRopeUntilTheLadder()
+        {
+            var map = Load<Map_00_Inner_Elevator>("00_Inner_Elevator", 8, 17);
+
+            var (rope, ladder) = _game.Run(() => (map.CustomConditions["ON_ROPE"](null, null), map.CustomConditions["ON_LADDER"](null, null)));
+            Assert.True(rope);
+            Assert.False(ladder);
+        }
+
+        [Fact]
+        public void CursedMirrorReflectsTheDevilUntilItIsReset()
+        {
+            var map = Load<Map_05_Office_Bathroom>("05_Office_Bathroom", 4, 7);
+
+            string Reflection() => _game.Run(() =>
+            {
+                map.Update(16);
+                var mirror = InteractivesComponent.Instance.GetInteractiveObject("reflexion").Actor;
+                var hero = InteractivesComponent.Instance.GetHero();
+                return mirror.ParentGrid.SpriteList.OfType<AnimatedOrientedSprite>().Single(s => !(s is Actor)).TexturePack.Id.Replace(hero.TexturePack.Id, "hero");
+            });
+            Assert.StartsWith("hero_devil_", Reflection());
+            _game.Run(() => { Act(map, "RESET_MIRROR_CURSED"); return 0; });
+            Assert.Equal("hero", Reflection());
+        }
+
+        [Fact]
+        public void ArtGalleryBringsSpaderToTheDoor()
+        {
+            Load<Map_09_Art_Gallery>("09_Art_Gallery", 4, 64);
+
+            var y = _game.Run(() => ((PositionAction)InteractivesComponent.Instance.GetInteractiveObject("spader_trig")
+                .FindFirstChildrenInteraction(i => i is PositionAction)).Y);
+            Assert.Equal(2090, y);
+        }
+    }
+}
