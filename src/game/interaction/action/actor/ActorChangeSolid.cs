@@ -31,7 +31,7 @@ namespace game.interaction.action.actor
 			string solid = node.GetAttribute("value", "true");
 			if ("true" == solid || "false" == solid) 
 			{
-				Solid = InteractiveObject.SolidTrue;
+				Solid = "true" == solid ? InteractiveObject.SolidTrue : InteractiveObject.SolidFalse;
 			} 
 			else 
 			{
