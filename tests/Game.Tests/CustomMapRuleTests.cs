@@ -65,6 +65,7 @@ namespace Game.Tests
         public void TheToadSeesTheHeroAndTheManagementStartsAgain()
         {
             var map = Load<Map_10_Management>("10_Management", 7, 8);
+            Assert.True(_game.WaitFor(() => map.CustomEvents["ON_DETECT"].Test(), 10000), "the toad spots the hero");
             Assert.True(_game.WaitFor(() => LevelComponent.Instance.CurrentMap.CustomMap != map
                 && InteractivesComponent.Instance.GetHero(true) is Hero hero && hero.TileX == 2 && hero.TileY == 2, 10000));
         }

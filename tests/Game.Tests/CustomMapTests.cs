@@ -81,6 +81,8 @@ namespace Game.Tests
             var (rope, ladder) = _game.Run(() => (map.CustomConditions["ON_ROPE"](null, null), map.CustomConditions["ON_LADDER"](null, null)));
             Assert.True(rope);
             Assert.False(ladder);
+            // the level's ladder exit shows the hero again before the map changes
+            _game.Run(() => InteractivesComponent.Instance.GetHero(true).Visible = true);
         }
 
         [Fact]

@@ -100,9 +100,10 @@ namespace game.component
                         _fadeTimer = 0;
                         _fadeSpentTimer = 0;
 
-                        for (int i = 0; i < _fadeListenerList.Count; i++)
+                        // a listener removes itself when it finishes: go through a copy so that none is skipped
+                        foreach (ICallbackListener fadeListener in _fadeListenerList.ToArray())
                         {
-                            _fadeListenerList[i].OnFinish();
+                            fadeListener.OnFinish();
                         }
 
                     }
@@ -231,9 +232,9 @@ namespace game.component
             }
             else
             {
-                for (int i = 0; i < _fadeListenerList.Count; i++)
+                foreach (ICallbackListener fadeListener in _fadeListenerList.ToArray())
                 {
-                    _fadeListenerList[i].OnFinish();
+                    fadeListener.OnFinish();
                 }
             }
         }
