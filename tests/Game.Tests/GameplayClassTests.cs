@@ -1,0 +1,85 @@
+using System.Linq;
+using game.actor;
+using game.actor.mimic;
+using game.component;
+using game.item;
+using game.item.equip;
+using game.level;
+using game.light;
+using game.persistence;
+using game.sprite;
+using game.ui;
+using Xunit;
+
+namespace Game.Tests
+{
+    /// <summary>The mimic's state machine and the flashlight's cone, in the level that holds every enemy.</summary>
+    [Collection("game")]
+    public class GameplayClassTests
+    {
+        private readonly GameFixture _game;
+
+        public GameplayClassTests(GameFixture game) => _game = game;
+
+        private void LoadEnemies()
+        {
+            _game.Run(() => { LevelComponent.Instance.LoadLevel("enemies", 3, 10, 0, 0, false, false); return 0; });
+            Assert.True(_game.WaitFor(() => LevelComponent.Instance.CurrentMap?.Name == "enemies" && InteractivesComponent.Instance.GetHero(true) != null && InteractivesComponent.Instance.Enabled, 20000));
+            _game.Run(() => { UiComponent.Instance.UnfreezeGame(); return 0; });
+        }
+
+        [Fact]
+        public void MimicAttacksFromHidingSearchesBackAndDies()
+        {
+            LoadEnemies();
+            var states = _game.Run(() =>
+            {
+                var machine = ((Mimic)InteractivesComponent.Instance.GetInteractiveObject("mimic").Actor).MimicStateMachine;
+                var hidden = machine.CurrentState;
+                machine.TriggerTransition(MimicTransitions.ATTACK);
+                var attacking = machine.CurrentState;
+                machine.TriggerTransition(MimicTransitions.SEARCH);
+                var searching = machine.CurrentState;
+                machine.TriggerTransition(MimicTransitions.ATTACK);
+                machine.TriggerTransition(MimicTransitions.DIE);
+                return new[] { hidden, attacking, searching, machine.CurrentState };
+            });
+
+            Assert.IsType<MimicStateHiddenStill>(states[0]);
+            Assert.IsType<MimicStateAttacking>(states[1]);
+            Assert.IsType<MimicStateHiddenStill>(states[2]);
+            Assert.IsType<MimicStateDead>(states[3]);
+        }
+
+        [Fact]
+        public void FlashlightConeTurnsWithTheHero()
+        {
+            LoadEnemies();
+            var flashlight = _game.Run(() =>
+            {
+                var item = (Flashlight)PersistenceManager.Instance.InventoryPersistenceManager.ChangeItem(ItemManager.FLASHLIGHT1, 1);
+                InteractivesComponent.Instance.GetHero(true).ChangeEquipItem(item);
+                return item;
+            });
+            Assert.True(_game.WaitFor(() => InteractivesComponent.Instance.GetHero(true).Lights.OfType<FlashlightLight>().Any(), 5000));
+
+            var (up, down, expectedUp, expectedDown, onHero) = _game.Run(() =>
+            {
+                var hero = InteractivesComponent.Instance.GetHero(true);
+                var light = hero.Lights.OfType<FlashlightLight>().Single();
+                var pack = flashlight.TexturePackLibrary[string.Format(flashlight.TexturePackName, "walk")];
+                hero.SetCurrentOrientation(OrientationType.UP, true);
+                var upTexture = light.Texture;
+                hero.SetCurrentOrientation(OrientationType.DOWN, true);
+                light.CalculatePosition();
+                return (upTexture, light.Texture, pack.OrientationTextures[OrientationType.UP][0], pack.OrientationTextures[OrientationType.DOWN][0],
+                    light.X == hero.X && light.Y == hero.Y);
+            });
+
+            Assert.Same(expectedUp, up);
+            Assert.Same(expectedDown, down);
+            Assert.NotSame(up, down);
+            Assert.True(onHero);
+        }
+    }
+}
