@@ -1,6 +1,7 @@
 using System.Linq;
 using game.actor;
 using game.actor.mimic;
+using game.actor.printer;
 using game.component;
 using game.item;
 using game.item.equip;
@@ -80,6 +81,23 @@ namespace Game.Tests
             Assert.Same(expectedDown, down);
             Assert.NotSame(up, down);
             Assert.True(onHero);
+        }
+
+        [Fact]
+        public void PrinterGrabsTheHeroWhoComesByAndHurtsHimThenLetsHimGo()
+        {
+            LoadEnemies();
+            int before = _game.Run(() =>
+            {
+                var printer = (Printer)InteractivesComponent.Instance.GetInteractiveObject("printer").Actor;
+                var hero = InteractivesComponent.Instance.GetHero(true);
+                hero.SetPosition(printer.X + 10, printer.Y + 20, true);
+                return hero.Health;
+            });
+
+            Assert.True(_game.WaitFor(() => InteractivesComponent.Instance.GetHero(true).Health == before + PrinterGrabStateAttack.AttackDamage, 20000), "the printer's attack hurts the hero");
+            Assert.True(_game.WaitFor(() => !InteractivesComponent.Instance.GetHero(true).IsAttacked, 10000), "the printer releases the hero");
+            _game.Run(() => { var hero = InteractivesComponent.Instance.GetHero(true); hero.ChangeLife(hero, before - hero.Health); return 0; });
         }
     }
 }
