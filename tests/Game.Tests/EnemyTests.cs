@@ -1,0 +1,121 @@
+using System.Collections.Generic;
+using game.actor;
+using game.actor.mine;
+using game.actor.revil;
+using game.component;
+using game.fsm.behaviour;
+using game.item.use;
+using game.level;
+using game.manager;
+using game.sprite;
+using game.ui;
+using Xunit;
+
+namespace Game.Tests
+{
+    /// <summary>Issue 11: the enemies' state machines in the enemies level, each against the hero.</summary>
+    [Collection("game")]
+    public class EnemyTests
+    {
+        private readonly GameFixture _game;
+
+        public EnemyTests(GameFixture game) => _game = game;
+
+        private T Load<T>(string id) where T : Actor
+        {
+            var previous = _game.Run(() => LevelComponent.Instance.CurrentMap);
+            _game.Run(() =>
+            {
+                UiComponent.Instance.HideCurrentComponent();
+                LevelComponent.Instance.LoadLevel("enemies", 3, 10, 0, 0, false, false);
+                return 0;
+            });
+            Assert.True(_game.WaitFor(() => LevelComponent.Instance.CurrentMap != previous && InteractivesComponent.Instance.GetHero(true) != null, 20000));
+            _game.Run(() => { UiComponent.Instance.UnfreezeGame(); return 0; });
+            return _game.Run(() => (T)InteractivesComponent.Instance.GetInteractiveObject(id).Actor);
+        }
+
+        private static void Place(Hero hero, float x, float y)
+        {
+            hero.SetPosition(x, y, true);
+            hero.Zones.UpdateCoordinates();
+            SectorsManager.Instance.UpdateInteractiveZones();
+        }
+
+        private void RestoreHero() => _game.Run(() =>
+        {
+            var hero = InteractivesComponent.Instance.GetHero(true);
+            Place(hero, 3 * 32, 10 * 32);
+            hero.Health = 100;
+            return 0;
+        });
+
+        [Fact]
+        public void StaticMineDetectsWarnsAndExplodesOnTheHeroAndThePenDefusesIt()
+        {
+            var mine = Load<MineStatic>("mine_static");
+
+            // the hero walks onto the mine from above, one pixel a frame
+            var (states, health) = _game.Run(() =>
+            {
+                var hero = InteractivesComponent.Instance.GetHero(true);
+                var seen = new List<string>();
+                for (var y = mine.Y + 96; y > mine.Y && !(mine.MineStateMachine.CurrentState is MineStateExploding); y--)
+                {
+                    Place(hero, mine.X + 2, y);
+                    mine.Update(16);
+                    var state = mine.MineStateMachine.CurrentState.GetType().Name;
+                    if (seen.Count == 0 || seen[^1] != state) seen.Add(state);
+                }
+                return (seen, hero.Health);
+            });
+            Assert.Equal(new[] { "MineStateIdle", "MineStateDetect", "MineStateWarn", "MineStateExploding" }, states);
+            Assert.True(_game.WaitFor(() => InteractivesComponent.Instance.GetHero(true).Health < health, 3000), "the blast hurts the hero");
+
+            // back in the warning ring, facing the mine, the pen defuses it
+            Assert.True(_game.WaitFor(() => mine.MineStateMachine.CurrentState is MineStateIdle || mine.MineStateMachine.CurrentState is MineStateDetect, 5000));
+            var defused = _game.Run(() =>
+            {
+                var hero = InteractivesComponent.Instance.GetHero(true);
+                for (var y = mine.Y + 40; y > mine.Y && !(mine.MineStateMachine.CurrentState is MineStateWarn); y--)
+                {
+                    Place(hero, mine.X + 2, y);
+                    mine.Update(16);
+                }
+                return new Pen().ExecuteUseItemAction();
+            });
+            Assert.True(defused);
+            Assert.True(_game.WaitFor(() => mine.IsDeactivated, 5000), "deactivated");
+            RestoreHero();
+        }
+
+        [Fact]
+        public void FoeSpotsTheHeroInFrontAndTracksIt()
+        {
+            var cabinet = Load<Cabinet>("cabinet");
+            var before = _game.Run(() => cabinet.BehaviourStateMachine.CurrentState);
+
+            _game.Run(() => { Place(InteractivesComponent.Instance.GetHero(true), cabinet.X, cabinet.Y - 48); return 0; });
+            Assert.True(_game.WaitFor(() => cabinet.BehaviourStateMachine.CurrentState is BehaviourStateSpotDetected
+                || cabinet.BehaviourStateMachine.CurrentState is BehaviourStateTracking, 3000), "spotted");
+            Assert.True(_game.WaitFor(() => cabinet.BehaviourStateMachine.TargetBeing is Hero, 3000), "tracks the hero");
+            Assert.IsNotType<BehaviourStateSpotDetected>(before);
+            RestoreHero();
+        }
+
+        [Fact]
+        public void RevilStabTakesItsDamageFromTheHerosLife()
+        {
+            var revil = Load<Revil>("revil");
+
+            var health = _game.Run(() =>
+            {
+                var hero = InteractivesComponent.Instance.GetHero(true);
+                revil.Weapon.OnDamage(hero, OrientationType.DOWN);
+                return hero.Health;
+            });
+            RestoreHero();
+            Assert.Equal(100 - 8, health);
+        }
+    }
+}
