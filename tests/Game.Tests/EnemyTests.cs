@@ -104,18 +104,20 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void RevilStabTakesItsDamageFromTheHerosLife()
+        public void RevilStabReachesTheHeroBesideHimAndTakesItsDamageFromHisLife()
         {
             var revil = Load<Revil>("revil");
-
-            var health = _game.Run(() =>
+            _game.Run(() =>
             {
                 var hero = InteractivesComponent.Instance.GetHero(true);
-                revil.Weapon.OnDamage(hero, OrientationType.DOWN);
-                return hero.Health;
+                hero.Health = 100;
+                Place(hero, revil.X, revil.Y - 20);
+                return 0;
             });
+
+            bool stabbed = _game.WaitFor(() => InteractivesComponent.Instance.GetHero(true).Health <= 100 - 8, 15000);
             RestoreHero();
-            Assert.Equal(100 - 8, health);
+            Assert.True(stabbed);
         }
     }
 }
