@@ -1,0 +1,63 @@
+using System.Linq;
+using game.actor;
+using game.component;
+using game.interactive;
+using game.level;
+using game.level.custo;
+using game.ui;
+using Xunit;
+
+namespace Game.Tests
+{
+    /// <summary>Issue 12: the cocoon and the pool maps, each in its level loaded as a door loads it.</summary>
+    [Collection("game")]
+    public class CocoonPoolMapTests
+    {
+        private readonly GameFixture _game;
+
+        public CocoonPoolMapTests(GameFixture game) => _game = game;
+
+        private T Load<T>(string level, int x, int y) where T : CustomMap
+        {
+            var previous = _game.Run(() => LevelComponent.Instance.CurrentMap);
+            _game.Run(() => { LevelComponent.Instance.LoadLevel(level, x, y, 0, 0, false, false); return 0; });
+            Assert.True(_game.WaitFor(() => LevelComponent.Instance.CurrentMap != previous && LevelComponent.Instance.CurrentMap?.CustomMap is T && InteractivesComponent.Instance.Enabled, 20000), level);
+            _game.Run(() => { UiComponent.Instance.UnfreezeGame(); return 0; });
+            return _game.Run(() => (T)LevelComponent.Instance.CurrentMap.CustomMap);
+        }
+
+        [Fact]
+        public void TheCocoonHeroSwimsAmongMummiesThatBehaveLikeTheFirstOne()
+        {
+            Load<Map_02_Water_Cocoon>("02_Water_Cocoon", 5, 5);
+            var (type, mummies, sameBehaviour) = _game.Run(() =>
+            {
+                var cocoon = (Being)InteractivesComponent.Instance.GetInteractiveObject("cocoon_01").Actor;
+                var sprites = TileLayerComponent.Instance.GetTileLayer("default").PeopleGrid.SpriteList.Where(s => s.Texture.Name.StartsWith("witch_mumy_")).ToList();
+                return (InteractivesComponent.Instance.GetHero(true).TexturePackType, sprites.OfType<BeingDefault>().Count(),
+                    sprites.All(s => ((Being)s).Behaviour == cocoon.Behaviour && InteractivesComponent.Instance.InteractiveObjects.Any(i => i.Actor == s)));
+            });
+            Assert.Equal(Hero.PACK_TYPE_COCOON, type);
+            Assert.Equal(4, mummies);
+            Assert.True(sameBehaviour);
+
+            Load<Map_game_start>("game_start", 10, 12);
+            Assert.Equal(Hero.PACK_TYPE_NORMAL, _game.Run(() => InteractivesComponent.Instance.GetHero(true).TexturePackType));
+            Assert.StartsWith("hero_normal_", _game.Run(() => InteractivesComponent.Instance.GetHero(true).TexturePack.Id));
+        }
+
+        [Fact]
+        public void ThePoolMakesTheHeroSolidAgain()
+        {
+            var map = Load<Map_05_Sintranet_Pool>("05_Sintranet_Pool", 6, 7);
+            var solid = _game.Run(() =>
+            {
+                var hero = InteractivesComponent.Instance.GetHero(true);
+                hero.InteractiveObject.SetSolid(false);
+                map.Update(16);
+                return hero.InteractiveObject.Solid;
+            });
+            Assert.Equal(InteractiveObject.SolidTrue, solid);
+        }
+    }
+}
