@@ -723,6 +723,7 @@ namespace game.level
                         currentLight.VerticalAlignMiddle = "middle" == verticalAlignementalue;
                         currentLight.VerticalAlignBottom = "bottom" == verticalAlignementalue;
 
+                        ((Actor) _currentTile).Lights.Add( currentLight );
                         LightComponent.Instance.AddLight( currentLight );
                         return;
                     }

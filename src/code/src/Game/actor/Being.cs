@@ -328,6 +328,7 @@ namespace game.actor
                 if (Alive)
                 {
                     behaviour = value;
+                    behaviourStateMachine?.CurrentState?.SetActive(false, null);
                     behaviourStateMachine = new BehaviourStateMachine(this, behaviour);
                     SpeedType = behaviour.SpeedType;
                 }
