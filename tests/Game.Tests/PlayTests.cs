@@ -1,0 +1,118 @@
+using System.Linq;
+using game.component;
+using game.input;
+using game.item.equip;
+using game.level;
+using game.light;
+using game.persistence;
+using game.ui;
+using Xunit;
+
+namespace Game.Tests
+{
+    /// <summary>Play in the first level as the user plays it: the hero activates what is in front of him.</summary>
+    [Collection("game")]
+    public class PlayTests
+    {
+        private readonly GameFixture _game;
+
+        public PlayTests(GameFixture game) => _game = game;
+
+        private static IInventoryPersistenceManager Inventory => PersistenceManager.Instance.InventoryPersistenceManager;
+
+        /// <summary>A new game's state (unless told not to), then the level with the hero on tile (x, y).</summary>
+        private void Load(string level, int x, int y, bool reset = true)
+        {
+            var previous = _game.Run(() =>
+            {
+                var map = LevelComponent.Instance.CurrentMap;
+                if (reset)
+                {
+                    // as a restore prepares: a new hero, no items, no variables, no actor records
+                    InteractivesComponent.Instance.Reset();
+                    PersistenceManager.Instance.ResetCurrentState();
+                }
+                LevelComponent.Instance.LoadLevel(level, x, y, 0, 0, false, false);
+                return map;
+            });
+            Assert.True(_game.WaitFor(() => LevelComponent.Instance.CurrentMap is { } map && map != previous && map.Name == level
+                && InteractivesComponent.Instance.Enabled, 20000), level);
+            _game.Run(() => { UiComponent.Instance.UnfreezeGame(); return 0; });
+        }
+
+        private void Activate(string id) => _game.Run(() =>
+        {
+            InteractivesComponent.Instance.GetHero().ActivateObject(InteractivesComponent.Instance.GetInteractiveObject(id));
+            return 0;
+        });
+
+        [Fact]
+        public void TheCabinetIsEmptiedIntoTheInventory()
+        {
+            Load("game_start", 5, 11);
+            Activate("cabinet");
+            Activate("cabinet");
+
+            Assert.Equal((3, 1, 2), _game.Run(() => (Inventory.GetItemCount("glowstick"), Inventory.GetItemCount("lantern"), Inventory.GetItemCount("candy"))));
+        }
+
+        [Fact]
+        public void EquippingAFlashlightLightsIt()
+        {
+            Load("game_start", 5, 11);
+            Activate("cabinet");
+            _game.Run(() => { InteractivesComponent.Instance.GetHero().ChangeEquipItem((EquipItem)Inventory.GetItem("flashlight1")); return 0; });
+
+            Assert.True(_game.WaitFor(() => InteractivesComponent.Instance.GetHero().Lights.OfType<FlashlightLight>().Any(l => l.On), 5000));
+            _game.Run(() => { InteractivesComponent.Instance.GetHero().ChangeEquipItem((EquipItem)Inventory.GetItem("flashlight1")); return 0; });
+            Assert.True(_game.WaitFor(() => !InteractivesComponent.Instance.GetHero().FlashlightEquipped, 5000));
+        }
+
+        [Fact]
+        public void TheHerosDeathOpensTheDeathMenu()
+        {
+            Load("game_start", 17, 11);
+            var life = _game.Run(() => InteractivesComponent.Instance.GetHero().Health);
+            Activate("wire");
+
+            Assert.True(_game.WaitFor(() => UiComponent.Instance.CurrentUiComponentInstanceOf(typeof(DeathMenu)), 8000));
+            _game.Run(() => { UiComponent.Instance.HideCurrentComponent(); InputComponent.Instance.FreezeInput(0); return 0; });
+            Load("game_start", 5, 11);
+            Assert.Equal(life, _game.Run(() => InteractivesComponent.Instance.GetHero().Health));
+        }
+
+        [Fact]
+        public void ASaveRestoresTheLevelTheHerosPlaceTheItemsAndTheVariables()
+        {
+            Load("game_start", 8, 9);
+            Activate("cabinet");
+            var name = _game.Run(() =>
+            {
+                PersistenceManager.Instance.VariablePersistenceManager.SetVariable("play_test", "saved");
+                PersistenceManager.Instance.SaveState();
+                return PersistenceManager.Instance.ListPojoByDate().First().Name;
+            });
+            _game.Run(() =>
+            {
+                Inventory.ChangeItem("candy", -2);
+                PersistenceManager.Instance.VariablePersistenceManager.SetVariable("play_test", "changed");
+                return 0;
+            });
+            Load("room_two", 5, 7, false);
+
+            _game.Run(() => { PersistenceManager.Instance.RestoreState(name); return 0; });
+            Assert.True(_game.WaitFor(() => LevelComponent.Instance.CurrentMap?.Name == "game_start" && InteractivesComponent.Instance.Enabled, 20000));
+            _game.Run(() => { UiComponent.Instance.UnfreezeGame(); return 0; });
+            var (tile, candy, saved) = _game.Run(() =>
+            {
+                var hero = InteractivesComponent.Instance.GetHero();
+                return ((hero.TileX, hero.TileY), Inventory.GetItemCount("candy"),
+                    PersistenceManager.Instance.VariablePersistenceManager.IsVarHasValue("play_test", "saved"));
+            });
+            _game.Run(() => { PersistenceManager.Instance.DeleteState(name); return 0; });
+            Assert.Equal((8, 9), tile);
+            Assert.Equal(2, candy);
+            Assert.True(saved);
+        }
+    }
+}
