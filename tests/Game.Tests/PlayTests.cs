@@ -31,6 +31,7 @@ namespace Game.Tests
                     // as a restore prepares: a new hero, no items, no variables, no actor records
                     InteractivesComponent.Instance.Reset();
                     PersistenceManager.Instance.ResetCurrentState();
+                    LevelComponent.Instance.ResetCurrentMap();
                 }
                 LevelComponent.Instance.LoadLevel(level, x, y, 0, 0, false, false);
                 return map;
@@ -90,7 +91,7 @@ namespace Game.Tests
             {
                 PersistenceManager.Instance.VariablePersistenceManager.SetVariable("play_test", "saved");
                 PersistenceManager.Instance.SaveState();
-                return PersistenceManager.Instance.ListPojoByDate().First().Name;
+                return PersistenceManager.Instance.ListPojoByDate().Last().Name;
             });
             _game.Run(() =>
             {
