@@ -97,6 +97,7 @@ namespace game.video
         {
             _slideshow = slideshow;
             _slideshowCallback = callback;
+            IsPlaying = true;
 
             // freeze game
             UiComponent.Instance.FreezeGame(UiComponent.FreezeType.FREEZE_DIALOG);
