@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using game.sound;
 using game.ui;
 using game.video;
 using Xunit;
@@ -47,6 +48,27 @@ namespace Game.Tests
                     UiComponent.Instance.ShowStartMenu();
                     return 0;
                 });
+            }
+        }
+
+        [Fact]
+        public void TheSoundtrackChainsToTheNextMusicWhenOneEnds()
+        {
+            string Playing() => SoundMusicComponent.Instance.PlayingMusicChannel1?.Music?.Name?.ToLowerInvariant();
+            try
+            {
+                var screen = _game.Run(() => UiComponent.Instance.ShowOstScreen());
+                Assert.True(_game.WaitFor(() => UiComponent.Instance.CurrentUiComponentInstanceOf(typeof(OstScreen)), 10000));
+
+                Assert.Equal("meet_and_greet_01", _game.Run(() => { screen.PlayItem(0); return Playing(); }));
+                Assert.True(_game.WaitFor(() => Playing() == "a great place to work", 10000));
+            }
+            finally
+            {
+                // leaving the soundtrack stops it and goes back to the extras menu
+                _game.Run(() => { UiComponent.Instance.ShowStartMenu(); return 0; });
+                _game.WaitFor(() => UiComponent.Instance.CurrentUiComponentInstanceOf(typeof(ExtrasMenu)), 10000);
+                _game.Run(() => { UiComponent.Instance.ShowStartMenu(); return 0; });
             }
         }
     }
