@@ -279,6 +279,7 @@ namespace game.persistence.compact
             if (_records.Remove(name))
             {
                 Save();
+                storage.StorageManager.Instance.Delete(name);
                 Logger.Info("Deleted State {0}", name);
             }
             else
