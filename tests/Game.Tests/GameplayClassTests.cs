@@ -24,7 +24,12 @@ namespace Game.Tests
 
         private void LoadEnemies()
         {
-            _game.Run(() => { LevelComponent.Instance.LoadLevel("enemies", 3, 10, 0, 0, false, false); return 0; });
+            _game.Run(() =>
+            {
+                UiComponent.Instance.HideCurrentComponent();
+                LevelComponent.Instance.LoadLevel("enemies", 3, 10, 0, 0, false, false);
+                return 0;
+            });
             Assert.True(_game.WaitFor(() => LevelComponent.Instance.CurrentMap?.Name == "enemies" && InteractivesComponent.Instance.GetHero(true) != null && InteractivesComponent.Instance.Enabled, 20000));
             _game.Run(() => { UiComponent.Instance.UnfreezeGame(); return 0; });
         }

@@ -55,6 +55,7 @@ namespace Game.Tests
                     UiComponent.Instance.QuitGame();
                     return 0;
                 });
+                _game.WaitFor(() => UiComponent.Instance.CurrentUiComponentInstanceOf(typeof(StartMenu)), 10000);
             }
         }
     }
