@@ -1,4 +1,6 @@
 using System.Linq;
+using game.action;
+using game.actor;
 using game.component;
 using game.input;
 using game.item.equip;
@@ -114,6 +116,23 @@ namespace Game.Tests
             Assert.Equal((8, 9), tile);
             Assert.Equal(2, candy);
             Assert.True(saved);
+        }
+
+        [Fact]
+        public void AGlowstickOnTheFloorIsPickedBackUp()
+        {
+            Load("game_start", 5, 11);
+            var id = _game.Run(() =>
+            {
+                var hero = InteractivesComponent.Instance.GetHero();
+                return new GlowstickOnTheFloor(hero.GetGlowstickOnTheFloorGrid(), (int)hero.X, (int)hero.Y, GlowstickLight.GLOWSTICK_COLOR_BLUE).Id;
+            });
+            Assert.True(_game.WaitFor(() =>
+            {
+                InteractivesComponent.Instance.GetHero().ReceiveAction(GameAction.ActivateObjectAction);
+                return Inventory.GetItemCount("glowstick") == 1;
+            }, 5000));
+            Assert.False(_game.Run(() => InteractivesComponent.Instance.GetInteractiveObject(id)?.Enabled ?? false));
         }
     }
 }

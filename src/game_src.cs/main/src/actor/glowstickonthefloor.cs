@@ -19,7 +19,7 @@ namespace game.actor
         private GlowstickOnTheFloor(TileGrid grid, int x, int y) : base(ItemManager.GLOWSTICK + "_" + GameTimer.TotalMilliseconds + "_" + _count++, x / 32, y / 32)
         {
             Texture = TextureManager.Instance.GetTexture(TEXTURE);
-            InteractiveObject = new InteractiveObject(this) { Permanent = true };
+            InteractiveObject = new InteractiveObject(this) { Permanent = true, Enabled = true };
 
             TileLayerComponent.Instance.AddSprite(grid, this);
             TileLayerComponent.Instance.InitTile(grid, this);
