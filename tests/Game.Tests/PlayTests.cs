@@ -3,6 +3,8 @@ using game.action;
 using game.actor;
 using game.component;
 using game.input;
+using game.item.health;
+using game.item.action;
 using game.item.equip;
 using game.level;
 using game.light;
@@ -133,6 +135,26 @@ namespace Game.Tests
                 return Inventory.GetItemCount("glowstick") == 1;
             }, 5000));
             Assert.False(_game.Run(() => InteractivesComponent.Instance.GetInteractiveObject(id)?.Enabled ?? false));
+        }
+
+        [Fact]
+        public void AHealthItemEatenRestoresLifeAndIsUsedUp()
+        {
+            Load("game_start", 5, 11);
+            var (life, restore, left) = _game.Run(() =>
+            {
+                var hero = InteractivesComponent.Instance.GetHero();
+                hero.Health = 50;
+                var water = (HealthItem)Inventory.ChangeItem("water", 2);
+                new HealthItemAction(water).ExecuteAction();
+                var result = (hero.Health, water.HealthRestore, Inventory.GetItemCount("water"));
+                hero.Health = 100;
+                return result;
+            });
+
+            Assert.True(restore > 0);
+            Assert.Equal(50 + restore, life);
+            Assert.Equal(1, left);
         }
     }
 }
