@@ -2,6 +2,10 @@ using System.Collections.Generic;
 using game.actor;
 using game.actor.mine;
 using game.actor.revil;
+using game.interaction.behaviour;
+using game.item;
+using game.item.equip;
+using game.persistence;
 using game.component;
 using game.fsm.behaviour;
 using game.item.use;
@@ -118,6 +122,46 @@ namespace Game.Tests
             bool stabbed = _game.WaitFor(() => InteractivesComponent.Instance.GetHero(true).Health <= 100 - 8, 15000);
             RestoreHero();
             Assert.True(stabbed);
+        }
+
+        [Fact]
+        public void ACandyUsedNearRevilIsEatenByHim()
+        {
+            var revil = Load<Revil>("revil");
+            var (state, left) = _game.Run(() =>
+            {
+                var inventory = PersistenceManager.Instance.InventoryPersistenceManager;
+                inventory.ChangeItem(ItemManager.CANDY, 2 - inventory.GetItemCount(ItemManager.CANDY));
+                new Candy().ExecuteUseItemAction();
+                return (revil.RevilStateMachine.CurrentState, inventory.GetItemCount(ItemManager.CANDY));
+            });
+
+            Assert.IsType<RevilStateEating>(state);
+            Assert.Equal(1, left);
+        }
+
+        [Fact]
+        public void TheAirDuctWitchStopsWhileTheHeroLightsHerAndGoesOnAfter()
+        {
+            var witch = Load<WitchAirduct>("witch_air");
+            _game.Run(() =>
+            {
+                var hero = InteractivesComponent.Instance.GetHero(true);
+                if (!hero.FlashlightEquipped)
+                {
+                    hero.ChangeEquipItem((Flashlight)PersistenceManager.Instance.InventoryPersistenceManager.ChangeItem(ItemManager.FLASHLIGHT1, 1));
+                }
+                Place(hero, witch.X - 64, witch.Y);
+                hero.SetCurrentOrientation(OrientationType.RIGHT, true);
+                return 0;
+            });
+            bool stopped = _game.WaitFor(() => witch.SeenByHero && witch.SpeedType == SpeedType.STOP, 5000);
+            _game.Run(() => { InteractivesComponent.Instance.GetHero(true).SetCurrentOrientation(OrientationType.LEFT, true); return 0; });
+            bool goesOn = _game.WaitFor(() => !witch.SeenByHero && witch.SpeedType != SpeedType.STOP, 5000);
+            RestoreHero();
+
+            Assert.True(stopped, "seen, she stops");
+            Assert.True(goesOn, "unseen, she goes on");
         }
     }
 }
