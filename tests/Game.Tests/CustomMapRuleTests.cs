@@ -25,14 +25,7 @@ namespace Game.Tests
 
         private T Load<T>(string level, int x, int y) where T : CustomMap
         {
-            var previous = _game.Run(() => LevelComponent.Instance.CurrentMap);
-            _game.Run(() =>
-            {
-                UiComponent.Instance.HideCurrentComponent();
-                LevelComponent.Instance.LoadLevel(level, x, y, 0, 0, false, false);
-                return 0;
-            });
-            Assert.True(_game.WaitFor(() => LevelComponent.Instance.CurrentMap != previous && LevelComponent.Instance.CurrentMap?.CustomMap is T && InteractivesComponent.Instance.GetHero(true) != null, 20000), level);
+            _game.LoadLevel(level, x, y);
             return _game.Run(() => (T)LevelComponent.Instance.CurrentMap.CustomMap);
         }
 

@@ -22,9 +22,7 @@ namespace Game.Tests
 
         private T Load<T>(string level, int x, int y) where T : CustomMap
         {
-            _game.Run(() => { LevelComponent.Instance.LoadLevel(level, x, y, 0, 0, false, false); return 0; });
-            Assert.True(_game.WaitFor(() => LevelComponent.Instance.CurrentMap?.CustomMap is T && InteractivesComponent.Instance.Enabled, 20000), level);
-            _game.Run(() => { UiComponent.Instance.UnfreezeGame(); return 0; });
+            _game.LoadLevel(level, x, y);
             return _game.Run(() => (T)LevelComponent.Instance.CurrentMap.CustomMap);
         }
 

@@ -27,15 +27,7 @@ namespace Game.Tests
 
         private T Load<T>(string id) where T : Actor
         {
-            var previous = _game.Run(() => LevelComponent.Instance.CurrentMap);
-            _game.Run(() =>
-            {
-                UiComponent.Instance.HideCurrentComponent();
-                LevelComponent.Instance.LoadLevel("enemies", 3, 10, 0, 0, false, false);
-                return 0;
-            });
-            Assert.True(_game.WaitFor(() => LevelComponent.Instance.CurrentMap != previous && InteractivesComponent.Instance.GetHero(true) != null, 20000));
-            _game.Run(() => { UiComponent.Instance.UnfreezeGame(); return 0; });
+            _game.LoadLevel("enemies", 3, 10);
             return _game.Run(() => (T)InteractivesComponent.Instance.GetInteractiveObject(id).Actor);
         }
 

@@ -54,6 +54,22 @@ namespace Game.Tests
             return result.Task.Result;
         }
 
+        /// <summary>Loads a level as a door does, without fades, with the hero on tile (x, y), and plays it unfrozen.</summary>
+        public void LoadLevel(string level, int x, int y, Action before = null)
+        {
+            var previous = Run(() =>
+            {
+                var map = game.level.LevelComponent.Instance.CurrentMap;
+                before?.Invoke();
+                game.ui.UiComponent.Instance.HideCurrentComponent();
+                game.level.LevelComponent.Instance.LoadLevel(level, x, y, 0, 0, false, false);
+                return map;
+            });
+            Assert.True(WaitFor(() => game.level.LevelComponent.Instance.CurrentMap is { } map && map != previous && map.Name == level
+                && game.component.InteractivesComponent.Instance.GetHero(true) != null && game.component.InteractivesComponent.Instance.Enabled, 20000), level);
+            Run(() => { game.ui.UiComponent.Instance.UnfreezeGame(); return 0; });
+        }
+
         public bool WaitFor(Func<bool> condition, int milliseconds)
         {
             for (var end = DateTime.UtcNow.AddMilliseconds(milliseconds); DateTime.UtcNow < end; Thread.Sleep(50))

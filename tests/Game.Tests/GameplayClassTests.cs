@@ -22,17 +22,7 @@ namespace Game.Tests
 
         public GameplayClassTests(GameFixture game) => _game = game;
 
-        private void LoadEnemies()
-        {
-            _game.Run(() =>
-            {
-                UiComponent.Instance.HideCurrentComponent();
-                LevelComponent.Instance.LoadLevel("enemies", 3, 10, 0, 0, false, false);
-                return 0;
-            });
-            Assert.True(_game.WaitFor(() => LevelComponent.Instance.CurrentMap?.Name == "enemies" && InteractivesComponent.Instance.GetHero(true) != null && InteractivesComponent.Instance.Enabled, 20000));
-            _game.Run(() => { UiComponent.Instance.UnfreezeGame(); return 0; });
-        }
+        private void LoadEnemies() => _game.LoadLevel("enemies", 3, 10);
 
         [Fact]
         public void MimicAttacksFromHidingSearchesBackAndDies()

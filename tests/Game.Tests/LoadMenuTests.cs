@@ -22,8 +22,7 @@ namespace Game.Tests
         public void TheDeleteKeyDeletesTheSelectedSaveFromTheListAndTheDisk()
         {
             // a save made in play, as the in-game menu's Shift+F5 makes it
-            _game.Run(() => { LevelComponent.Instance.LoadLevel("game_start", 10, 10, 0, 0, false, false); return 0; });
-            Assert.True(_game.WaitFor(() => LevelComponent.Instance.CurrentMap != null && InteractivesComponent.Instance.GetHero(true) != null, 20000));
+            _game.LoadLevel("game_start", 10, 10);
             var before = _game.Run(() => PersistenceManager.Instance.ListPojoByDate().Select(p => p.Name).ToList());
             var saved = _game.Run(() =>
             {

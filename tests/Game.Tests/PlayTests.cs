@@ -25,25 +25,16 @@ namespace Game.Tests
         private static IInventoryPersistenceManager Inventory => PersistenceManager.Instance.InventoryPersistenceManager;
 
         /// <summary>A new game's state (unless told not to), then the level with the hero on tile (x, y).</summary>
-        private void Load(string level, int x, int y, bool reset = true)
+        private void Load(string level, int x, int y, bool reset = true) => _game.LoadLevel(level, x, y, () =>
         {
-            var previous = _game.Run(() =>
+            if (reset)
             {
-                var map = LevelComponent.Instance.CurrentMap;
-                if (reset)
-                {
-                    // as a restore prepares: a new hero, no items, no variables, no actor records
-                    InteractivesComponent.Instance.Reset();
-                    PersistenceManager.Instance.ResetCurrentState();
-                    LevelComponent.Instance.ResetCurrentMap();
-                }
-                LevelComponent.Instance.LoadLevel(level, x, y, 0, 0, false, false);
-                return map;
-            });
-            Assert.True(_game.WaitFor(() => LevelComponent.Instance.CurrentMap is { } map && map != previous && map.Name == level
-                && InteractivesComponent.Instance.Enabled, 20000), level);
-            _game.Run(() => { UiComponent.Instance.UnfreezeGame(); return 0; });
-        }
+                // as a restore prepares: a new hero, no items, no variables, no actor records
+                InteractivesComponent.Instance.Reset();
+                PersistenceManager.Instance.ResetCurrentState();
+                LevelComponent.Instance.ResetCurrentMap();
+            }
+        });
 
         private void Activate(string id) => _game.Run(() =>
         {

@@ -48,13 +48,7 @@ namespace Game.Tests
         // the level loaded and its stages played to their end (the loop's three turns)
         private void Load()
         {
-            _game.Run(() =>
-            {
-                Variables.SetVariable("scripting_loops", "0");
-                LevelComponent.Instance.LoadLevel("scripting", 8, 5, 0, 0, false, false);
-                return 0;
-            });
-            Assert.True(_game.WaitFor(() => LevelComponent.Instance.CurrentMap?.Name == "scripting" && InteractivesComponent.Instance.Enabled, 20000));
+            _game.LoadLevel("scripting", 8, 5, () => Variables.SetVariable("scripting_loops", "0"));
             Assert.True(_game.WaitFor(() => Variables.IsVarHasValue("scripting_loops", "3"), 30000), "the stages end");
             _game.Run(() => { UiComponent.Instance.UnfreezeGame(); return 0; });
         }
