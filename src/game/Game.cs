@@ -293,6 +293,7 @@ public class Game : CommonGame
         {
             if (!string.IsNullOrWhiteSpace(LevelToOpen))
             {
+                UiComponent.Instance.HideCurrentComponent();
                 LevelComponent.Instance.LoadLevel(LevelToOpen, LevelX, LevelY, 0, 0, true);
             }
             else
@@ -366,6 +367,22 @@ public class Game : CommonGame
             GraphicsDevice.SetRenderTarget(null);
             
             base.Draw(gameTime);
+
+            if (InputComponent.Instance.ScreenshotFlag)
+            {
+                InputComponent.Instance.ScreenshotFlag = false;
+                var parameters = GraphicsDevice.PresentationParameters;
+                var data = new Color[parameters.BackBufferWidth * parameters.BackBufferHeight];
+                GraphicsDevice.GetBackBufferData(data);
+                var file = $"screenshot_{DateTime.Now:yyyyMMdd_HHmmss_fff}.png";
+                using (var texture = new Texture2D(GraphicsDevice, parameters.BackBufferWidth, parameters.BackBufferHeight))
+                using (var stream = System.IO.File.Create(file))
+                {
+                    texture.SetData(data);
+                    texture.SaveAsPng(stream, texture.Width, texture.Height);
+                }
+                Logger.Info("Screenshot saved: {0}", file);
+            }
         } catch (Exception e)
         {
             HandleException(e);

@@ -27,16 +27,6 @@ namespace ChaiFoxes.FMODAudio
             int dspBufferCount = 32,
             FMOD.INITFLAGS initFlags = FMOD.INITFLAGS.CHANNEL_LOWPASS | FMOD.INITFLAGS.CHANNEL_DISTANCEFILTER)
         {
-            if (rootDir == null)
-            {
-                throw new ArgumentNullException(nameof(rootDir));
-            }
-
-            if (maxChannels <= 0)
-            {
-                throw new ArgumentOutOfRangeException(nameof(maxChannels));
-            }
-
             foreach (Playback playback in Playing)
             {
                 playback.Stopped = true;

@@ -3,28 +3,13 @@ using System;
 
 namespace Steamworks
 {
-    public struct CSteamID : IEquatable<CSteamID>
+    public struct CSteamID
     {
         public ulong m_SteamID;
 
         public CSteamID(ulong ulSteamID)
         {
             m_SteamID = ulSteamID;
-        }
-
-        public bool Equals(CSteamID other)
-        {
-            return m_SteamID == other.m_SteamID;
-        }
-
-        public override bool Equals(object obj)
-        {
-            return obj is CSteamID other && Equals(other);
-        }
-
-        public override int GetHashCode()
-        {
-            return m_SteamID.GetHashCode();
         }
 
         public override string ToString()

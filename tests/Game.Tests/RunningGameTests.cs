@@ -29,6 +29,21 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void F10InDebugSavesTheFrameAsAPng()
+        {
+            var before = System.IO.Directory.GetFiles(".", "screenshot_*.png").Length;
+            _game.Run(() =>
+            {
+                game.Game.Debug = true;
+                game.input.InputComponent.Instance.KeyPressed(new game.input.KeyEvent { Key = Microsoft.Xna.Framework.Input.Keys.F10, Pressed = true });
+                game.Game.Debug = false;
+                return 0;
+            });
+
+            Assert.True(_game.WaitFor(() => System.IO.Directory.GetFiles(".", "screenshot_*.png").Length > before, 10000));
+        }
+
+        [Fact]
         public void BuiltXmlAndAtlasLoadThroughTheGameReaders()
         {
             var (file, pixel) = _game.Run(() =>

@@ -3,16 +3,13 @@ using System;
 namespace game.component
 {
     /// <summary>
-    /// A callback listener running the actions it is given; the pause, resume and cancel actions are kept for the callers that hand them
+    /// A callback listener running the start, change and finish actions it is given (ICallbackListener has no pause, resume or cancel)
     /// </summary>
     public class CallbackListenerImpl : ICallbackListener
     {
         private Action _onStart;
         private Action _onChange;
-        private Action _onPause;
-        private Action _onResume;
         private Action _onFinish;
-        private Action _onCancel;
 
         public CallbackListenerImpl(Action onStart = null, Action onChange = null, Action onPause = null, Action onResume = null, Action onFinish = null, Action onCancel = null)
         {
@@ -23,10 +20,7 @@ namespace game.component
         {
             _onStart = onStart;
             _onChange = onChange;
-            _onPause = onPause;
-            _onResume = onResume;
             _onFinish = onFinish;
-            _onCancel = onCancel;
         }
 
         public virtual void OnStart()
