@@ -109,5 +109,14 @@ namespace Game.Tests
                 .FindFirstChildrenInteraction(i => i is PositionAction)).Y);
             Assert.Equal(2090, y);
         }
+
+        [Fact]
+        public void SecurityBossLaysItsBloodSplatOnTheGroundDetailsFromItsFirstFrame()
+        {
+            Load<Map_dlc1_03_Security_Boss>("dlc1_03_Security_Boss", 7, 5);
+
+            var ground = _game.Run(() => InteractivesComponent.Instance.GetInteractiveObject("boss").Actor.ParentLayer.GroundDetailsGrid);
+            Assert.True(_game.WaitFor(() => ground.SpriteList.OfType<AnimatedOrientedSprite>().Any(), 5000));
+        }
     }
 }
