@@ -1,3 +1,4 @@
+using System.IO;
 using System.Linq;
 using game.actor;
 using game.component;
@@ -117,6 +118,18 @@ namespace Game.Tests
 
             var ground = _game.Run(() => InteractivesComponent.Instance.GetInteractiveObject("boss").Actor.ParentLayer.GroundDetailsGrid);
             Assert.True(_game.WaitFor(() => ground.SpriteList.OfType<AnimatedOrientedSprite>().Any(), 5000));
+        }
+
+        [Fact]
+        public void InnerElevatorDeathOnTheRopeRunsTheRopeBranch()
+        {
+            Load<Map_00_Inner_Elevator>("00_Inner_Elevator", 8, 17);
+
+            var hero = _game.Run(() => InteractivesComponent.Instance.GetHero(true));
+            _game.Run(() => hero.Alive = false);
+            var died = _game.WaitFor(() => File.ReadAllText("logs/game.log").Contains("the hero died on the rope"), 5000);
+            _game.Run(() => hero.Alive = hero.Visible = true);
+            Assert.True(died);
         }
     }
 }
