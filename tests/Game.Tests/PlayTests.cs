@@ -147,5 +147,19 @@ namespace Game.Tests
             Assert.Equal(50 + restore, life);
             Assert.Equal(1, left);
         }
+
+        [Fact]
+        public void AGlowstickIsPutDownWhileSwimmingAndSwimmingEndsOffThePool()
+        {
+            Load("game_start", 15, 5);
+            Activate("pool");
+            var hero = _game.Run(() => InteractivesComponent.Instance.GetHero());
+            _game.Run(() => { hero.ChangeEquipItem((EquipItem)Inventory.ChangeItem("glowstick", 1)); return 0; });
+            _game.WaitFor(() => hero.GlowstickLight != null, 5000);
+            _game.Run(() => { hero.PutGlowstickOnTheFloor(); return 0; });
+
+            Assert.True(_game.WaitFor(() => Inventory.GetItemCount("glowstick") == 0 && hero.Swimming, 5000), "the glowstick is put down");
+            Assert.True(_game.WaitFor(() => { hero.ReceiveAction(GameAction.WalkUpAction); return !hero.Swimming; }, 5000), "off the pool");
+        }
     }
 }
