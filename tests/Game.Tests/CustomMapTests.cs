@@ -1,3 +1,4 @@
+using System.IO;
 using System.Linq;
 using game.actor;
 using game.component;
@@ -108,6 +109,27 @@ namespace Game.Tests
             var y = _game.Run(() => ((PositionAction)InteractivesComponent.Instance.GetInteractiveObject("spader_trig")
                 .FindFirstChildrenInteraction(i => i is PositionAction)).Y);
             Assert.Equal(2090, y);
+        }
+
+        [Fact]
+        public void SecurityBossLaysItsBloodSplatOnTheGroundDetailsFromItsFirstFrame()
+        {
+            Load<Map_dlc1_03_Security_Boss>("dlc1_03_Security_Boss", 7, 5);
+
+            var ground = _game.Run(() => InteractivesComponent.Instance.GetInteractiveObject("boss").Actor.ParentLayer.GroundDetailsGrid);
+            Assert.True(_game.WaitFor(() => ground.SpriteList.OfType<AnimatedOrientedSprite>().Any(), 5000));
+        }
+
+        [Fact]
+        public void InnerElevatorDeathOnTheRopeRunsTheRopeBranch()
+        {
+            Load<Map_00_Inner_Elevator>("00_Inner_Elevator", 8, 17);
+
+            var hero = _game.Run(() => InteractivesComponent.Instance.GetHero(true));
+            _game.Run(() => hero.Alive = false);
+            var died = _game.WaitFor(() => File.ReadAllText("logs/game.log").Contains("the hero died on the rope"), 5000);
+            _game.Run(() => hero.Alive = hero.Visible = true);
+            Assert.True(died);
         }
     }
 }
