@@ -1,4 +1,5 @@
 using game.actor;
+using game.component;
 using game.logger;
 using game.xml;
 
@@ -17,6 +18,12 @@ public class GroupChangeEnabled : InteractionAction
 
     public override void Resolve(Actor activator, Actor activated)
     {
+        foreach (InteractionGroup group in InteractivesComponent.Instance.Groups)
+        {
+            if (group.Id == Id)
+                group.Enabled = Enabled;
+        }
+
         base.Resolve(activator, activated);
     }
 
