@@ -19,4 +19,9 @@ public class ItemUse : InteractionAction
         if (item != null && item.Count > 0) item.ExecuteAction(item.ItemActions[0]);
         base.Resolve(activator, activated);
     }
+
+    public override void ImportFromXmlAttributes(Xmlnode node)
+    {
+        Id = node.GetAttribute(ID);
+    }
 }
