@@ -1,18 +1,25 @@
+using System;
 using System.Collections.Generic;
 using System.Linq;
 using game.actor;
 using game.component;
 using game.fsm.core;
+using game.input;
 using game.interaction;
 using game.interaction.action;
 using game.interaction.action.advanced;
 using game.interaction.action.behaviour;
+using game.interaction.action.effect;
+using game.interaction.action.general;
+using game.interaction.action.item;
 using game.interaction.condition;
 using game.interaction.condition.advanced;
+using game.interaction.condition.item;
 using game.interaction.evnt.tile;
 using game.level;
 using game.persistence;
 using game.ui;
+using game.video;
 using game.xml;
 using Xunit;
 
@@ -48,7 +55,11 @@ namespace Game.Tests
         // the level loaded and its stages played to their end (the loop's three turns)
         private void Load()
         {
-            _game.LoadLevel("scripting", 8, 5, () => Variables.SetVariable("scripting_loops", "0"));
+            _game.LoadLevel("scripting", 8, 5, () =>
+            {
+                Variables.SetVariable("scripting_loops", "0");
+                CutsceneComponent.Instance.WatchedVideos.RemoveAll(id => id == "Tape_03" || id == "cutscene_01");
+            });
             Assert.True(_game.WaitFor(() => Variables.IsVarHasValue("scripting_loops", "3"), 30000), "the stages end");
             _game.Run(() => { UiComponent.Instance.UnfreezeGame(); return 0; });
         }
@@ -74,6 +85,43 @@ namespace Game.Tests
             });
             Assert.True(new[] { "actor_checks=True", "being_checks=True", "behaviour_checks=True", "container_checks=True",
                 "item_checks=True", "light_checks=True", "IS_DLC1=True" }.SequenceEqual(groups), string.Join("\n", groups));
+
+            // the media stage unlocked a tape and watched a cutscene of the extras lists, the flow stage gave the UI back,
+            // the effects stage switched chromatic, heat and water on
+            var (watched, ui, effects) = _game.Run(() =>
+            {
+                var events = LevelComponent.Instance.CurrentMap.MapEvents;
+                return (CutsceneComponent.Instance.WatchedVideos.Intersect(new[] { "Tape_03", "cutscene_01" }).Count(), InputComponent.Instance.HandleActionUi,
+                    new Predicate<Interaction>[] { i => i is GlitchChromatic { Value: true }, i => i is Heat { Value: true }, i => i is Water { Value: true } }
+                        .All(on => events.FindFirstChildrenInteraction(on) != null));
+            });
+            Assert.Equal(2, watched);
+            Assert.True(ui, "the UI is given back");
+            Assert.True(effects, "chromatic, heat and water are switched on");
+        }
+
+        [Fact]
+        public void TheGroupOfTheLeverIsEnabledByItsIdAndItemUseUsesThePenItNames()
+        {
+            Load();
+            var (disabled, enabled, ran, used) = _game.Run(() =>
+            {
+                var group = InteractivesComponent.Instance.Groups.First(g => g.Id == "second_visit");
+                var wasEnabled = group.Enabled;
+                ((InteractionAction)InteractivesComponent.Instance.GetInteractiveObject("lever").FindFirstChildrenInteraction(i => i is GroupChangeEnabled)).Resolve(null, null);
+                var (inGroup, penUsed) = (new Record(), new Record());
+                group.AddInteraction(inGroup);
+                group.Resolve(null, null);
+
+                // the map's on_item_use event runs with the pen a few frames after item_use
+                var events = LevelComponent.Instance.CurrentMap.MapEvents;
+                ((ItemUsed)events.FindFirstChildrenInteraction(i => i is ItemUsed)).AddInteraction(penUsed);
+                ((InteractionAction)events.FindFirstChildrenInteraction(i => i is ItemUse)).Resolve(null, null);
+                return (!wasEnabled, group.Enabled, inGroup.Count, penUsed);
+            });
+            Assert.True(disabled && enabled, "second_visit is off until enabled");
+            Assert.Equal(1, ran);
+            Assert.True(_game.WaitFor(() => used.Count == 1, 3000), "the pen is used");
         }
 
         [Fact]
