@@ -1213,7 +1213,7 @@ namespace game.ui
             var value = SettingsManager.Instance.AvailableLocales[i];
             SettingsGeneral.LOCALE.Value = value;
             TextManager.Instance.InitBundles();
-            var num = _buttons.IndexOf(offsetValue < 0 ? _langLeftArrow : _langRightArrow);
+            var num = _buttons.IndexOf(_langLeftArrow);
             UiComponent.Instance.ReloadOptions(num);
         }
 
