@@ -52,7 +52,7 @@ namespace game.ui
 				currentTimedCallback = null;
 			}
 			if(currentTimedCallback == null) {
-				currentTimedCallback = new TimedCallbackImpl(displayTime, 1, true, () => {
+				currentTimedCallback = new TimedCallbackImpl(displayTime, 1, false, () => {
 					Hide();
 				});
 				
