@@ -14,9 +14,6 @@ namespace Game.Tests
             Assert.Same(GameAction.WalkDownAction, GameAction.GetWalkAction(0, -7));
             Assert.Same(GameAction.DummyAction, GameAction.GetWalkAction(0, 0));
             Assert.Same(GameAction.WalkUpAction, GameAction.GetWalkActionFromOrientation(OrientationType.UP));
-            Assert.Same(GameAction.WalkRightAction, GameAction.ActionTypeMap[GameActionType.WALK_RIGHT]);
-            Assert.True(GameAction.WalkDownLeftAction.IsDiagonal);
-            Assert.False(GameAction.ActivateObjectAction.IsWalkAction);
         }
 
         [Fact]

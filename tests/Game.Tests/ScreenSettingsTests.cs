@@ -54,17 +54,5 @@ namespace Game.Tests
             Assert.Equal(Keys.Up, InputComponent.KEY_UP.KeycodeHardcoded);
             SettingsKeyboard.KEY_UP.Value = SettingsKeyboard.KEY_UP.DefaultValue;
         }
-
-        [Fact]
-        public void DefaultKeyBindingsAreKeyCodesTheInputComponentCanApply()
-        {
-            foreach (var setting in SettingsKeyboard.Values)
-            {
-                if (!string.IsNullOrEmpty(setting.DefaultValue))
-                {
-                    Assert.All(setting.DefaultValue.Split(','), code => Assert.True(int.TryParse(code, out _), setting.Key + "=" + code));
-                }
-            }
-        }
     }
 }

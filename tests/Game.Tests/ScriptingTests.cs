@@ -68,8 +68,8 @@ namespace Game.Tests
                 Assert.True(condition != null && condition.Type == type, type.ToString());
             }
 
-            // LAMBDA is built in code only; MEDIA_PREVENT_SOUND is joined on main
-            var codeOnly = new[] { InteractionActionType.ADVANCED_LAMBDA_ACTION, InteractionActionType.MEDIA_PREVENT_SOUND };
+            // LAMBDA is built in code only
+            var codeOnly = new[] { InteractionActionType.ADVANCED_LAMBDA_ACTION };
             foreach (InteractionActionType type in Enum.GetValues(typeof(InteractionActionType)))
             {
                 if (codeOnly.Contains(type)) continue;

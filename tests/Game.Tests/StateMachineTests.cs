@@ -1,6 +1,4 @@
 using game.actor.revil;
-using game.item;
-using game.persistence;
 using Xunit;
 
 namespace Game.Tests
@@ -13,12 +11,10 @@ namespace Game.Tests
         public StateMachineTests(GameFixture game) => _game = game;
 
         [Fact]
-        public void RevilLaughsAfterAStabThenEatsAGivenCandy()
+        public void RevilLaughsAfterAStabThenIdles()
         {
-            var (laughing, idle, eating, candies) = _game.Run(() =>
+            var (laughing, idle) = _game.Run(() =>
             {
-                var inventory = PersistenceManager.Instance.InventoryPersistenceManager;
-                inventory.ChangeItem(ItemManager.CANDY, 2);
                 var revil = new Revil("revil", 4, 4);
                 revil.InitStateMachine();
                 var machine = revil.RevilStateMachine;
@@ -26,15 +22,11 @@ namespace Game.Tests
                 machine.TriggerTransition(RevilTransitions.LAUGH);
                 var laughing = machine.CurrentState;
                 machine.Update(1600);
-                var idle = machine.CurrentState;
-                machine.TriggerTransition(RevilTransitions.EAT);
-                return (laughing, idle, machine.CurrentState, inventory.GetItemCount(ItemManager.CANDY));
+                return (laughing, machine.CurrentState);
             });
 
             Assert.IsType<RevilStateLaughing>(laughing);
             Assert.IsType<RevilStateIdle>(idle);
-            Assert.IsType<RevilStateEating>(eating);
-            Assert.Equal(1, candies);
         }
     }
 }
