@@ -1,4 +1,7 @@
+using System;
+using System.Collections.Generic;
 using System.Linq;
+using System.Reflection;
 using game.action;
 using game.actor;
 using game.component;
@@ -10,11 +13,13 @@ using game.level;
 using game.light;
 using game.persistence;
 using game.ui;
+using Microsoft.Xna.Framework;
+using Microsoft.Xna.Framework.Input;
 using Xunit;
 
 namespace Game.Tests
 {
-    /// <summary>Play in the first level as the user plays it: the hero activates what is in front of him.</summary>
+    /// <summary>Play as the user plays it: the start and in-game menus, and the first level, where the hero activates what is in front of him.</summary>
     [Collection("game")]
     public class PlayTests
     {
@@ -41,6 +46,102 @@ namespace Game.Tests
             InteractivesComponent.Instance.GetHero().ActivateObject(InteractivesComponent.Instance.GetInteractiveObject(id));
             return 0;
         });
+
+        /// <summary>In the game loop, a key pressed and released as KeyboardManager hands it to its listeners (the input component, the screen shown); false, to press until.</summary>
+        private static bool Press(Keys key)
+        {
+            var listeners = ((List<IKeyListener>)typeof(KeyboardManager).GetField("_listeners", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(KeyboardManager.Instance)).ToList();
+            var pressed = new KeyEvent { Key = key, Pressed = true };
+            listeners.ForEach(l => l.KeyPressed(pressed));
+            var released = new KeyEvent { Key = key, Released = true };
+            listeners.ForEach(l => l.KeyReleased(released));
+            return false;
+        }
+
+        private static bool Shown<T>() => UiComponent.Instance.CurrentUiComponentInstanceOf(typeof(T));
+
+        /// <summary>A direction key held: the walk action the input component sends the hero each frame.</summary>
+        private sealed class Hold : GameComponent
+        {
+            private readonly GameAction _walk;
+            public Hold(Microsoft.Xna.Framework.Game game, GameAction walk) : base(game) => _walk = walk;
+            public override void Update(GameTime gameTime) => InteractivesComponent.Instance.GetHero().ReceiveAction(_walk);
+        }
+
+        private void Walk(GameAction walk, Func<bool> until)
+        {
+            var hold = _game.Run(() => { var h = new Hold(_game.Game, walk); _game.Game.Components.Add(h); return h; });
+            try { Assert.True(_game.WaitFor(until, 10000)); }
+            finally { _game.Run(() => _game.Game.Components.Remove(hold)); }
+        }
+
+        /// <summary>The hero walks up (y grows upwards) from tile (x, y) of the first level until he reaches id, then presses the activate key.</summary>
+        private void ReachAndActivate(int x, int y, string id)
+        {
+            Load("game_start", x, y);
+            Walk(GameAction.WalkUpAction, () => InteractivesComponent.Instance.GetHero().ActivableInteractiveObject?.Id == id);
+            _game.Run(() => Press(Keys.E));
+        }
+
+        [Fact]
+        public void NewGameFromTheStartMenuReachesTheFirstLevel()
+        {
+            _game.Run(() => { UiComponent.Instance.QuitGame(); return 0; });
+            Assert.True(_game.WaitFor(() => Shown<StartMenu>(), 10000));
+            // the first row is Continue when there are saves, New otherwise
+            _game.Run(() => PersistenceManager.Instance.ListPojoByDate().Count > 0 && Press(Keys.Down));
+            _game.Run(() => Press(Keys.Enter));
+            Assert.True(_game.WaitFor(() => Shown<WarningSaveScreen>(), 15000));
+            Assert.True(_game.WaitFor(() => !Shown<WarningSaveScreen>() || Press(Keys.Enter), 5000));
+
+            Assert.True(_game.WaitFor(() => LevelComponent.Instance.CurrentMap?.Name == "game_start" && InteractivesComponent.Instance.Enabled, 20000));
+            Assert.Equal((10, 10), _game.Run(() => (InteractivesComponent.Instance.GetHero().TileX, InteractivesComponent.Instance.GetHero().TileY)));
+        }
+
+        [Fact]
+        public void TheInGameMenuQuitsToTheStartMenu()
+        {
+            Load("game_start", 10, 10);
+            Assert.True(_game.WaitFor(() => Shown<InGameMenu>() || Press(Keys.Escape), 10000));
+            // up from Resume goes round to Back, Exit, then the start menu
+            _game.Run(() => Press(Keys.Up));
+            _game.Run(() => Press(Keys.Up));
+            _game.Run(() => Press(Keys.Up));
+            _game.Run(() => Press(Keys.Enter));
+
+            Assert.True(_game.WaitFor(() => Shown<StartMenu>() && LevelComponent.Instance.CurrentMap == null, 10000));
+        }
+
+        [Fact]
+        public void TheNurseTalksThenTakesTheChosenAnswer()
+        {
+            ReachAndActivate(14, 8, "nurse");
+            Assert.True(_game.WaitFor(() => Shown<Dialog>(), 10000));
+            Assert.True(_game.WaitFor(() => Shown<Prompt>() || Press(Keys.Enter), 10000));
+            Assert.True(_game.WaitFor(() => !Shown<Prompt>() || Press(Keys.Enter), 10000));
+
+            Assert.True(_game.Run(() => PersistenceManager.Instance.VariablePersistenceManager
+                .IsVarHasValue("prompt_choice_game_start_nurse_actor.nurse.02_actor.nurse.choice.yes", "true")));
+        }
+
+        [Fact]
+        public void TheHeroPushesTheBox()
+        {
+            Load("game_start", 5, 6);
+            var box = _game.Run(() => InteractivesComponent.Instance.GetInteractiveObject("box").Actor);
+            var x = _game.Run(() => box.X);
+
+            Walk(GameAction.WalkRightAction, () => box.X >= x + 8);
+        }
+
+        [Fact]
+        public void TheDoorLeadsToTheSecondRoom()
+        {
+            ReachAndActivate(10, 11, "door_room_two");
+
+            Assert.True(_game.WaitFor(() => LevelComponent.Instance.CurrentMap?.Name == "room_two" && InteractivesComponent.Instance.Enabled, 20000));
+            Assert.Equal((5, 7), _game.Run(() => (InteractivesComponent.Instance.GetHero().TileX, InteractivesComponent.Instance.GetHero().TileY)));
+        }
 
         [Fact]
         public void TheCabinetIsEmptiedIntoTheInventory()
