@@ -45,6 +45,22 @@ namespace Game.Tests
             Assert.IsType<MimicStateAttacking>(states[1]);
             Assert.IsType<MimicStateHiddenStill>(states[2]);
             Assert.IsType<MimicStateDead>(states[3]);
+            _game.Run(() => InteractivesComponent.Instance.GetHero(true).Health = 100);
+        }
+
+        [Fact]
+        public void MimicAttacksTheHeroBelowItAndItsMacroHurtsHim()
+        {
+            LoadEnemies();
+            _game.Run(() =>
+            {
+                var mimic = InteractivesComponent.Instance.GetInteractiveObject("mimic").Actor;
+                InteractivesComponent.Instance.GetHero(true).SetPosition(mimic.X, mimic.Y - 8, true);
+                return 0;
+            });
+
+            Assert.True(_game.WaitFor(() => InteractivesComponent.Instance.GetHero(true).Health == 80, 10000), "macro_mimic_attack hurts the hero");
+            _game.Run(() => InteractivesComponent.Instance.GetHero(true).Health = 100);
         }
 
         [Fact]

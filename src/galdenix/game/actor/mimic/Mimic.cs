@@ -49,12 +49,16 @@ namespace game.actor.mimic
         {
             searchingZones = new Zones(this);
             Zone z = Zones[0].Clone();
+            z.X -= z.Width / 2;
+            z.Y -= z.Height / 2;
             z.Width *= 2;
             z.Height *= 2;
             searchingZones.Add(z);
 
             chasingZones = new Zones(this);
             Zone z2 = Zones[0].Clone();
+            z2.X -= z2.Width;
+            z2.Y -= z2.Height;
             z2.Width *= 3;
             z2.Height *= 3;
             chasingZones.Add(z2);
