@@ -109,5 +109,22 @@ namespace Game.Tests
                 .FindFirstChildrenInteraction(i => i is PositionAction)).Y);
             Assert.Equal(2090, y);
         }
+
+        [Fact]
+        public void ElevatorCorvoCodeAfterThreeBellsTakesTheHeroToTheDevilsOffice()
+        {
+            _game.Run(() => { PersistenceManager.Instance.VariablePersistenceManager.SetVariable("corvo_code", "1357"); return 0; });
+            var map = Load<Map_elevator>("elevator", 5, 3);
+            _game.Run(() => { Act(map, "DISPLAY_PANEL"); return 0; });
+            Assert.True(_game.WaitFor(() => !InteractivesComponent.Instance.GetHero().Enabled, 5000), "the panel is shown");
+
+            _game.Run(() =>
+            {
+                foreach (var id in new[] { "bell", "bell", "bell", "1", "3", "5", "7" })
+                    map.OnButtonActivated((ElevatorButton)InteractivesComponent.Instance.GetInteractiveObject("button_" + id).Actor);
+                return 0;
+            });
+            Assert.True(_game.WaitFor(() => LevelComponent.Instance.CurrentMap.Name == "02_Water_Office" && InteractivesComponent.Instance.GetHero(true).Enabled, 20000), "macro_secret_corvo");
+        }
     }
 }
