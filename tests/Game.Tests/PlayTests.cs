@@ -50,13 +50,16 @@ namespace Game.Tests
         /// <summary>In the game loop, a key pressed and released as KeyboardManager hands it to its listeners (the input component, the screen shown); false, to press until.</summary>
         private static bool Press(Keys key)
         {
-            var listeners = ((List<IKeyListener>)typeof(KeyboardManager).GetField("_listeners", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(KeyboardManager.Instance)).ToList();
+            var listeners = Listeners();
             var pressed = new KeyEvent { Key = key, Pressed = true };
             listeners.ForEach(l => l.KeyPressed(pressed));
             var released = new KeyEvent { Key = key, Released = true };
             listeners.ForEach(l => l.KeyReleased(released));
             return false;
         }
+
+        private static List<IKeyListener> Listeners() => ((List<IKeyListener>)typeof(KeyboardManager)
+            .GetField("_listeners", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(KeyboardManager.Instance)).ToList();
 
         private static bool Shown<T>() => UiComponent.Instance.CurrentUiComponentInstanceOf(typeof(T));
 
@@ -102,7 +105,10 @@ namespace Game.Tests
         public void TheInGameMenuQuitsToTheStartMenu()
         {
             Load("game_start", 10, 10);
-            Assert.True(_game.WaitFor(() => Shown<InGameMenu>() || Press(Keys.Escape), 10000));
+            var playing = _game.Run(() => Listeners().Count);
+            // Escape again only until the menu is on its way (once shown, Escape closes it), then wait for it to listen
+            Assert.True(_game.WaitFor(() => UiComponent.Instance.NextUiItem is InGameMenu || Press(Keys.Escape), 10000));
+            Assert.True(_game.WaitFor(() => Shown<InGameMenu>() && Listeners().Count > playing, 10000));
             // up from Resume goes round to Back, Exit, then the start menu
             _game.Run(() => Press(Keys.Up));
             _game.Run(() => Press(Keys.Up));
