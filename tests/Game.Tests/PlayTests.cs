@@ -78,10 +78,10 @@ namespace Game.Tests
             finally { _game.Run(() => _game.Game.Components.Remove(hold)); }
         }
 
-        /// <summary>The hero walks up (y grows upwards) from tile (x, y) of the first level until he reaches id, then presses the activate key.</summary>
-        private void ReachAndActivate(int x, int y, string id)
+        /// <summary>The hero walks up (y grows upwards) from tile (x, y) of the level (the first one unless told) until he reaches id, then presses the activate key.</summary>
+        private void ReachAndActivate(int x, int y, string id, string level = "game_start")
         {
-            Load("game_start", x, y);
+            Load(level, x, y);
             Walk(GameAction.WalkUpAction, () => InteractivesComponent.Instance.GetHero().ActivableInteractiveObject?.Id == id);
             _game.Run(() => Press(Keys.E));
         }
@@ -147,6 +147,15 @@ namespace Game.Tests
 
             Assert.True(_game.WaitFor(() => LevelComponent.Instance.CurrentMap?.Name == "room_two" && InteractivesComponent.Instance.Enabled, 20000));
             Assert.Equal((5, 7), _game.Run(() => (InteractivesComponent.Instance.GetHero().TileX, InteractivesComponent.Instance.GetHero().TileY)));
+        }
+
+        [Fact]
+        public void TheBathroomDoorInTheTopWallLeadsBackToTheElevator()
+        {
+            // where the elevator brings the hero, below the door
+            ReachAndActivate(8, 8, "door_elevator", "05_Office_Bathroom");
+
+            Assert.True(_game.WaitFor(() => LevelComponent.Instance.CurrentMap?.Name == "elevator" && InteractivesComponent.Instance.Enabled, 20000));
         }
 
         [Fact]
