@@ -57,5 +57,30 @@ namespace Game.Tests
                 _game.WaitFor(() => UiComponent.Instance.CurrentUiComponentInstanceOf(typeof(StartMenu)), 10000);
             }
         }
+
+        [Fact]
+        public void TheLastRowDated1972LoadsTheGlitchCorridorAndTheGamePlaysOn()
+        {
+            // the row shows once a save exists
+            _game.LoadLevel("game_start", 10, 10);
+            var saved = _game.Run(() =>
+            {
+                PersistenceManager.Instance.SaveState();
+                return PersistenceManager.Instance.ListPojoByDate().Last().Name;
+            });
+            var menu = _game.Run(() => UiComponent.Instance.ShowLoadMenu(() => UiComponent.Instance.ShowStartMenu()));
+            Assert.True(_game.WaitFor(() => UiComponent.Instance.CurrentUiComponentInstanceOf(typeof(LoadMenu)), 10000));
+            _game.Run(() =>
+            {
+                menu.KeyListener.KeyPressed(new KeyEvent { Key = Keys.End, Pressed = true });
+                menu.KeyListener.KeyPressed(new KeyEvent { Key = Keys.Enter, Pressed = true });
+                PersistenceManager.Instance.DeleteState(saved);
+                return 0;
+            });
+
+            Assert.True(_game.WaitFor(() => LevelComponent.Instance.CurrentMap?.Name == "02_Glitch_Memory_Corridor"
+                && InteractivesComponent.Instance.Enabled && InputComponent.Instance.Enabled, 20000));
+            Assert.Equal((5, 5), _game.Run(() => (InteractivesComponent.Instance.GetHero().TileX, InteractivesComponent.Instance.GetHero().TileY)));
+        }
     }
 }
