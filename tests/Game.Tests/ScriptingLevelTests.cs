@@ -219,5 +219,18 @@ namespace Game.Tests
             });
             Assert.False(stillListening);
         }
+
+        [Fact]
+        public void TheBloodTheBeingStageSpillsLiesOverTheFloorOnceItsAnimationEnds()
+        {
+            Load();
+            Assert.True(_game.Run(() =>
+            {
+                // grids of a higher draw order are drawn after the floor
+                var layer = InteractivesComponent.Instance.GetInteractiveObject("nurse").Actor.ParentLayer;
+                return layer.GroundDetailsGrid.SpriteList.OfType<BloodSpill>().Any(spill => !spill.Animate && spill.Visible)
+                    && layer.GroundDetailsGrid.DrawOrder > layer.GetTileGrid("ground").DrawOrder;
+            }));
+        }
     }
 }
