@@ -2,7 +2,6 @@ using System.Linq;
 using game.actor;
 using game.component;
 using game.interactive;
-using game.level;
 using game.level.custo;
 using game.ui;
 using Xunit;
@@ -17,16 +16,10 @@ namespace Game.Tests
 
         public CocoonPoolMapTests(GameFixture game) => _game = game;
 
-        private T Load<T>(string level, int x, int y) where T : CustomMap
-        {
-            _game.LoadLevel(level, x, y);
-            return _game.Run(() => (T)LevelComponent.Instance.CurrentMap.CustomMap);
-        }
-
         [Fact]
         public void TheCocoonHeroSwimsAmongMummiesThatBehaveLikeTheFirstOne()
         {
-            Load<Map_02_Water_Cocoon>("02_Water_Cocoon", 5, 5);
+            _game.Load<Map_02_Water_Cocoon>("02_Water_Cocoon", 5, 5);
             var (type, mummies, sameBehaviour) = _game.Run(() =>
             {
                 var cocoon = (Being)InteractivesComponent.Instance.GetInteractiveObject("cocoon_01").Actor;
@@ -38,7 +31,7 @@ namespace Game.Tests
             Assert.Equal(4, mummies);
             Assert.True(sameBehaviour);
 
-            Load<Map_game_start>("game_start", 10, 12);
+            _game.Load<Map_game_start>("game_start", 10, 12);
             Assert.Equal(Hero.PACK_TYPE_NORMAL, _game.Run(() => InteractivesComponent.Instance.GetHero(true).TexturePackType));
             Assert.StartsWith("hero_normal_", _game.Run(() => InteractivesComponent.Instance.GetHero(true).TexturePack.Id));
         }
@@ -46,7 +39,7 @@ namespace Game.Tests
         [Fact]
         public void ThePoolMakesTheHeroSolidAgain()
         {
-            var map = Load<Map_05_Sintranet_Pool>("05_Sintranet_Pool", 6, 7);
+            var map = _game.Load<Map_05_Sintranet_Pool>("05_Sintranet_Pool", 6, 7);
             var solid = _game.Run(() =>
             {
                 var hero = InteractivesComponent.Instance.GetHero(true);

@@ -4,7 +4,6 @@ using game.actor.spider;
 using game.component;
 using game.interaction;
 using game.interaction.action.actor;
-using game.interaction.action.advanced;
 using game.interaction.action.general;
 using game.level;
 using game.level.custo;
@@ -23,41 +22,28 @@ namespace Game.Tests
 
         public CustomMapRuleTests(GameFixture game) => _game = game;
 
-        private T Load<T>(string level, int x, int y) where T : CustomMap
-        {
-            _game.LoadLevel(level, x, y);
-            return _game.Run(() => (T)LevelComponent.Instance.CurrentMap.CustomMap);
-        }
-
-        private void Act(CustomMap map, string id) => _game.Run(() =>
-        {
-            map.CustomActions[id](new JavaAction(), InteractivesComponent.Instance.GetHero(true));
-            return 0;
-        });
-
         [Fact]
         public void TheMouthPullsTheHeroWhileAttracting()
         {
-            var map = Load<Map_04_HHRR_Mouth>("04_HHRR_Mouth", 3, 3);
+            var map = _game.Load<Map_04_HHRR_Mouth>("04_HHRR_Mouth", 3, 3);
             var startY = _game.Run(() => InteractivesComponent.Instance.GetHero(true).Y);
-            Act(map, "MOUTH_ATTRACTION_START");
+            _game.Act(map, "MOUTH_ATTRACTION_START");
             Assert.True(_game.WaitFor(() => InteractivesComponent.Instance.GetHero(true).Y > startY + 16, 5000));
-            Act(map, "MOUTH_ATTRACTION_STOP");
+            _game.Act(map, "MOUTH_ATTRACTION_STOP");
         }
 
         [Fact]
         public void TheSpiderPlantsTheLibraryMines()
         {
-            var map = Load<Map_07_Archives_Old_Library>("07_Archives_Old_Library", 2, 3);
-            Assert.True(_game.WaitFor(() => true, 500));
-            Act(map, "PLANT_MINES");
+            var map = _game.Load<Map_07_Archives_Old_Library>("07_Archives_Old_Library", 2, 3);
+            _game.Act(map, "PLANT_MINES");
             Assert.Equal(2, _game.Run(() => InteractivesComponent.Instance.InteractiveObjects.Select(o => o.Actor).OfType<Spider>().Single().Mines.Count));
         }
 
         [Fact]
         public void TheToadSeesTheHeroAndTheManagementStartsAgain()
         {
-            var map = Load<Map_10_Management>("10_Management", 7, 8);
+            var map = _game.Load<Map_10_Management>("10_Management", 7, 8);
             Assert.True(_game.WaitFor(() => map.CustomEvents["ON_DETECT"].Test(), 10000), "the toad spots the hero");
             Assert.True(_game.WaitFor(() => LevelComponent.Instance.CurrentMap.CustomMap != map
                 && InteractivesComponent.Instance.GetHero(true) is Hero hero && hero.TileX == 2 && hero.TileY == 2, 10000));
@@ -66,18 +52,18 @@ namespace Game.Tests
         [Fact]
         public void TheSocketMacroNoLongerFreezesTheSecurityBossLevel()
         {
-            var map = Load<Map_dlc1_03_Security_Boss>("dlc1_03_Security_Boss", 3, 3);
+            var map = _game.Load<Map_dlc1_03_Security_Boss>("dlc1_03_Security_Boss", 3, 3);
             Assert.Null(_game.Run(() => LevelComponent.Instance.CurrentMap.Macros.FindFirstChildrenInteraction(i => i is FreezeGameAll)));
-            Act(map, "RESET_BOSS");
+            _game.Act(map, "RESET_BOSS");
         }
 
         [Fact]
         public void TheBuildingIsDamnedOnlyWhileAwakening()
         {
             _game.Run(() => { PersistenceManager.Instance.VariablePersistenceManager.SetVariable("Building", "normal"); return 0; });
-            Load<Map_dlc1_02_Chapman_game_Wakeup>("dlc1_02_Chapman_game_Wakeup", 3, 3);
+            _game.Load<Map_dlc1_02_Chapman_game_Wakeup>("dlc1_02_Chapman_game_Wakeup", 3, 3);
             Assert.Equal("damned", _game.Run(() => PersistenceManager.Instance.VariablePersistenceManager.GetVarString("Building")));
-            Load<Map_08_Garden_River>("08_Garden_River", 3, 3);
+            _game.Load<Map_08_Garden_River>("08_Garden_River", 3, 3);
             Assert.Equal("normal", _game.Run(() => PersistenceManager.Instance.VariablePersistenceManager.GetVarString("Building")));
             Assert.Equal(0.2f, _game.Run(() => ((SoundFx)SoundMusicComponent.Instance.GetSound("Flies noise")).MaxVolume));
         }
@@ -85,7 +71,7 @@ namespace Game.Tests
         [Fact]
         public void ScriptsAreMendedByTheirMaps()
         {
-            Load<Map_05_Office_Door_E>("05_Office_Door_E", 3, 3);
+            _game.Load<Map_05_Office_Door_E>("05_Office_Door_E", 3, 3);
             Assert.Equal(game.interactive.InteractiveObject.SolidForObject, _game.Run(() =>
                 ((ActorChangeSolid)LevelComponent.Instance.CurrentMap.Macros.FindFirstChildrenInteraction(i => i is ActorChangeSolid)).Solid));
         }

@@ -3,7 +3,6 @@ using System.Linq;
 using game.actor;
 using game.component;
 using game.interaction.action.actor;
-using game.interaction.action.advanced;
 using game.level;
 using game.level.custo;
 using game.persistence;
@@ -21,30 +20,22 @@ namespace Game.Tests
 
         public CustomMapTests(GameFixture game) => _game = game;
 
-        private T Load<T>(string level, int x, int y) where T : CustomMap
-        {
-            _game.LoadLevel(level, x, y);
-            return _game.Run(() => (T)LevelComponent.Instance.CurrentMap.CustomMap);
-        }
-
-        private static void Act(CustomMap map, string id) => map.CustomActions[id](new JavaAction { Id = id }, null);
-
         [Fact]
         public void ElevatorShowsAndSelectsTheFloorOfTheVariable()
         {
             _game.Run(() => { PersistenceManager.Instance.VariablePersistenceManager.SetVariable("FLOOR", "5"); return 0; });
-            var map = Load<Map_elevator>("elevator", 5, 3);
+            var map = _game.Load<Map_elevator>("elevator", 5, 3);
 
+            _game.Act(map, "DISPLAY_PANEL");
             var (five, zero, selected) = _game.Run(() =>
             {
-                Act(map, "DISPLAY_PANEL");
                 return (
                 InteractivesComponent.Instance.GetInteractiveObject("number_5").Visible,
                 InteractivesComponent.Instance.GetInteractiveObject("number_0").Visible,
                 InteractivesComponent.Instance.InteractiveObjects.Select(i => i.Actor).OfType<ElevatorButton>().Single(b => b.Selected).Id);
             });
             Assert.True(_game.WaitFor(() => !InteractivesComponent.Instance.GetHero().Enabled, 5000), "the panel is shown");
-            _game.Run(() => { Act(map, "HIDE_PANEL"); return 0; });
+            _game.Act(map, "HIDE_PANEL");
             Assert.True(_game.WaitFor(() => InteractivesComponent.Instance.GetHero().Enabled, 5000), "the panel is hidden");
             Assert.True(five);
             Assert.False(zero);
@@ -54,7 +45,7 @@ namespace Game.Tests
         [Fact]
         public void UnderwaterAirTimerHurtsTheHeroOutOfTheAirPocketOnly()
         {
-            var map = Load<Map_02_Water_Hall>("02_Water_Hall", 2, 2);
+            var map = _game.Load<Map_02_Water_Hall>("02_Water_Hall", 2, 2);
 
             var (outOfAir, inAir) = _game.Run(() =>
             {
@@ -75,7 +66,7 @@ namespace Game.Tests
         [Fact]
         public void InnerElevatorConditionsAnswerRopeUntilTheLadder()
         {
-            var map = Load<Map_00_Inner_Elevator>("00_Inner_Elevator", 8, 17);
+            var map = _game.Load<Map_00_Inner_Elevator>("00_Inner_Elevator", 8, 17);
 
             var (rope, ladder) = _game.Run(() => (map.CustomConditions["ON_ROPE"](null, null), map.CustomConditions["ON_LADDER"](null, null)));
             Assert.True(rope);
@@ -87,7 +78,7 @@ namespace Game.Tests
         [Fact]
         public void CursedMirrorReflectsTheDevilUntilItIsReset()
         {
-            var map = Load<Map_05_Office_Bathroom>("05_Office_Bathroom", 4, 7);
+            var map = _game.Load<Map_05_Office_Bathroom>("05_Office_Bathroom", 4, 7);
 
             string Reflection() => _game.Run(() =>
             {
@@ -97,14 +88,14 @@ namespace Game.Tests
                 return mirror.ParentGrid.SpriteList.OfType<AnimatedOrientedSprite>().Single(s => !(s is Actor)).TexturePack.Id.Replace(hero.TexturePack.Id, "hero");
             });
             Assert.StartsWith("hero_devil_", Reflection());
-            _game.Run(() => { Act(map, "RESET_MIRROR_CURSED"); return 0; });
+            _game.Act(map, "RESET_MIRROR_CURSED");
             Assert.Equal("hero", Reflection());
         }
 
         [Fact]
         public void ArtGalleryBringsSpaderToTheDoor()
         {
-            Load<Map_09_Art_Gallery>("09_Art_Gallery", 4, 64);
+            _game.Load<Map_09_Art_Gallery>("09_Art_Gallery", 4, 64);
 
             var y = _game.Run(() => ((PositionAction)InteractivesComponent.Instance.GetInteractiveObject("spader_trig")
                 .FindFirstChildrenInteraction(i => i is PositionAction)).Y);
@@ -114,7 +105,7 @@ namespace Game.Tests
         [Fact]
         public void SecurityBossLaysItsBloodSplatOnTheGroundDetailsFromItsFirstFrame()
         {
-            Load<Map_dlc1_03_Security_Boss>("dlc1_03_Security_Boss", 7, 5);
+            _game.Load<Map_dlc1_03_Security_Boss>("dlc1_03_Security_Boss", 7, 5);
 
             var ground = _game.Run(() => InteractivesComponent.Instance.GetInteractiveObject("boss").Actor.ParentLayer.GroundDetailsGrid);
             Assert.True(_game.WaitFor(() => ground.SpriteList.OfType<AnimatedOrientedSprite>().Any(), 5000));
@@ -123,7 +114,7 @@ namespace Game.Tests
         [Fact]
         public void InnerElevatorDeathOnTheRopeRunsTheRopeBranch()
         {
-            Load<Map_00_Inner_Elevator>("00_Inner_Elevator", 8, 17);
+            _game.Load<Map_00_Inner_Elevator>("00_Inner_Elevator", 8, 17);
 
             var hero = _game.Run(() => InteractivesComponent.Instance.GetHero(true));
             _game.Run(() => hero.Alive = false);
@@ -136,8 +127,8 @@ namespace Game.Tests
         public void ElevatorCorvoCodeAfterThreeBellsTakesTheHeroToTheDevilsOffice()
         {
             _game.Run(() => { PersistenceManager.Instance.VariablePersistenceManager.SetVariable("corvo_code", "1357"); return 0; });
-            var map = Load<Map_elevator>("elevator", 5, 3);
-            _game.Run(() => { Act(map, "DISPLAY_PANEL"); return 0; });
+            var map = _game.Load<Map_elevator>("elevator", 5, 3);
+            _game.Act(map, "DISPLAY_PANEL");
             Assert.True(_game.WaitFor(() => !InteractivesComponent.Instance.GetHero().Enabled, 5000), "the panel is shown");
 
             _game.Run(() =>

@@ -70,6 +70,20 @@ namespace Game.Tests
             Run(() => { game.ui.UiComponent.Instance.UnfreezeGame(); return 0; });
         }
 
+        /// <summary>Loads a level as <see cref="LoadLevel"/> does and gives its custom map.</summary>
+        public T Load<T>(string level, int x, int y) where T : game.level.custo.CustomMap
+        {
+            LoadLevel(level, x, y);
+            return Run(() => (T)game.level.LevelComponent.Instance.CurrentMap.CustomMap);
+        }
+
+        /// <summary>Runs a custom action of the map as the level's advanced_java_action of that id does, the hero activating it.</summary>
+        public void Act(game.level.custo.CustomMap map, string id) => Run(() =>
+        {
+            map.CustomActions[id](new game.interaction.action.advanced.JavaAction { Id = id }, game.component.InteractivesComponent.Instance.GetHero(true));
+            return 0;
+        });
+
         public bool WaitFor(Func<bool> condition, int milliseconds)
         {
             for (var end = DateTime.UtcNow.AddMilliseconds(milliseconds); DateTime.UtcNow < end; Thread.Sleep(50))
@@ -96,7 +110,7 @@ namespace Game.Tests
             {
                 var ui = Game.Components.OfType<UiComponent>().FirstOrDefault();
                 var shown = StartScreens.FirstOrDefault(t => ui != null && ui.CurrentUiComponentInstanceOf(t));
-                if (shown != null && _fixture.Screens.LastOrDefault() != shown) _fixture.Screens.Add(shown);
+                if (shown != null && !_fixture.Screens.Contains(typeof(StartMenu)) && _fixture.Screens.LastOrDefault() != shown) _fixture.Screens.Add(shown);
                 while (_fixture._work.TryDequeue(out var work)) work();
             }
         }

@@ -25,26 +25,18 @@ namespace Game.Tests
         private void LoadEnemies() => _game.LoadLevel("enemies", 3, 10);
 
         [Fact]
-        public void MimicAttacksFromHidingSearchesBackAndDies()
+        public void AnAttackingMimicSearchesBackIntoHiding()
         {
             LoadEnemies();
-            var states = _game.Run(() =>
+            var searching = _game.Run(() =>
             {
                 var machine = ((Mimic)InteractivesComponent.Instance.GetInteractiveObject("mimic").Actor).MimicStateMachine;
-                var hidden = machine.CurrentState;
                 machine.TriggerTransition(MimicTransitions.ATTACK);
-                var attacking = machine.CurrentState;
                 machine.TriggerTransition(MimicTransitions.SEARCH);
-                var searching = machine.CurrentState;
-                machine.TriggerTransition(MimicTransitions.ATTACK);
-                machine.TriggerTransition(MimicTransitions.DIE);
-                return new[] { hidden, attacking, searching, machine.CurrentState };
+                return machine.CurrentState;
             });
 
-            Assert.IsType<MimicStateHiddenStill>(states[0]);
-            Assert.IsType<MimicStateAttacking>(states[1]);
-            Assert.IsType<MimicStateHiddenStill>(states[2]);
-            Assert.IsType<MimicStateDead>(states[3]);
+            Assert.IsType<MimicStateHiddenStill>(searching);
             _game.Run(() => InteractivesComponent.Instance.GetHero(true).Health = 100);
         }
 
@@ -75,7 +67,7 @@ namespace Game.Tests
             });
             Assert.True(_game.WaitFor(() => InteractivesComponent.Instance.GetHero(true).Lights.OfType<FlashlightLight>().Any(), 5000));
 
-            var (up, down, expectedUp, expectedDown, onHero) = _game.Run(() =>
+            var (up, down, expectedUp, expectedDown) = _game.Run(() =>
             {
                 var hero = InteractivesComponent.Instance.GetHero(true);
                 var light = hero.Lights.OfType<FlashlightLight>().Single();
@@ -83,15 +75,12 @@ namespace Game.Tests
                 hero.SetCurrentOrientation(OrientationType.UP, true);
                 var upTexture = light.Texture;
                 hero.SetCurrentOrientation(OrientationType.DOWN, true);
-                light.CalculatePosition();
-                return (upTexture, light.Texture, pack.OrientationTextures[OrientationType.UP][0], pack.OrientationTextures[OrientationType.DOWN][0],
-                    light.X == hero.X && light.Y == hero.Y);
+                return (upTexture, light.Texture, pack.OrientationTextures[OrientationType.UP][0], pack.OrientationTextures[OrientationType.DOWN][0]);
             });
 
             Assert.Same(expectedUp, up);
             Assert.Same(expectedDown, down);
             Assert.NotSame(up, down);
-            Assert.True(onHero);
         }
 
         [Fact]

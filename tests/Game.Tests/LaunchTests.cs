@@ -1,10 +1,19 @@
+using System.IO;
+using System.Threading;
+using game.component;
+using game.ui;
 using game.util;
 using Xunit;
 
 namespace Game.Tests
 {
+    [Collection("game")]
     public class LaunchTests
     {
+        private readonly GameFixture _game;
+
+        public LaunchTests(GameFixture game) => _game = game;
+
         [Fact]
         public void SwitchesAreParsedAsMonogameProgramReadsThem()
         {
@@ -18,6 +27,25 @@ namespace Game.Tests
             Assert.False(arguments.GetBoolParam("vsync", true));
             Assert.True(arguments.HasParam("ddebug"));
             Assert.False(arguments.HasParam("nosteam"));
+        }
+
+        [Fact]
+        public void TheLevelSwitchOpensTheLevelOnceOnItsTileWhenTheSplashScreenCloses()
+        {
+            int Loads() => File.ReadAllText("logs/game.log").Split("Done loading level room_two").Length;
+            var before = Loads();
+            // what MonogameProgram sets for -level room_two -x 3 -y 4; the splash screen closes into the start action of Game
+            _game.Run(() =>
+            {
+                (game.Game.LevelToOpen, game.Game.LevelX, game.Game.LevelY) = ("room_two", 3, 4);
+                return UiComponent.Instance.ShowSplashScreen();
+            });
+            Assert.True(_game.WaitFor(() => InteractivesComponent.Instance.Enabled && InteractivesComponent.Instance.GetHero(true) is { TileX: 3, TileY: 4 }
+                && !UiComponent.Instance.CurrentUiComponentInstanceOf(typeof(SplashScreen)) && Loads() > before, 20000));
+            // and no other load follows (the splash screen's timer is 2 s)
+            Thread.Sleep(3000);
+            Assert.Equal(before + 1, Loads());
+            _game.Run(() => game.Game.LevelToOpen = null);
         }
     }
 }

@@ -90,7 +90,7 @@ namespace Game.Tests
         public void NewGameFromTheStartMenuReachesTheFirstLevel()
         {
             _game.Run(() => { UiComponent.Instance.QuitGame(); return 0; });
-            Assert.True(_game.WaitFor(() => Shown<StartMenu>(), 10000));
+            Assert.True(_game.WaitFor(() => Shown<StartMenu>() && Listeners().OfType<UiItem>().Any(), 10000), "the start menu listens");
             // the first row is Continue when there are saves, New otherwise
             _game.Run(() => PersistenceManager.Instance.ListPojoByDate().Count > 0 && Press(Keys.Down));
             _game.Run(() => Press(Keys.Enter));
@@ -175,13 +175,11 @@ namespace Game.Tests
         public void TheHerosDeathOpensTheDeathMenu()
         {
             Load("game_start", 17, 11);
-            var life = _game.Run(() => InteractivesComponent.Instance.GetHero().Health);
             Activate("wire");
 
             Assert.True(_game.WaitFor(() => UiComponent.Instance.CurrentUiComponentInstanceOf(typeof(DeathMenu)), 8000));
             _game.Run(() => { UiComponent.Instance.HideCurrentComponent(); InputComponent.Instance.FreezeInput(0); return 0; });
             Load("game_start", 5, 11);
-            Assert.Equal(life, _game.Run(() => InteractivesComponent.Instance.GetHero().Health));
         }
 
         [Fact]

@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Reflection;
 using game.actor;
 using game.component;
 using game.fsm.core;
@@ -86,18 +87,20 @@ namespace Game.Tests
             Assert.True(new[] { "actor_checks=True", "being_checks=True", "behaviour_checks=True", "container_checks=True",
                 "item_checks=True", "light_checks=True", "IS_DLC1=True" }.SequenceEqual(groups), string.Join("\n", groups));
 
-            // the media stage unlocked a tape and watched a cutscene of the extras lists, the flow stage gave the UI back,
-            // the effects stage switched chromatic, heat and water on
-            var (watched, ui, effects) = _game.Run(() =>
+            // the media stage unlocked a tape and watched a cutscene of the extras lists
+            Assert.Equal(2, _game.Run(() => CutsceneComponent.Instance.WatchedVideos.Intersect(new[] { "Tape_03", "cutscene_01" }).Count()));
+
+            // the flow stage's blocks of the UI, then the effects stage's chromatic, heat and water, each resolved in turn
+            bool Resolve(Predicate<Interaction> action) => _game.Run(() =>
             {
-                var events = LevelComponent.Instance.CurrentMap.MapEvents;
-                return (CutsceneComponent.Instance.WatchedVideos.Intersect(new[] { "Tape_03", "cutscene_01" }).Count(), InputComponent.Instance.HandleActionUi,
-                    new Predicate<Interaction>[] { i => i is GlitchChromatic { Value: true }, i => i is Heat { Value: true }, i => i is Water { Value: true } }
-                        .All(on => events.FindFirstChildrenInteraction(on) != null));
+                ((InteractionAction)LevelComponent.Instance.CurrentMap.MapEvents.FindFirstChildrenInteraction(action)).Resolve(null, null);
+                return InputComponent.Instance.HandleActionUi;
             });
-            Assert.Equal(2, watched);
-            Assert.True(ui, "the UI is given back");
-            Assert.True(effects, "chromatic, heat and water are switched on");
+            Assert.False(Resolve(i => i is BlockUi { Value: false }), "the UI is blocked");
+            Assert.True(Resolve(i => i is BlockUi { Value: true }), "the UI is given back");
+            var shown = new Predicate<Interaction>[] { i => i is GlitchChromatic { Value: true }, i => i is Heat { Value: true }, i => i is Water { Value: true } }
+                .Select(on => { Resolve(on); return _game.Run(() => typeof(SceneComponent).GetField("_effect", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(SceneComponent.Instance).ToString()); });
+            Assert.Equal(new[] { "Chromatic", "Heat", "Water" }, shown);
         }
 
         [Fact]

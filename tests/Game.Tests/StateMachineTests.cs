@@ -11,7 +11,7 @@ namespace Game.Tests
         public StateMachineTests(GameFixture game) => _game = game;
 
         [Fact]
-        public void RevilLaughsAfterAStabThenIdles()
+        public void RevilLaughsThenIdles()
         {
             var (laughing, idle) = _game.Run(() =>
             {
