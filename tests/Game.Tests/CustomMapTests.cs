@@ -133,20 +133,30 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void ElevatorCorvoCodeAfterThreeBellsTakesTheHeroToTheDevilsOffice()
+        public void TheCorvoCodeReadInGameStartTakesTheElevatorDownToTheDevilsOffice()
         {
-            _game.Run(() => { PersistenceManager.Instance.VariablePersistenceManager.SetVariable("corvo_code", "1357"); return 0; });
-            var map = Load<Map_elevator>("elevator", 5, 3);
+            Load<Map_game_start>("game_start", 8, 12);
+            var hero = _game.Run(() => InteractivesComponent.Instance.GetHero());
+            _game.Run(() => { hero.ActivateObject(InteractivesComponent.Instance.GetInteractiveObject("elevator_call")); return 0; });
+            Assert.True(_game.WaitFor(() => UiComponent.Instance.CurrentUiComponentInstanceOf(typeof(SubtitleDialog)), 5000), "the call panel is read");
+            var code = _game.Run(() => ((SubtitleDialog)UiComponent.Instance.NextUiItem).TextBitmapText.Text).Where(char.IsDigit).ToArray();
+            _game.Run(() => { ((SubtitleDialog)UiComponent.Instance.NextUiItem).HandleAction(); return 0; });
+
+            _game.Run(() => { hero.ActivateObject(InteractivesComponent.Instance.GetInteractiveObject("door_elevator")); return 0; });
+            Assert.True(_game.WaitFor(() => LevelComponent.Instance.CurrentMap.Name == "elevator" && InteractivesComponent.Instance.GetHero(true).Enabled, 20000), "the door leads to the elevator");
+            var map = _game.Run(() => (Map_elevator)LevelComponent.Instance.CurrentMap.CustomMap);
             _game.Run(() => { Act(map, "DISPLAY_PANEL"); return 0; });
             Assert.True(_game.WaitFor(() => !InteractivesComponent.Instance.GetHero().Enabled, 5000), "the panel is shown");
 
             _game.Run(() =>
             {
-                foreach (var id in new[] { "bell", "bell", "bell", "1", "3", "5", "7" })
+                foreach (var id in new[] { "bell", "bell", "bell" }.Concat(code.Select(c => c.ToString())))
                     map.OnButtonActivated((ElevatorButton)InteractivesComponent.Instance.GetInteractiveObject("button_" + id).Actor);
                 return 0;
             });
-            Assert.True(_game.WaitFor(() => LevelComponent.Instance.CurrentMap.Name == "02_Water_Office" && InteractivesComponent.Instance.GetHero(true).Enabled, 20000), "macro_secret_corvo");
+            // in the office once its fade is over: a fade listener left behind would hold back the next elevator panel
+            Assert.True(_game.WaitFor(() => LevelComponent.Instance.CurrentMap.Name == "02_Water_Office" && InteractivesComponent.Instance.GetHero(true).Enabled
+                && !ScreenFaderComponent.Instance.HasFadeListener(), 20000), "macro_secret_corvo");
         }
     }
 }

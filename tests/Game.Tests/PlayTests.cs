@@ -256,17 +256,21 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void AGlowstickIsPutDownWhileSwimmingAndSwimmingEndsOffThePool()
+        public void TheHeroSwimsInThePoolPicksUpHisGlowstickThereAndWalksOut()
         {
             Load("game_start", 15, 5);
-            Activate("pool");
             var hero = _game.Run(() => InteractivesComponent.Instance.GetHero());
             _game.Run(() => { hero.ChangeEquipItem((EquipItem)Inventory.ChangeItem("glowstick", 1)); return 0; });
             _game.WaitFor(() => hero.GlowstickLight != null, 5000);
-            _game.Run(() => { hero.PutGlowstickOnTheFloor(); return 0; });
+            Assert.True(_game.WaitFor(() => hero.Swimming || Press(Keys.E), 5000), "the pool edge starts swimming");
 
+            Walk(GameAction.WalkDownAction, () => hero.TileY == 3 && hero.Swimming);
+            _game.Run(() => { hero.PutGlowstickOnTheFloor(); return 0; });
             Assert.True(_game.WaitFor(() => Inventory.GetItemCount("glowstick") == 0 && hero.Swimming, 5000), "the glowstick is put down");
-            Assert.True(_game.WaitFor(() => { hero.ReceiveAction(GameAction.WalkUpAction); return !hero.Swimming; }, 5000), "off the pool");
+            Assert.True(_game.WaitFor(() => Inventory.GetItemCount("glowstick") == 1 || Press(Keys.E), 5000), "the glowstick is picked up");
+
+            Walk(GameAction.WalkLeftAction, () => !hero.Swimming);
+            Assert.True(_game.Run(() => hero.TileX) < 13, "swimming ends on land");
         }
     }
 }
