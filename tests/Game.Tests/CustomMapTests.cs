@@ -2,12 +2,14 @@ using System.IO;
 using System.Linq;
 using game.actor;
 using game.component;
+using game.input;
 using game.interaction.action.actor;
 using game.level;
 using game.level.custo;
 using game.persistence;
 using game.sprite;
 using game.ui;
+using Microsoft.Xna.Framework.Input;
 using Xunit;
 
 namespace Game.Tests
@@ -40,6 +42,19 @@ namespace Game.Tests
             Assert.True(five);
             Assert.False(zero);
             Assert.Equal("button_5", selected);
+        }
+
+        [Fact]
+        public void ReturnOnThePanelPressesTheFloorsButtonWithNoArrowFirst()
+        {
+            _game.Run(() => { PersistenceManager.Instance.VariablePersistenceManager.SetVariable("FLOOR", "5"); return 0; });
+            var map = _game.Load<Map_elevator>("elevator", 5, 3);
+            _game.Act(map, "DISPLAY_PANEL");
+            Assert.True(_game.WaitFor(() => map.Inputable, 5000), "the panel listens");
+
+            _game.Run(() => { map.KeyPressed(new KeyEvent { Key = Keys.Enter, Pressed = true }); return 0; });
+            Assert.True(_game.WaitFor(() => LevelComponent.Instance.CurrentMap.Name == "05_Office_Bathroom" && InteractivesComponent.Instance.GetHero(true).Enabled
+                && !ScreenFaderComponent.Instance.HasFadeListener(), 20000), "button_5 leads to the bathroom");
         }
 
         [Fact]

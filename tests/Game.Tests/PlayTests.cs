@@ -226,23 +226,6 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void AGlowstickOnTheFloorIsPickedBackUp()
-        {
-            Load("game_start", 5, 11);
-            var id = _game.Run(() =>
-            {
-                var hero = InteractivesComponent.Instance.GetHero();
-                return new GlowstickOnTheFloor(hero.GetGlowstickOnTheFloorGrid(), (int)hero.X, (int)hero.Y, GlowstickLight.GLOWSTICK_COLOR_BLUE).Id;
-            });
-            Assert.True(_game.WaitFor(() =>
-            {
-                InteractivesComponent.Instance.GetHero().ReceiveAction(GameAction.ActivateObjectAction);
-                return Inventory.GetItemCount("glowstick") == 1;
-            }, 5000));
-            Assert.False(_game.Run(() => InteractivesComponent.Instance.GetInteractiveObject(id)?.Enabled ?? false));
-        }
-
-        [Fact]
         public void AHealthItemEatenRestoresLifeAndIsUsedUp()
         {
             Load("game_start", 5, 11);
@@ -263,18 +246,23 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void TheHeroSwimsInThePoolPicksUpHisGlowstickThereAndWalksOut()
+        public void TheHeroSwimsOnceInThePoolPicksUpHisGlowstickThereAndWalksOut()
         {
-            Load("game_start", 15, 5);
+            Load("game_start", 15, 6);
             var hero = _game.Run(() => InteractivesComponent.Instance.GetHero());
             _game.Run(() => { hero.ChangeEquipItem((EquipItem)Inventory.ChangeItem("glowstick", 1)); return 0; });
             _game.WaitFor(() => hero.GlowstickLight != null, 5000);
-            Assert.True(_game.WaitFor(() => hero.Swimming || Press(Keys.E), 5000), "the pool edge starts swimming");
 
-            Walk(GameAction.WalkDownAction, () => hero.TileY == 3 && hero.Swimming);
+            // walked in, he swims on each row of the water
+            var swum = new HashSet<int>();
+            Walk(GameAction.WalkDownAction, () => (hero.Swimming && swum.Add(hero.TileY) && false) || hero.TileY == 2);
+            Assert.Subset(swum, new HashSet<int> { 2, 3, 4 });
+            Assert.True(_game.Run(() => hero.Swimming));
+
             _game.Run(() => { hero.PutGlowstickOnTheFloor(); return 0; });
             Assert.True(_game.WaitFor(() => Inventory.GetItemCount("glowstick") == 0 && hero.Swimming, 5000), "the glowstick is put down");
             Assert.True(_game.WaitFor(() => Inventory.GetItemCount("glowstick") == 1 || Press(Keys.E), 5000), "the glowstick is picked up");
+            Assert.False(_game.Run(() => InteractivesComponent.Instance.InteractiveObjects.Any(o => o.Enabled && o.Id.StartsWith("glowstick"))), "none is left on the floor");
 
             Walk(GameAction.WalkLeftAction, () => !hero.Swimming);
             Assert.True(_game.Run(() => hero.TileX) < 13, "swimming ends on land");

@@ -328,7 +328,7 @@ public class Map_elevator : CustomMap, IActionListener, IAllInputListener
         if (currentFloorButton != null)
         {
             currentFloorButton.SetSelected(true, false);
-            _selectedIndex = _buttonList.IndexOf(currentFloorButton);
+            SetSelectedButtonIndex(_buttonList.IndexOf(currentFloorButton));
         }
     }
 
