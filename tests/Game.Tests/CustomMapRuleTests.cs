@@ -43,7 +43,14 @@ namespace Game.Tests
         [Fact]
         public void TheToadSeesTheHeroAndTheManagementStartsAgain()
         {
-            var map = _game.Load<Map_10_Management>("10_Management", 7, 8);
+            // loaded out of the toad's sight, where the level starts again, then brought in front of it
+            var map = _game.Load<Map_10_Management>("10_Management", 2, 2);
+            _game.Run(() =>
+            {
+                var toad = InteractivesComponent.Instance.GetInteractiveObject("toad").Actor;
+                InteractivesComponent.Instance.GetHero(true).SetPosition(toad.X, toad.Y + 32, true);
+                return 0;
+            });
             Assert.True(_game.WaitFor(() => map.CustomEvents["ON_DETECT"].Test(), 10000), "the toad spots the hero");
             Assert.True(_game.WaitFor(() => LevelComponent.Instance.CurrentMap.CustomMap != map
                 && InteractivesComponent.Instance.GetHero(true) is Hero hero && hero.TileX == 2 && hero.TileY == 2, 10000));
@@ -52,9 +59,8 @@ namespace Game.Tests
         [Fact]
         public void TheSocketMacroNoLongerFreezesTheSecurityBossLevel()
         {
-            var map = _game.Load<Map_dlc1_03_Security_Boss>("dlc1_03_Security_Boss", 3, 3);
+            _game.Load<Map_dlc1_03_Security_Boss>("dlc1_03_Security_Boss", 3, 3);
             Assert.Null(_game.Run(() => LevelComponent.Instance.CurrentMap.Macros.FindFirstChildrenInteraction(i => i is FreezeGameAll)));
-            _game.Act(map, "RESET_BOSS");
         }
 
         [Fact]

@@ -100,7 +100,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void RevilStabReachesTheHeroBesideHimAndTakesItsDamageFromHisLife()
+        public void RevilStabReachesTheHeroBesideHimTakesItsDamageFromHisLifeThenRevilLaughsAndIdles()
         {
             var revil = Load<Revil>("revil");
             _game.Run(() =>
@@ -112,8 +112,12 @@ namespace Game.Tests
             });
 
             bool stabbed = _game.WaitFor(() => InteractivesComponent.Instance.GetHero(true).Health <= 100 - 8, 15000);
+            bool laughs = _game.WaitFor(() => revil.RevilStateMachine.CurrentState is RevilStateLaughing, 5000);
             RestoreHero();
+            bool idles = _game.WaitFor(() => revil.RevilStateMachine.CurrentState is RevilStateIdle, 5000);
             Assert.True(stabbed);
+            Assert.True(laughs, "the stab ends in a laugh");
+            Assert.True(idles, "the laugh ends");
         }
 
         [Fact]

@@ -111,7 +111,8 @@ namespace Game.Tests
                 var ui = Game.Components.OfType<UiComponent>().FirstOrDefault();
                 var shown = StartScreens.FirstOrDefault(t => ui != null && ui.CurrentUiComponentInstanceOf(t));
                 if (shown != null && !_fixture.Screens.Contains(typeof(StartMenu)) && _fixture.Screens.LastOrDefault() != shown) _fixture.Screens.Add(shown);
-                while (_fixture._work.TryDequeue(out var work)) work();
+                // only what was queued before this update: work queued meanwhile waits a frame
+                for (var queued = _fixture._work.Count; queued > 0 && _fixture._work.TryDequeue(out var work); queued--) work();
             }
         }
     }

@@ -59,7 +59,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void TheLastRowDated1972LoadsTheGlitchCorridorAndTheGamePlaysOn()
+        public void TheLastRowLoadsTheGlitchCorridorAndTheGamePlaysOn()
         {
             // the row shows once a save exists
             _game.LoadLevel("game_start", 10, 10);

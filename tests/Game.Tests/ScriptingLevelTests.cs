@@ -66,7 +66,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void StagesLeaveEveryConditionGroupOfTheLeverTrue()
+        public void StagesLeaveEveryConditionGroupOfTheLeverTrueWatchTheExtrasVideosBlockTheUiAndSwitchTheEffectsOn()
         {
             Load();
             var groups = _game.Run(() =>
@@ -101,6 +101,7 @@ namespace Game.Tests
             var shown = new Predicate<Interaction>[] { i => i is GlitchChromatic { Value: true }, i => i is Heat { Value: true }, i => i is Water { Value: true } }
                 .Select(on => { Resolve(on); return _game.Run(() => typeof(SceneComponent).GetField("_effect", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(SceneComponent.Instance).ToString()); });
             Assert.Equal(new[] { "Chromatic", "Heat", "Water" }, shown);
+            Resolve(i => i is Water { Value: false });
         }
 
         [Fact]
