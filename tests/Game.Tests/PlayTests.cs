@@ -253,15 +253,16 @@ namespace Game.Tests
             _game.Run(() => { hero.ChangeEquipItem((EquipItem)Inventory.ChangeItem("glowstick", 1)); return 0; });
             _game.WaitFor(() => hero.GlowstickLight != null, 5000);
 
-            // walked in, he swims on each row of the water
+            // walked in, he swims on each row down to the middle of the water (the last steps may carry him a little further)
             var swum = new HashSet<int>();
-            Walk(GameAction.WalkDownAction, () => (hero.Swimming && swum.Add(hero.TileY) && false) || hero.TileY == 2);
-            Assert.Subset(swum, new HashSet<int> { 2, 3, 4 });
+            Walk(GameAction.WalkDownAction, () => (hero.Swimming && swum.Add(hero.TileY) && false) || hero.TileY == 3);
+            Assert.Subset(swum, new HashSet<int> { 3, 4 });
             Assert.True(_game.Run(() => hero.Swimming));
 
             _game.Run(() => { hero.PutGlowstickOnTheFloor(); return 0; });
             Assert.True(_game.WaitFor(() => Inventory.GetItemCount("glowstick") == 0 && hero.Swimming, 5000), "the glowstick is put down");
             Assert.True(_game.WaitFor(() => Inventory.GetItemCount("glowstick") == 1 || Press(Keys.E), 5000), "the glowstick is picked up");
+            Assert.True(_game.WaitFor(() => hero.Swimming, 5000), "he swims on once it is picked up");
             Assert.False(_game.Run(() => InteractivesComponent.Instance.InteractiveObjects.Any(o => o.Enabled && o.Id.StartsWith("glowstick"))), "none is left on the floor");
 
             Walk(GameAction.WalkLeftAction, () => !hero.Swimming);
