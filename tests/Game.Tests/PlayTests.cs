@@ -255,7 +255,11 @@ namespace Game.Tests
 
             // walked in, he swims on each row down to the middle of the water (the last steps may carry him a little further)
             var swum = new HashSet<int>();
-            Walk(GameAction.WalkDownAction, () => (hero.Swimming && swum.Add(hero.TileY) && false) || hero.TileY == 3);
+            Walk(GameAction.WalkDownAction, () =>
+            {
+                if (hero.Swimming) swum.Add(hero.TileY);
+                return hero.TileY == 3;
+            });
             Assert.Subset(swum, new HashSet<int> { 3, 4 });
             Assert.True(_game.Run(() => hero.Swimming));
 
