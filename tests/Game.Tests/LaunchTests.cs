@@ -1,6 +1,6 @@
 using System.IO;
-using System.Threading;
 using game.component;
+using game.timer;
 using game.ui;
 using game.util;
 using Xunit;
@@ -42,8 +42,9 @@ namespace Game.Tests
             });
             Assert.True(_game.WaitFor(() => InteractivesComponent.Instance.Enabled && InteractivesComponent.Instance.GetHero(true) is { TileX: 3, TileY: 4 }
                 && !UiComponent.Instance.CurrentUiComponentInstanceOf(typeof(SplashScreen)) && Loads() > before, 20000));
-            // and no other load follows (the splash screen's timer is 2 s)
-            Thread.Sleep(3000);
+            // and no other load follows while more game time passes than the splash screen's timer (2 s)
+            var timer = _game.Run(() => TimerComponent.Instance.AddTimedCallback(3000, 1, false, true, null));
+            Assert.True(_game.WaitFor(() => timer.Done, 20000));
             Assert.Equal(before + 1, Loads());
             _game.Run(() => game.Game.LevelToOpen = null);
         }
