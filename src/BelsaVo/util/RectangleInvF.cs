@@ -238,7 +238,7 @@ namespace game.util
 		public static bool Intersects(RectangleInvF rect1, RectangleInvF rect2)
 		    {
 			return rect1.Left <= rect2.Right && rect2.Left <= rect1.Right &&
-				rect1.Bottom <= rect2.Top && rect2.Bottom <= rect1.Top;
+				rect1._bottom <= rect2._top && rect2._bottom <= rect1._top;
 		    }
 		
 		// checks if rectangle1 fully contains rectangle2
