@@ -31,6 +31,7 @@ namespace game.ai
             { return pathfinder.Reset(); }));
 
         private int _threadCount;
+        private readonly object _threadCountLock = new object();
 
         private static readonly Lazy<PathFinderComponent> Lazy = new Lazy<PathFinderComponent>(()=> new PathFinderComponent());
 
@@ -65,7 +66,10 @@ namespace game.ai
                         {
                             pathAction.PreviousTilePosition.X = actor.TileX;
                             pathAction.PreviousTilePosition.Y = actor.TileY;
-                            _threadCount++;
+                            lock (_threadCountLock)
+                            {
+                                _threadCount++;
+                            }
                             Logger.Debug(
                                 "Computing path START for {0} from [{1}:{2}] to [{3}:{4}] (thread {5}/{6})",
                                 pathAction.ActorId,
@@ -75,7 +79,13 @@ namespace game.ai
                             Action action = () =>
                             {
                                 pathAction.Start();
-                                _threadCount--;
+                                lock (_threadCountLock)
+                                {
+                                    if (_threadCount > 0)
+                                    {
+                                        _threadCount--;
+                                    }
+                                }
                                 Logger.Debug("Computing path action  #{1} DONE for {0}",
                                     pathAction.ActorId, pathAction.Id);
                             };
@@ -192,7 +202,10 @@ namespace game.ai
                 _pathActions.Clear();
             }
 
-            _threadCount = 0;
+            lock (_threadCountLock)
+            {
+                _threadCount = 0;
+            }
         }
 
         public PathFindingAction AddTargetActor(Actor actor, Actor targetActor, IPathListener pathListener)
