@@ -40,7 +40,7 @@ namespace game.interaction.action.vector
 				}
 
 				var moveVector = new AngleMoveVector(direction, Speed * 0.001f, Duration);
-                moveVector.SlowFactor = SlowFactor > 0 ? SlowFactor / 1000 : 0;
+                moveVector.SlowFactor = SlowFactor > 0 ? SlowFactor / 1000f : 0;
 
 				io.Actor.MoveVectors.Add(moveVector);
 				base.Resolve(activator, activated);
