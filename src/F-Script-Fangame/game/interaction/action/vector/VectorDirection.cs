@@ -29,7 +29,7 @@ namespace game.interaction.action.vector
 			if (io != null)
 			{
 				var moveVector = new game.physic.WalkActionMoveVector(GameAction.ActionTypeMap[Action], Speed / 1000.0f, Duration);
-				moveVector.SlowFactor = SlowFactor > 0 ? SlowFactor / 1000 : 0;
+				moveVector.SlowFactor = SlowFactor > 0 ? SlowFactor / 1000.0f : 0;
 
 				io.Actor.MoveVectors.Add(moveVector);
 				base.Resolve(activator, activated);
