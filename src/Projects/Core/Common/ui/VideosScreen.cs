@@ -491,6 +491,11 @@ namespace game.ui
                 indexItem = 0;
             }
 
+            if (_items.Count == 0)
+            {
+                return;
+            }
+
             PlayItem(_items[indexItem]);
         }
 
