@@ -120,6 +120,7 @@ namespace game.level
         private readonly List<InteractiveObject> _interactives = new List<InteractiveObject>();
         private readonly List<LabelAction> _labelGotoActions = new List<LabelAction>();
         private readonly List<InteractionGroup> _groups = new List<InteractionGroup>();
+        private readonly HashSet<Xmlnode> _nodesWithoutContainer = new HashSet<Xmlnode>();
 
         private readonly HashSet<String> _soundsToPreload = new HashSet<String>();
         private readonly String _levelName;
@@ -242,6 +243,10 @@ namespace game.level
                             evnt.ImportData( node );
                             _currentInteractionContainer.AddInteraction( evnt );
                             _currentInteractionContainer = evnt;
+                        }
+                        else
+                        {
+                            _nodesWithoutContainer.Add( node );
                         }
                         return;
                     }
@@ -762,6 +767,10 @@ namespace game.level
                             _currentInteractionContainer.AddInteraction( interactionElement );
                             _currentInteractionContainer = interactionElement;
                         }
+                        else
+                        {
+                            _nodesWithoutContainer.Add( node );
+                        }
                         return;
                     }
 
@@ -773,6 +782,10 @@ namespace game.level
                             interactionElement.ImportData( node );
                             _currentInteractionContainer.AddInteraction( interactionElement );
                             _currentInteractionContainer = interactionElement;
+                        }
+                        else
+                        {
+                            _nodesWithoutContainer.Add( node );
                         }
                         return;
                     }
@@ -791,6 +804,7 @@ namespace game.level
                             behaviour.ImportData( node );
                             _currentInteractionContainer.AddInteraction( behaviour );
                         }
+                        _nodesWithoutContainer.Add( node );
                         return;
                     }
 
@@ -829,6 +843,10 @@ namespace game.level
                             _currentInteractionContainer.AddInteraction( condition );
                             _currentInteractionContainer = condition;
                         }
+                        else
+                        {
+                            _nodesWithoutContainer.Add( node );
+                        }
                         return;
                     }
 
@@ -865,6 +883,7 @@ namespace game.level
                         else
                         {
                             Logger.Warn( "Error while parsing an action ( not implemented ) : {0} - {1}", actionType, interactionAction);
+                            _nodesWithoutContainer.Add( node );
                         }
                         return;
                     }
@@ -901,7 +920,7 @@ namespace game.level
                      Macro == node.Name ||
                      Group == node.Name)
             {
-                if (_currentInteractionContainer != null)
+                if (!_nodesWithoutContainer.Remove( node ) && _currentInteractionContainer != null)
                 {
                     _currentInteractionContainer = _currentInteractionContainer.ParentContainer;
                 }
