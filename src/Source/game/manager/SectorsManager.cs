@@ -119,6 +119,11 @@ namespace game.manager
                     continue;
                 }
 
+                if (comparedZones.ParentActor != null && !comparedZones.ParentActor.Enabled)
+                {
+                    continue;
+                }
+
                 if (!Zones.IsZonesOccupiedTilesCollide(
                         zones,
                         offsetTileX, offsetTileY,
@@ -156,6 +161,11 @@ namespace game.manager
                     }
 
                     if (zones.ParentActor != null && !zones.ParentActor.Enabled)
+                    {
+                        continue;
+                    }
+
+                    if (comparedZone.ParentActor != null && !comparedZone.ParentActor.Enabled)
                     {
                         continue;
                     }
