@@ -69,7 +69,7 @@ namespace game.pool {
 
 		private void Extend(String logId = null, String logReason = null) {
 			lock (_syncLock) {
-				var newSize = (int)(_locked.Length * 1.5f);
+				var newSize = Math.Max((int)(_locked.Length * 1.5f), _locked.Length + 1);
 				Logger.Warn("Expanding array {2} from size {0} to size {1}", _locked.Length.ToString(), newSize.ToString(), Id);
 
 				T[] temp = this._objects;
@@ -129,7 +129,7 @@ namespace game.pool {
 				for (var i = 0; i < objects.Count; i++) {
 					var objet = objects[i];
 					if (objet != null) {
-						_GiveBack(objet, i, logId, logReason);
+						_GiveBack(objet, Array.IndexOf(_locked, objet), logId, logReason);
 					}
 				}
 			}
