@@ -102,8 +102,8 @@ namespace game.sprite
                 x = (_texture.X + _uvOffset) / _texture.TextureAtlas.Width;
                 xRight = (_texture.X - _uvOffset + _texture.Width) / _texture.TextureAtlas.Width;
 
-                yTop = (_texture.Y - _uvOffset) / _texture.TextureAtlas.Height;
-                y = (_texture.Y + _uvOffset + _texture.Height) / _texture.TextureAtlas.Height;
+                yTop = (_texture.Y + _uvOffset) / _texture.TextureAtlas.Height;
+                y = (_texture.Y - _uvOffset + _texture.Height) / _texture.TextureAtlas.Height;
             }
             _vertex1.TextureCoordinate = new Vector2(_reverseX ? xRight : x, _reverseY ? yTop : y);
             _vertex2.TextureCoordinate = new Vector2(_reverseX ? x : xRight, _reverseY ? yTop : y);
