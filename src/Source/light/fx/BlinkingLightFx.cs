@@ -38,7 +38,7 @@ namespace game.light
         
         public override void Update(int elapsedMilliseconds)
         {
-            if (On)
+            if (On && _blinks != null)
             {
                 _elapsedTime += elapsedMilliseconds;
                 if (_elapsedTime >= _timeBetweenFrame)
@@ -96,7 +96,7 @@ namespace game.light
         {
             base.ImportAttributes(node);
             string stringBlinks = node.GetAttribute("blinks", null);
-            if (stringBlinks.Length > 0)
+            if (!string.IsNullOrEmpty(stringBlinks))
             {
                 string[] tmp = stringBlinks.Split('-');
                 _blinks = new bool[tmp.Length];
