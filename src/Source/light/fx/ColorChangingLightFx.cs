@@ -228,10 +228,10 @@ namespace game.light
                     else
                     {
                         var toColor = Light.Color;
-                        toColor.R += (byte) _currentIncrRed;
-                        toColor.G += (byte) _currentIncrGreen;
-                        toColor.B += (byte) _currentIncrBlue;
-                        toColor.A += (byte) _currentIncrAlpha;
+                        toColor.R = (byte) (toColor.R + (int) _currentIncrRed);
+                        toColor.G = (byte) (toColor.G + (int) _currentIncrGreen);
+                        toColor.B = (byte) (toColor.B + (int) _currentIncrBlue);
+                        toColor.A = (byte) (toColor.A + (int) _currentIncrAlpha);
                         Light.ForceColor(toColor);
                         Light.UpdateQuadColor();
                     }
