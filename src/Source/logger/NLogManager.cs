@@ -49,7 +49,7 @@ namespace game.logger
             get
             {
                 _testLogger ??= LManager.GetLogger(typeof(NLogManager).Name);
-                return _testLogger.IsTraceEnabled;
+                return !_testLogger.IsFatalEnabled;
             }
         }
 
@@ -175,6 +175,10 @@ namespace game.logger
                 var rules = LManager.Configuration.LoggingRules;
                 foreach (var rule in rules)
                 {
+                    for (int i = LogLevel.Trace.Ordinal; i < level.Ordinal; i++)
+                    {
+                        rule.DisableLoggingForLevel(LogLevel.FromOrdinal(i));
+                    }
                     for (int i = level.Ordinal; i <= LogLevel.Fatal.Ordinal; i++)
                     {
                         rule.EnableLoggingForLevel(LogLevel.FromOrdinal(i));
