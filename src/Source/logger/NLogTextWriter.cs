@@ -9,6 +9,7 @@ namespace game.logger
         private readonly LogLevel _logLevel;
         private readonly NLog.Logger _logger;
         private Encoding _encoding;
+        private readonly StringBuilder _buffer = new StringBuilder();
 
         public NLogTextWriter(LogLevel logLevel)
         {
@@ -18,7 +19,21 @@ namespace game.logger
 
         public override void WriteLine(string text)
         {
-            _logger.Log(_logLevel, text);
+            _logger.Log(_logLevel, _buffer.ToString() + text);
+            _buffer.Clear();
+        }
+
+        public override void Write(char value)
+        {
+            if (value == '\n')
+            {
+                _logger.Log(_logLevel, _buffer.ToString().TrimEnd('\r'));
+                _buffer.Clear();
+            }
+            else
+            {
+                _buffer.Append(value);
+            }
         }
 
         public override Encoding Encoding
