@@ -350,7 +350,7 @@ public class InGameMenu : UiItem
     {
         if (_buttons.Count > 0)
         {
-            if (_indexSelectedButton != 0)
+            if (_indexSelectedButton > 0)
             {
                 _indexSelectedButton--;
             }
