@@ -448,7 +448,7 @@ namespace Microsoft.Xna.Framework.Input {
 
         public void PreviousButton() {
             if (_buttons.Count > 0) {
-                if (_indexSelectedButton != 0) {
+                if (_indexSelectedButton > 0) {
                     _indexSelectedButton--;
                 }
                 else {
