@@ -339,6 +339,8 @@ public class BitmapText : UiItem
 	{
 		string previousText = this._text;
 
+		this._charTexturesMap.Clear();
+
 		//解析其他文件的纹理参考,如果提供了纹理引用，则将其替换为一个特殊字符，该字符被引用到hashmap中的一个textureAtlas条目对象
 		while (previousText.Contains("{") && previousText.Contains("}"))
 		{
@@ -722,6 +724,13 @@ public class BitmapText : UiItem
 		//在渲染之前，重置所有顶点和纹理坐标，并重新计算它们
 		this.Quads.Clear();
 
+		for (int i = 0; i < this._bitmapCharsShadow.Count; i++)
+		{
+			PoolBitmapChar.GiveBack(this._bitmapCharsShadow[i]);
+		}
+
+		this._bitmapCharsShadow.Clear();
+
 		//如果字体有阴影，需要检查字母阴影
 		//我们需要在主字符之前渲染它们，以保持适当的顺序
 		if (this._shadowed)
@@ -926,7 +935,7 @@ public class BitmapText : UiItem
 				charLines.Add(charLine);
 
 				charLine = new List<BitmapChar>();
-				currentLine++;
+				currentLine = bitmapCharLastOnLine.LineIndex;
 			}
 
 			charLine.Add(bitmapCharLastOnLine);
@@ -952,7 +961,7 @@ public class BitmapText : UiItem
 
 		set
 		{
-			this._previousX = this.X;
+			if (!this.PositionChanged) this._previousX = this.X;
 			base.X = value;
 		}
 	}
@@ -964,7 +973,7 @@ public class BitmapText : UiItem
 
 		set
 		{
-			this._previousY = this.Y;
+			if (!this.PositionChanged) this._previousY = this.Y;
 			base.Y = value;
 		}
 	}
