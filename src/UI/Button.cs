@@ -68,6 +68,11 @@ public abstract class Button : UiItem
 
 	public virtual void OnMousePressed()
 	{
+		if (!this._down && this._repeat)
+		{
+			this.OnUse();
+		}
+
 		this._down = true;
 	}
 
