@@ -207,7 +207,7 @@ namespace game.ui
                         } else if (InputComponent.KEY_INTERACT.IsTriggeredFor(e) || Microsoft.Xna.Framework.Input.Keys.Enter == e.Key)
                         {
                             if (_closeButton.IsMouseOver()) _closeButton.OnUse();
-                            else _menuItems[_itemIndex].Load();
+                            else if (_itemIndex >= 0 && _itemIndex < _menuItems.Count) _menuItems[_itemIndex].Load();
                             e.Consumed = true;
                         }
                     }
@@ -231,7 +231,7 @@ namespace game.ui
                         } else if (InputComponent.BUTTON_UI_SELECT.IsTriggeredFor(gamepadEvent))
                         {
                             if (_closeButton.IsMouseOver()) _closeButton.OnUse();
-                            else _menuItems[_itemIndex].Load();
+                            else if (_itemIndex >= 0 && _itemIndex < _menuItems.Count) _menuItems[_itemIndex].Load();
                         } else if (InputComponent.BUTTON_UI_BACK.IsTriggeredFor(gamepadEvent))
                         {
                             _closeButton.OnUse();
