@@ -21,6 +21,7 @@ namespace game.util
 			string replace)
 		    {
 			int place = source.IndexOf(find, StringComparison.Ordinal);
+			if ( place < 0 ) return source;
 			string result = source.Remove(place, find.Length).Insert(place, replace);
 			return result;
 		    }
@@ -32,6 +33,7 @@ namespace game.util
 			string replace)
 		    {
 			int place = source.LastIndexOf(find, StringComparison.Ordinal);
+			if ( place < 0 ) return source;
 			string result = source.Remove(place, find.Length).Insert(place, replace);
 			return result;
 		    }
