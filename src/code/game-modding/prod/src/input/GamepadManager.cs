@@ -100,9 +100,10 @@ namespace game.input
         {
             _directionStrength = 0;
 
+            int previousGamepadIndex = _gamepadIndex;
             UpdateState();
 
-            if (_gamepadIndex == -1)
+            if (_gamepadIndex == -1 && previousGamepadIndex == -1)
             {
                 return;
             }
@@ -249,6 +250,11 @@ namespace game.input
             {
                 _rumbleRemainingTime = 0;
                 _rumbleStrength = 0;
+            }
+
+            if (_gamepadIndex == -1)
+            {
+                return;
             }
 
             GamePadCapabilities capabilities = Microsoft.Xna.Framework.Input.GamePad.GetCapabilities(_gamepadIndex);
