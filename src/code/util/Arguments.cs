@@ -117,7 +117,7 @@ namespace game.util
         {
             try
             {
-                return (Convert.ToSingle(this[param], CultureInfo.InvariantCulture));
+                return (this[param] == null ? defaultValue : Convert.ToSingle(this[param], CultureInfo.InvariantCulture));
             }
             catch
             {
@@ -129,7 +129,7 @@ namespace game.util
         {
             try
             {
-                return (Convert.ToInt32(this[param]));
+                return (this[param] == null ? defaultValue : Convert.ToInt32(this[param]));
             }
             catch
             {
