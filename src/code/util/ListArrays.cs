@@ -126,7 +126,7 @@ namespace game.util
 
         protected override void ExpandArray()
         {
-            var newLength = (int) (_data.Length * IncrementSizeFactor);
+            var newLength = Math.Max(_data.Length + 1, (int) (_data.Length * IncrementSizeFactor));
             Logger.Debug("Expanding array {2} from size {0} to size {1}", _data.Length.ToString(), newLength.ToString(),
                 Id);
             _dataSwap = _data;
@@ -226,7 +226,7 @@ namespace game.util
 
         protected override void ExpandArray()
         {
-            var newLength = (int) (_data1.Length * IncrementSizeFactor);
+            var newLength = Math.Max(_data1.Length + 1, (int) (_data1.Length * IncrementSizeFactor));
             Logger.Warn("Expanding array {2} from size {0} to size {1}", _data1.Length.ToString(), newLength.ToString(),
                 Id);
             _dataSwap = _data1;
@@ -433,7 +433,7 @@ namespace game.util
 
         protected override void ExpandArray()
         {
-            var newLength = (int) (_data.Length * IncrementSizeFactor);
+            var newLength = Math.Max(_data.Length + 1, (int) (_data.Length * IncrementSizeFactor));
             Logger.Debug("Expanding array {2} from size {0} to size {1}", _data.Length.ToString(), newLength.ToString(),
                 Id);
             _dataSwap = _data;
@@ -575,7 +575,7 @@ namespace game.util
 
         protected override void ExpandArray()
         {
-            var newLength = (int) (_data1.Length * IncrementSizeFactor);
+            var newLength = Math.Max(_data1.Length + 1, (int) (_data1.Length * IncrementSizeFactor));
             Logger.Warn("Expanding array {2} from size {0} to size {1}", _data1.Length.ToString(), newLength.ToString(),
                 Id);
             _data1Swap = _data1;
