@@ -107,9 +107,9 @@ namespace game.video
 
             Logger.Debug("Loading slideshow atlases textures ...");
 
-            slideshow.Slides.Select(slide => slide.TextureAtlas).Distinct().ToList().ForEach(atlas => atlas.Texture = TextureManager.Instance.LoadTexture(atlas));
+            slideshow.Slides.Select(slide => slide.TextureAtlas).Where(atlas => atlas != null).Distinct().ToList().ForEach(atlas => atlas.Texture = TextureManager.Instance.LoadTexture(atlas));
 
-            slideshow.Slides.Select(slide => slide.Texture).Distinct().ToList().ForEach(texture => texture.ComputeUVs());
+            slideshow.Slides.Select(slide => slide.Texture).Where(texture => texture != null).Distinct().ToList().ForEach(texture => texture.ComputeUVs());
 
             Logger.Debug("Loaded slideshow atlases textures");
 
