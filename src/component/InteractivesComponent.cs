@@ -315,6 +315,7 @@ namespace game.component
             TileLayerComponent.Instance.GetTileGridSet(heroGridSet).NeedCullingUpdate = true;
 
             // on init calls
+            if (heroExisting)
             foreach (var interaction in hero.InteractiveObject.Events.Interactions)
             {
                 if (interaction is OnInit)
