@@ -154,7 +154,7 @@ public class TextureManager
                 foreach (var textures in textureMapByAnimName.Values)
                 {
                     textures.Sort(comparison);
-                    _animatedTextureMap[textures[0].Name] = textures.ToArray();
+                    _animatedTextureMap[textures[0].Name.Substring(0, textures[0].Name.LastIndexOf(SUFFIX_FRAME, StringComparison.Ordinal)) + SUFFIX_FRAME1] = textures.ToArray();
                 }
             }
 
