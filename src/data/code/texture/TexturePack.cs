@@ -180,7 +180,10 @@ public class TexturePack
                                    "down" == orientation;
 
                 textureName = textureName.Substring(0, textureName.LastIndexOf("_", StringComparison.Ordinal));
-                textureName = textureName.Substring(0, textureName.LastIndexOf("_", StringComparison.Ordinal));
+                if (split[split.Length - 1].StartsWith("frame"))
+                {
+                    textureName = textureName.Substring(0, textureName.LastIndexOf("_", StringComparison.Ordinal));
+                }
             }
             catch (Exception e)
             {
