@@ -116,7 +116,7 @@ public class TexturePackLibrary : Dictionary<string, TexturePack>
                 Logger.Debug("- adding texture pack with parameters : {0}", list);
                 array = list.ToArray();
                 var texturePack = new TexturePack(string.Format(key, array), useOrientation, textures);
-                this[key] = texturePack;
+                this[string.Format(key, array)] = texturePack;
                 texturePacks.Add(texturePack);
             }
         }
@@ -143,7 +143,7 @@ public class TexturePackLibrary : Dictionary<string, TexturePack>
                 array = list.ToArray();
                 var texturePack = new TexturePack(string.Format(key, array), useOrientation, stride, firstTexture,
                     secondTexture);
-                this[key] = texturePack;
+                this[string.Format(key, array)] = texturePack;
                 texturePacks.Add(texturePack);
             }
         }
