@@ -220,6 +220,8 @@ namespace game.video
                     _requestStop = false;
                     Logger.Debug(" > Video Stop requested");
                     _videoPlayer.Stop();
+                    TimerComponent.Instance.OnlyImportant = false;
+                    _videoState = VideoState.PLAYING;
                 }
                 else if (_requestPause)
                 {
@@ -227,6 +229,7 @@ namespace game.video
                     Logger.Debug(" > Video Resume requested");
                     _videoPlayer.Resume();
                     TimerComponent.Instance.OnlyImportant = false;
+                    _videoState = VideoState.PLAYING;
                 }
             }
             else if (_videoState == VideoState.FINISHED)
