@@ -33,6 +33,7 @@ namespace game.fsm.behaviour
         public override bool OnUpdate(int elapsedMilliseconds)
         {
             timer += elapsedMilliseconds + timerWalkTarget;
+            timerWalkTarget = 0;
             if (CheckTimeout())
             {
                 return false;
