@@ -263,10 +263,20 @@ namespace game.fsm.core
             if (result)
             {
                 AddState(stateToPut);
+                if (defaultState == stateToReplace)
+                {
+                    defaultState = stateToPut;
+                }
+                if (currentState == stateToReplace)
+                {
+                    stateToReplace.SetActive(false, null);
+                    currentState = stateToPut;
+                    currentState.SetActive(true, null);
+                }
                 foreach (IState state in States)
                 {
                     Dictionary<ITransition, IState> transitions = state.Transitions;
-                    foreach (ITransition transition in transitions.Keys)
+                    foreach (ITransition transition in new List<ITransition>(transitions.Keys))
                     {
                         if (transitions[transition] == stateToReplace)
                         {
