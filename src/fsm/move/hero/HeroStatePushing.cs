@@ -68,7 +68,13 @@ namespace game.fsm.move.hero
                 }
                 else
                 {
-                    pushedActor = Parent.PushedActor;
+                    Actor currentActor = Parent.PushedActor;
+                    if (pushedActor != null && currentActor != pushedActor && pushFlag)
+                    {
+                        pushFlag = false;
+                        pushedActor.InteractiveObject.OnPushEnd(Parent);
+                    }
+                    pushedActor = currentActor;
                     if (pushedActor != null)
                     {
                         UpdatePushActorEvent();
