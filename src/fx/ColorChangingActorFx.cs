@@ -172,6 +172,11 @@ public class ColorChangingActorFx : LoopActorFx
                     _sourceColor = direction ? _color2 : _color1;
                     _targetColor = direction ? _color1 : _color2;
 
+                    if (!backAndForth && loopCount + 1 != loop)
+                    {
+                        Actor.Color = _sourceColor;
+                    }
+
                     Actor.UpdateQuadColor();
 
                     if (!smooth)
