@@ -110,8 +110,8 @@ namespace game.fx
                         if (backAndForth)
                         {
                             // RESET to target
-                            _currentIncrX = (direction ? _offset1X : _offset2X) - _totalIncrX;
-                            _currentIncrY = (direction ? _offset1Y : _offset2Y) - _totalIncrY;
+                            _currentIncrX = (direction ? _offset1X : _offset2X) - (_totalIncrX - _currentIncrX);
+                            _currentIncrY = (direction ? _offset1Y : _offset2Y) - (_totalIncrY - _currentIncrY);
 
                             _totalIncrX = direction ? _offset1X : _offset2X;
                             _totalIncrY = direction ? _offset1Y : _offset2Y;
