@@ -110,8 +110,8 @@ public class PulsingActorFx : LoopActorFx
                     if (backAndForth)
                     {
                         // RESET to target
-                        _currentIncrWidth = (direction ? _offset1Width : _offset2Width) - _totalIncrWidth;
-                        _currentIncrHeight = (direction ? _offset1Height : _offset2Height) - _totalIncrHeight;
+                        _currentIncrWidth = (direction ? _offset1Width : _offset2Width) - (_totalIncrWidth - _currentIncrWidth);
+                        _currentIncrHeight = (direction ? _offset1Height : _offset2Height) - (_totalIncrHeight - _currentIncrHeight);
 
                         _totalIncrWidth = direction ? _offset1Width : _offset2Width;
                         _totalIncrHeight = direction ? _offset1Height : _offset2Height;
