@@ -96,6 +96,7 @@ namespace game.actor.printer
                         {
                             // we cannot find available location, so we kill
                             hero.Kill(Parent, true);
+                            found = true;
                         }
                         break;
                 }
