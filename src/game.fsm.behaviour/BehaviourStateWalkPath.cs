@@ -158,8 +158,8 @@ public class BehaviourStateWalkPath : BehaviourStateWalkBase
             var coords = nextMove.Split(',');
             if (coords[0].Contains("+") || coords[1].Contains("+"))
             {
-                var x = int.Parse(coords[0]);
-                var y = int.Parse(coords[1]);
+                var x = int.Parse(coords[0].TrimEnd('+'));
+                var y = int.Parse(coords[1].TrimEnd('+'));
                 StateMachine.TargetBeing = null;
                 stateWalkTarget.SetTargetPosition(x, y);
                 StateMachine.TriggerTransition(BehaviourTransitions.TARGET);
