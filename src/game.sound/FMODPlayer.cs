@@ -71,8 +71,11 @@ namespace game.sound;
     private UpdatableCallback       _fadeInCallbackMusicChannel2;
     private UpdatableCallback       _fadeOutCallbackMusicChannel2;
     private UpdatableCallback       _playedCallbackMusicChannel2;
+    private UpdatableCallback       _chainedCallbackMusicChannel1;
+    private UpdatableCallback       _chainedCallbackMusicChannel2;
     private Sound _soundMusic1;
     private Sound _soundMusic2;
+    private bool _skipMusicIntro;
 
     #endregion
 
@@ -338,9 +341,12 @@ namespace game.sound;
                             {
                                 // remove the played sound
                                 Logger.Trace("Removing sound after playback {0}", channelName);
-                                _playingSounds.Remove(channelName);
-                                _playingSoundChannels.Remove(channelName);
-                                _playingSoundsSprite.Remove(channelName);
+                                if (_playingSoundChannels.TryGetValue(channelName, out Channel registeredChannel) && registeredChannel.Equals(soundChannelHandle))
+                                {
+                                    _playingSounds.Remove(channelName);
+                                    _playingSoundChannels.Remove(channelName);
+                                    _playingSoundsSprite.Remove(channelName);
+                                }
                                 if (finishedCallback != null)
                                 {
                                     finishedCallback();
@@ -875,6 +881,14 @@ namespace game.sound;
                         channel.Loops = 0;
                         MusicFinishedCallback musicFinishedCallback = new(channel, () => Play(musicPlay, finishedCallback), true);
                         TimerComponent.Instance.AddUpdatableCallback(musicFinishedCallback);
+                        if (SoundMusicComponent.CHANNEL_MUSIC_1 == channelName)
+                        {
+                            _chainedCallbackMusicChannel1 = musicFinishedCallback;
+                        }
+                        else if (SoundMusicComponent.CHANNEL_MUSIC_2 == channelName)
+                        {
+                            _chainedCallbackMusicChannel2 = musicFinishedCallback;
+                        }
                     }
                     else
                     {
@@ -923,6 +937,19 @@ namespace game.sound;
         }
     }
 
+    private Channel? PlayWithoutIntro(MusicPlay musicPlay, Action finishedCallback)
+    {
+        _skipMusicIntro = true;
+        try
+        {
+            return Play(musicPlay, finishedCallback);
+        }
+        finally
+        {
+            _skipMusicIntro = false;
+        }
+    }
+
     /**
      * Play the music
      * return the sound player
@@ -944,7 +971,7 @@ namespace game.sound;
             }
 
             Channel playingChannel;
-            if (music.HasIntro)
+            if (music.HasIntro && !_skipMusicIntro)
             {
                 // Load the intro music
                 string intro = Path.Combine(music.ForcedPath == null ? "music" : music.ForcedPath, music.FileIntroName);
@@ -963,6 +990,9 @@ namespace game.sound;
                 // play intro music only once
                 sound.Loops = 1;
                 playingChannel = sound.Play(_channelGroupMusic, true);
+                playingChannel.Loops = 0;
+                MusicFinishedCallback introFinishedCallback = new(playingChannel, () => PlayWithoutIntro(musicPlay, finishedCallback), true);
+                TimerComponent.Instance.AddUpdatableCallback(introFinishedCallback);
 
                 // register the music and intro channel
                 if (SoundMusicComponent.CHANNEL_MUSIC_1 == musicPlay.Channel)
@@ -972,6 +1002,7 @@ namespace game.sound;
                     _soundChannelMusicChannel1 = playingChannel;
 
                     // chain the music play
+                    _playedCallbackMusicChannel1 = introFinishedCallback;
                 } 
                 else if (SoundMusicComponent.CHANNEL_MUSIC_2 == musicPlay.Channel)
                 {
@@ -979,8 +1010,8 @@ namespace game.sound;
                     _soundMusic2 = sound;
                     _soundChannelMusicChannel2 = playingChannel;
                     // chain the music play
+                    _playedCallbackMusicChannel2 = introFinishedCallback;
                 }
-                ChainMusic(musicPlay, finishedCallback);
             }
             else
             {
@@ -1171,6 +1202,11 @@ namespace game.sound;
                 Logger.Trace("- A running played callback is currently running on the channel {0} - killing it", channel);
                 _playedCallbackMusicChannel1.Done = true;
             }
+            if (_chainedCallbackMusicChannel1 != null && !_chainedCallbackMusicChannel1.Done)
+            {
+                Logger.Trace("- A running chained callback is currently running on the channel {0} - killing it", channel);
+                _chainedCallbackMusicChannel1.Done = true;
+            }
         }
         else if (SoundMusicComponent.CHANNEL_MUSIC_2 == channel)
         {
@@ -1190,6 +1226,11 @@ namespace game.sound;
             {
                 Logger.Trace("- A running played callback is currently running on the channel {0} - killing it", channel);
                 _playedCallbackMusicChannel2.Done = true;
+            }
+            if (_chainedCallbackMusicChannel2 != null && !_chainedCallbackMusicChannel2.Done)
+            {
+                Logger.Trace("- A running chained callback is currently running on the channel {0} - killing it", channel);
+                _chainedCallbackMusicChannel2.Done = true;
             }
         }
     }
