@@ -198,7 +198,14 @@ public class LoaderComponent : MonogameDrawableComponent
                 if (loadTask.Action != null)
                 {
                     Logger.Debug("Invoking load task : {0}", loadTask.Name);
-                    loadTask.Action.Invoke();
+                    try
+                    {
+                        loadTask.Action.Invoke();
+                    }
+                    catch (Exception e)
+                    {
+                        Logger.Info("Load task {0} failed : {1}", loadTask.Name, e);
+                    }
                 }
 
                 _actionDoneCount++;
@@ -233,7 +240,14 @@ public class LoaderComponent : MonogameDrawableComponent
                 if (loadTask.Action != null)
                 {
                     Logger.Info("Invoking load task : {0}", loadTask.Name);
-                    loadTask.Action.Invoke();
+                    try
+                    {
+                        loadTask.Action.Invoke();
+                    }
+                    catch (Exception e)
+                    {
+                        Logger.Info("Load task {0} failed : {1}", loadTask.Name, e);
+                    }
                 }
 
                 _textureDoneCount++;
