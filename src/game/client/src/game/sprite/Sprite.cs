@@ -128,7 +128,7 @@ public class Sprite : Quad
     {
         if (Texture != null)
         {
-            UseTexture(Texture);
+            _needQuadTextureUpdate = true;
         }
     }
 
