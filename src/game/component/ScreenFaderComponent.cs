@@ -120,10 +120,10 @@ namespace game.component
                     }
 
                     float percent = ((float)_fadeSpentTimer) / _fadeTimer;
-                    r += (byte)((_targetScreenColor.R - _initialScreenColor.R) * percent);
-                    g += (byte)((_targetScreenColor.G - _initialScreenColor.G) * percent);
-                    b += (byte)((_targetScreenColor.B - _initialScreenColor.B) * percent);
-                    a += (byte)((_targetScreenColor.A - _initialScreenColor.A) * percent);
+                    r = (byte)(r + (int)((_targetScreenColor.R - _initialScreenColor.R) * percent));
+                    g = (byte)(g + (int)((_targetScreenColor.G - _initialScreenColor.G) * percent));
+                    b = (byte)(b + (int)((_targetScreenColor.B - _initialScreenColor.B) * percent));
+                    a = (byte)(a + (int)((_targetScreenColor.A - _initialScreenColor.A) * percent));
                 }
 
                 _previousScreenColor = _screenColor;
