@@ -166,7 +166,7 @@ namespace game.fsm.behaviour
 				_backFromBlockedCount = 0;
 			}
 
-			_timeoutIfBlocked = previousState is BehaviourStateWalkAround || !(_backFromBlockedCount < 0);
+			_timeoutIfBlocked = previousState is BehaviourStateWalkAround || _backFromBlockedCount > 0;
 			_lastTimeCheckedPath = _timeWaitCheckedPath;
 
 			return base.OnEntry(previousState);
