@@ -964,6 +964,7 @@ namespace game.input
          if (freeze)
          {
             _inputable2 = !freeze; // immediate
+            _timeBeforeInputable2 = int.MaxValue;
          }
          else
          {
