@@ -43,6 +43,8 @@ public class BehaviourChangeToInput : InteractionAction
                 being.Behaviour = newBehaviour;
             }
         }
+
+        base.Resolve(activator, activated);
     }
 
     public override void ImportFromXmlAttributes(Xmlnode node)
