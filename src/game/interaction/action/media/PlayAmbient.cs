@@ -78,6 +78,7 @@ public class PlayAmbient : InteractionAction
             catch (Exception e)
             {
                 Logger.Error(e, "Error while trying to play ambient");
+                if (Loop > 0) action.Invoke();
             }
 
             if (Loop <= 0) action.Invoke();
