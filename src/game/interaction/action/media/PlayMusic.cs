@@ -60,6 +60,7 @@ public class PlayMusic : InteractionAction
             catch (Exception e)
             {
                 Logger.Error(e, "Error while trying to play music");
+                if (!Loop) action.Invoke();
             }
 
             if (Loop) action.Invoke();
