@@ -58,6 +58,7 @@ public class PlayMusicChain : InteractionAction
             catch (Exception e)
             {
                 Logger.Error(e, "Error while trying to play music");
+                if (!Loop) action.Invoke();
             }
 
             if (Loop) action.Invoke();
