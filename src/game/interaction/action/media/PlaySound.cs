@@ -54,6 +54,7 @@ public class PlaySound : InteractionAction
                         catch (Exception e)
                         {
                             Logger.Error(e, "Error while trying to play sound");
+                            if (Loop > 0) action.Invoke();
                         }
                 }
                 else
