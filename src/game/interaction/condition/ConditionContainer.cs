@@ -49,7 +49,7 @@ namespace game.interaction.condition {
 
         protected void Sort() {
             var elseCondition = GetElseCondition();
-            if (Interactions.IndexOf(elseCondition) != Interactions.Count - 1) {
+            if (elseCondition != null && Interactions.IndexOf(elseCondition) != Interactions.Count - 1) {
                 Interactions.Remove(elseCondition);
                 Interactions.Add(elseCondition);
             }
