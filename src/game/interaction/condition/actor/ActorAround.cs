@@ -38,7 +38,7 @@ namespace game.interaction.condition.actor
 				{
 					if (Math.Abs(activatedtileX - activatorTileX) <= this.x)
 					{
-						result = activatedtileY == activatorTileY;
+						result = activatedtileY == activatorTileY || (activatedtileX == activatorTileX && Math.Abs(activatedtileY - activatorTileY) <= this.y);
 					}
 					else if (Math.Abs(activatedtileY - activatorTileY) <= this.y)
 					{
