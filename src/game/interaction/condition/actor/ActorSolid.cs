@@ -7,6 +7,7 @@ namespace game.interaction.condition.actor
 	{
 		public string id;
 		public int solidFlags;
+		private bool notSolid;
 
 		public ActorSolid() : base(ConditionType.ACTOR_SOLID)
 		{
@@ -16,13 +17,14 @@ namespace game.interaction.condition.actor
 		{
 			var interactiveObject = GetInteractiveObjectForId(this.id, activator, activated);
 			
-			return interactiveObject != null && (interactiveObject.Solid & this.solidFlags) == this.solidFlags;
+			return interactiveObject != null && ((interactiveObject.Solid & this.solidFlags) == this.solidFlags) != this.notSolid;
 		}
 
 		public override void ImportFromXmlAttributes(Xmlnode node)
 		{
 			id = node.GetAttribute(Interaction.ID);
 			string value = node.GetAttribute("value", "true");
+			this.notSolid = value == "false";
 			if (value == "true" || value == "false")
 			{
 				this.solidFlags = InteractiveObject.SolidTrue;
