@@ -52,7 +52,8 @@ namespace game.item.action {
                     });
                     return true;
                 }
-            } else if (mapUseItemEvent != null) {
+            }
+            if (mapUseItemEvent != null) {
                 UiComponent.Instance.HideCurrentComponent();
                 TimerComponent.Instance.AddTimedCallback(1, 1, true, false, () => {
                     hero.ActorStateMachine.TriggerTransition(ActorTransitions.STOP);
