@@ -464,6 +464,13 @@ namespace game.level
             catch (Exception e)
             {
                 Logger.Error(e, "Error while loading level");
+
+                // give control back so another level can be requested
+                InputComponent.Instance.FreezeInputForDialog(false);
+                InputComponent.Instance.Enabled = true;
+                UiComponent.Instance.Enabled = true;
+                TimerComponent.Instance.Enabled = true;
+                FadeAfterLoad(null, fadeAfterLoad ? 500 : 0);
             }
 
             Logger.Info("Done loading level {0} - map events will be resolved", levelId);
