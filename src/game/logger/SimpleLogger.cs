@@ -737,7 +737,7 @@ public class SimpleLogger : Logger
     {
         try
         {
-            if (SimpleLogManager.LogLevel.Ordinal > logLevel.Ordinal)
+            if (SimpleLogManager.LogLevel.Ordinal == LogLevel.OFF.Ordinal || SimpleLogManager.LogLevel.Ordinal > logLevel.Ordinal)
             {
                 return;
             }
