@@ -199,7 +199,11 @@ namespace game.manager
                 for (int i = 0; i < newCoordinates.Count; i++)
                 {
                     newCoordinates.Get(i, out int sectorX, out int sectorY);
-                    GetZones(sectorX, sectorY).Add(zones);
+                    List<Zones> list = GetZones(sectorX, sectorY);
+                    if (list != _empty)
+                    {
+                        list.Add(zones);
+                    }
                 }
 
                 SectorsManager.Instance.PoolPointList.GiveBack(previousCoordinates, keyPreviousCoordinates);
@@ -227,6 +231,8 @@ namespace game.manager
                         }
                     }
                 }
+                _zonesCoordinates.Remove(zones);
+                _zonesHashes.Remove(zones);
             }
         }
 
