@@ -60,9 +60,9 @@ namespace game.persistence
                     map.GlobalLightColor = ColorUtil.ImportColor(mapPojo.GlobalLightColor);
                     map.GlobalLightOn = mapPojo.GlobalLightOn;
 
-                    map.CameraBoundaries = new Rectangle(mapPojo.CameraBoundariesLeft, mapPojo.CameraBoundariesBottom,
+                    map.CameraBoundaries = new Rectangle(mapPojo.CameraBoundariesLeft, mapPojo.CameraBoundariesTop,
                         mapPojo.CameraBoundariesRight - mapPojo.CameraBoundariesLeft,
-                        mapPojo.CameraBoundariesTop - mapPojo.CameraBoundariesBottom);
+                        mapPojo.CameraBoundariesBottom - mapPojo.CameraBoundariesTop);
                 }
                 catch (System.Exception e)
                 {
@@ -84,6 +84,7 @@ namespace game.persistence
                                 Loop = musicPojo.Loop,
                                 Volume = musicPojo.Volume
                             };
+                            SoundMusicComponent.Instance.Play(musicPlay);
                         }
                     }
                     catch (System.Exception e)
@@ -174,7 +175,6 @@ namespace game.persistence
                     musicPojo.Channel = playingMusicPojo.Channel;
                     musicPojo.Volume = playingMusicPojo.Volume;
                     musicPojo.Loop = playingMusicPojo.Loop;
-                    mapPojo.MusicPojo1 = musicPojo;
                     if (first)
                     {
                         mapPojo.MusicPojo1 = musicPojo;
