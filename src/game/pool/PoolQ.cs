@@ -138,6 +138,7 @@ namespace game.pool
                 var o = objects[i];
                 if (o != null)
                 {
+                    _builder.Reset(o);
                     _stack.Enqueue(o);
                 }
                 else
