@@ -132,7 +132,7 @@ public class Checkbox : UiItem
 		set
 		{
 			_hover = false;
-			base.Visible = false;
+			base.Visible = value;
 		}
 		get => base.Visible;
 	}
