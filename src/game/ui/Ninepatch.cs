@@ -99,8 +99,8 @@ namespace game.ui
             // Update content item
             _contentItem.X = _ninepatchData.InsetLeft;
             _contentItem.Y = _ninepatchData.InsetBottom;
-            _contentItem.Width = Width - (_adjustToContentSize ? 0 : (_ninepatchData.InsetLeft + _ninepatchData.InsetRight));
-            _contentItem.Height = Height - (_adjustToContentSize ? 0 : (_ninepatchData.InsetTop + _ninepatchData.InsetBottom));
+            _contentItem.Width = Width - (_ninepatchData.InsetLeft + _ninepatchData.InsetRight);
+            _contentItem.Height = Height - (_ninepatchData.InsetTop + _ninepatchData.InsetBottom);
 
             base.UpdateGeometry(elapsedMilliseconds);
         }
