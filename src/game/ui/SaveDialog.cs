@@ -81,7 +81,7 @@ namespace game.ui
             var newX = (Width - _photoImage.Width) / 2;
             var currentX = _photoImage.X;
             currentX = currentX - (currentX - newX) / 10;
-            if (Math.Abs(newX - currentX) < 4)
+            if (Math.Abs(newX - currentX) < 4 || currentX == _photoImage.X)
             {
                 currentX = newX;
             }
