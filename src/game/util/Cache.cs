@@ -82,6 +82,8 @@ namespace game.util
                 if (entriesToKeep == -1)
                 {
                     Logger.Debug("Flushing cache {0} : clearing data", _id);
+                    foreach (T objRemoved in _cache.Values)
+                        actionToPerformOnRemovedItem?.Invoke(objRemoved);
                     _cache.Clear();
                     _lastTimeUsed.Clear();
                     return;
