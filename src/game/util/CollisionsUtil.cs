@@ -191,15 +191,15 @@ namespace game.util
         /// <returns>True if it collides, false otherwise</returns>
         public static bool CircleWithRect(float circleCenterX, float circleCenterY, float circleRadiusX, float circleRadiusY, float rectLeft, float rectRight, float rectTop, float rectBottom)
         {
-            Point p = Point.Zero;
+            Vector2 p = Vector2.Zero;
             bool done = false;
             if (circleCenterX > rectRight)
-                p.X = (int)rectRight;
+                p.X = rectRight;
             else if (circleCenterX < rectLeft)
-                p.X = (int)rectLeft;
+                p.X = rectLeft;
             else
             {
-                p.X = (int)circleCenterX;
+                p.X = circleCenterX;
                 done = true;
             }
             if (!done)
@@ -211,12 +211,12 @@ namespace game.util
 
             bool done2 = false;
             if (circleCenterY > rectTop)
-                p.Y = (int)rectTop;
+                p.Y = rectTop;
             else if (circleCenterY < rectBottom)
-                p.Y = (int)rectBottom;
+                p.Y = rectBottom;
             else
             {
-                p.Y = (int)circleCenterY;
+                p.Y = circleCenterY;
                 done2 = true;
             }
             if (!done2)
