@@ -25,7 +25,7 @@ namespace game.xml
                     if (stringBuilder.Length > 0)
                         stringBuilder.Append(' ');
                     stringBuilder.Append(line);
-                    if (line.EndsWith('>'))
+                    if (line.TrimEnd().EndsWith('>'))
                     {
                         string text = stringBuilder.ToString().Trim();
                         stringBuilder.Clear();
@@ -59,7 +59,7 @@ namespace game.xml
                             onEnter?.Invoke(node);
 
                             // single node
-                            if (text.EndsWith("/>"))
+                            if (text.EndsWith("/>") || text.Contains("</"))
                                 onExit?.Invoke(node);
                             else
                                 treeStack.Push(node);
