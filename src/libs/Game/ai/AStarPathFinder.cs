@@ -135,8 +135,9 @@ public class AStarPathFinder
         _mapHeight = TileLayerComponent.Instance.Height;
         _mapWidth = TileLayerComponent.Instance.Width;
 
-        var xPosOffset = 16 - _actor.Zones[0].X;
-        var yPosOffset = 16 - _actor.Zones[0].Y;
+        var hasZone = _actor.Zones.Count > 0;
+        var xPosOffset = hasZone ? 16 - _actor.Zones[0].X : 0;
+        var yPosOffset = hasZone ? 16 - _actor.Zones[0].Y : 0;
 
         _zones.Clear();
         _zones.BaseX = xPosOffset;
@@ -144,10 +145,10 @@ public class AStarPathFinder
         _zones.AddRange(_actor.Zones.Clone());
         _zones.UpdateCoordinates();
 
-        var offSouthY = 32 - _actor.Zones[0].Height - _actor.Zones[0].Y - yPosOffset;
-        var offNorthY = _actor.Zones[0].Height - _actor.Zones[0].Y - yPosOffset;
-        var offEastX = _actor.Zones[0].Width - _actor.Zones[0].X - xPosOffset;
-        var offWestX = 32 - _actor.Zones[0].Width - _actor.Zones[0].X - xPosOffset;
+        var offSouthY = hasZone ? 32 - _actor.Zones[0].Height - _actor.Zones[0].Y - yPosOffset : 0;
+        var offNorthY = hasZone ? _actor.Zones[0].Height - _actor.Zones[0].Y - yPosOffset : 0;
+        var offEastX = hasZone ? _actor.Zones[0].Width - _actor.Zones[0].X - xPosOffset : 0;
+        var offWestX = hasZone ? 32 - _actor.Zones[0].Width - _actor.Zones[0].X - xPosOffset : 0;
 
         for (var i = 0; i < _offsetZonePoints.Length; ++i)
         {
