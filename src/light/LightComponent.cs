@@ -401,7 +401,7 @@ namespace game.light;
 
             foreach (Light light in lightsToRemove)
             {
-                removed = removed && RemoveLight(light);
+                removed = RemoveLight(light) && removed;
             }
 
             return removed;
