@@ -20,7 +20,7 @@ namespace game.fx {
         }
 
         public override void Update(int elapsedMilliseconds) {
-            if (On) {
+            if (On && _blinks != null) {
                 elapsedTime += elapsedMilliseconds;
                 if (elapsedTime >= timeBetweenFrame) {
                     elapsedTime %= timeBetweenFrame;
@@ -63,7 +63,7 @@ namespace game.fx {
         public override void ImportAttributes(Xmlnode node) {
             base.ImportAttributes(node);
 
-            string blinkNode = node.GetAttribute("blinks", null);
+            string blinkNode = node.GetAttribute("blinks", "");
             if (blinkNode.Length > 0) {
                 string[] blinksStr = blinkNode.Split('-');
                 _blinks = new bool[blinksStr.Length];
