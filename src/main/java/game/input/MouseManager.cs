@@ -72,8 +72,8 @@ namespace game.input {
                         }
                     }
                 } else {
+                    me.LongPress = _longPressedLeft;
                     _longPressedLeft = false;
-                    me.LongPress = true;
 
                     bool fireSingleClick = GameTimer.TotalMilliseconds < _lastPressedTimeLeft + TIME_CLICK;
                     bool fireDoubleClick = fireSingleClick && GameTimer.TotalMilliseconds < _lastClickTimeLeft + TIME_DOUBLECLICK;
