@@ -100,7 +100,7 @@ namespace game.storage
         public bool WriteBytes(string path, byte[] data, bool compressed, string extraInfo = null)
         {
             _data[path] = compressed? CompressionHelper.Compress(data) : data;
-            return false;
+            return true;
         }
 
         public bool Delete(string path, string extraInfo = null)
