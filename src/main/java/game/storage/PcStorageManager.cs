@@ -68,15 +68,15 @@ namespace game.storage
             {
                 for (int i = 0, l = pathsToCheck.Count; i < l; i++)
                 {
-                    path = Path.Combine(SavePath, pathsToCheck[i]);
+                    path = GetPath(pathsToCheck[i]);
 
                     if (FileUtil.FileExists(path))
                     {
-                        pathsExisting.Add(path);
+                        pathsExisting.Add(pathsToCheck[i]);
                     }
                     else
                     {
-                        pathsNotExisting.Add(path);   
+                        pathsNotExisting.Add(pathsToCheck[i]);   
                     }
                 }
             }
