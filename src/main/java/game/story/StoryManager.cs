@@ -177,7 +177,7 @@ namespace game.story
 
         public string CurrentStoryId
         {
-            get => _currentStory.Id;
+            get => _currentStory?.Id;
             set
             {
                 if (value != null)
