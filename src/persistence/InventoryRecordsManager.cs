@@ -62,6 +62,10 @@ namespace game.persistence
             {
                 item = ItemManager.Instance.GetItem(itemName);
             }
+            catch (KeyNotFoundException)
+            {
+                item = null;
+            }
             catch (ArgumentException)
             {
                 item = new MiscItem(itemName, 10, 0);
@@ -95,6 +99,11 @@ namespace game.persistence
             if (item == null)
             {
                 item = InventoryRecordsManager.GenerateItem(itemName, 0);
+                if (item == null)
+                {
+                    Logger.Warn("Trying to use an item that does not exist : {0}", itemName);
+                    return null;
+                }
                 items[item.ResName] = item;
             }
 
