@@ -65,9 +65,9 @@ namespace game.persistence
             serializer.Write(Ids.Count);
             if (Ids.Count > 0)
             {
-                T entry = Entries[0];
-                bool isSerializable = entry is ISerializable;
-                bool isString = entry is string;
+                T entry = Entries.Find(e => e != null);
+                bool isSerializable = entry is ISerializable || (entry == null && typeof(ISerializable).IsAssignableFrom(typeof(T)));
+                bool isString = entry is string || (entry == null && typeof(T) == typeof(string));
 
                 if (isSerializable)
                 {
@@ -89,9 +89,9 @@ namespace game.persistence
                     serializer.Write(id);
                     if (isSerializable)
                     {
-                        string name = entry.GetType().ToString();
+                        string name = entry == null ? typeof(ISerializable).ToString() : entry.GetType().ToString();
                         serializer.Write(name);
-                        (entry as ISerializable).Export(serializer);
+                        (entry as ISerializable)?.Export(serializer);
                     }
                     else if (isString)
                     {
