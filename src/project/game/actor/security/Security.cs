@@ -148,14 +148,11 @@ public class Security : Foe
         if (noLight != _noLight)
         {
             Logger.Debug("Stopping light");
-            HeadLight.On = false;
-            BodyLight.On = false;
+            HeadLight.On = !noLight;
+            BodyLight.On = !noLight;
             _noLight = noLight;
 
-            if (_noLight)
-            {
-                UpdateLights();
-            }
+            UpdateLights();
         }
     }
 
