@@ -320,11 +320,19 @@ public class SecurityBoss : Foe
                     {
                         PlayAnimation(_packGroundEnd, false, () =>
                         {
+                            if (!_stateGround)
+                            {
+                                return;
+                            }
                             Dizzy();
                         });
                     };
                     PlayAnimation(_packGroundStart, false, () =>
                     {
+                        if (!_stateGround)
+                        {
+                            return;
+                        }
                         SetTexturePack(_packGroundStay);
                         _latestRunningCallback = TimerComponent.Instance.AddTimedCallback(TIME_GROUND, callbackEnd);
                     });
