@@ -29,7 +29,7 @@ public class SecurityBossLight : SecurityLight
             X = PointPositionX * Width;
         }
     }
-    public new virtual int PointPositionY
+    public override int PointPositionY
     {
         get => base.PointPositionY;
         set
