@@ -14,6 +14,7 @@ namespace game.xml
 
 		public static bool Parse(Xmlnode node, Action<Xmlnode> onEnter = null, Action<Xmlnode> onExit = null, Action<string, Exception> onError = null)
 		{
+			var success = true;
 			try
 			{
 				if (LogManager.IsTrace)
@@ -27,7 +28,7 @@ namespace game.xml
 				// children
 				foreach (var child in node.Children)
 				{
-					Parse(child, onEnter, onExit, onError);
+					success &= Parse(child, onEnter, onExit, onError);
 				}
 
 				// post-process
@@ -36,9 +37,10 @@ namespace game.xml
 			catch (Exception e)
 			{
 				onError?.Invoke("Xml Parser : Error while parsing", e);
+				return false;
 			}
 
-			return true;
+			return success;
 		}
 	}
 }
