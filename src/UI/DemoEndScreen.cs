@@ -177,7 +177,7 @@ namespace game.ui
         {
             if (_buttons.Count > 0)
             {
-                if (_indexSelectedButton == 0)
+                if (_indexSelectedButton <= 0)
                 {
                     _indexSelectedButton = _buttons.Count - 1;
                 }
