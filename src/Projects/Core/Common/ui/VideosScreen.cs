@@ -447,7 +447,7 @@ namespace game.ui
                 }
                 else
                 {
-                    if (_itemIndex != 0)
+                    if (_itemIndex > 0)
                     {
                         SelectItem(--_itemIndex);
                     }
