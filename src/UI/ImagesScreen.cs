@@ -454,7 +454,7 @@ namespace game.ui
                     _itemIndex = _items.Count - 1;
                     SelectItem(_itemIndex);
                 }
-                else if (_itemIndex != 0)
+                else if (_itemIndex > 0)
                 {
                     SelectItem(--_itemIndex);
                 }
