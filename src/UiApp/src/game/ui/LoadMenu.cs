@@ -423,7 +423,7 @@ namespace game.ui
         {
             if (_menuItems.Count > 0)
             {
-                if (_closeButton.IsMouseOver())
+                if (_closeButton.IsMouseOver() || _itemIndex < 0)
                 {
                     _itemIndex = _menuItems.Count;
                 }
