@@ -419,7 +419,7 @@ namespace game.ui
         {
             if (_achievementItems.Count > 0)
             {
-                if (_closeButton.IsMouseOver())
+                if (_closeButton.IsMouseOver() || _itemIndex < 0)
                 {
                     _itemIndex = _achievementItems.Count;
                 }
