@@ -197,7 +197,7 @@ namespace game.ui
                             {
                                 _closeButton.OnUse();
                             }
-                            else if (Game.Debug && e.AltDown && e.CtrlDown && e.ShiftDown)
+                            else if (Game.Debug && e.AltDown && e.CtrlDown && e.ShiftDown && _itemIndex >= 0)
                             {
                                 _achievementItems[_itemIndex].Unlock();
                             }
@@ -227,7 +227,7 @@ namespace game.ui
                         }
                         else if (InputComponent.BUTTON_ACTIVATE.IsTriggeredFor(gamepadEvent))
                         {
-                            if (Game.Debug)
+                            if (Game.Debug && _itemIndex >= 0)
                             {
                                 _achievementItems[_itemIndex].Unlock();
                             }
