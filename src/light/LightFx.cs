@@ -209,8 +209,8 @@ public abstract class LightFx
                     {
                         if (_backAndForth)
                         {
-                            _currentIncrX = (_direction ? _offset1X : _offset2X) - _totalIncrX;
-                            _currentIncrY = (_direction ? _offset1Y : _offset2Y) - _totalIncrY;
+                            _currentIncrX = (_direction ? _offset1X : _offset2X) - (_totalIncrX - _currentIncrX);
+                            _currentIncrY = (_direction ? _offset1Y : _offset2Y) - (_totalIncrY - _currentIncrY);
                             _totalIncrX = _direction ? _offset1X : _offset2X;
                             _totalIncrY = _direction ? _offset1Y : _offset2Y;
                             _direction = !(_direction);
