@@ -148,8 +148,8 @@ namespace game.light
                         if (backAndForth)
                         {
                             // set to the exact target
-                            currentIncrWidth = (direction ? offset1Width : offset2Width) - totalIncrWidth;
-                            currentIncrHeight = (direction ? offset1Height : offset2Height) - totalIncrHeight;
+                            currentIncrWidth = (direction ? offset1Width : offset2Width) - (totalIncrWidth - currentIncrWidth);
+                            currentIncrHeight = (direction ? offset1Height : offset2Height) - (totalIncrHeight - currentIncrHeight);
                             totalIncrWidth = direction ? offset1Width : offset2Width;
                             totalIncrHeight = direction ? offset1Height : offset2Height;
                             // change direction
