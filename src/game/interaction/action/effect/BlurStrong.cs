@@ -22,6 +22,7 @@ public class BlurStrong : InteractionAction
         else
         {
             SceneComponent.Instance.ResetAllEffects(false, false, false);
+            base.Resolve(activator, activated);
         }
     }
 

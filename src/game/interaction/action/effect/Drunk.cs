@@ -25,6 +25,7 @@ public class Drunk : InteractionAction
         else
         {
             SceneComponent.Instance.ResetAllEffects(false, false, false);
+            base.Resolve(activator, activated);
         }
     }
 
