@@ -66,6 +66,7 @@ public class PlaySound : InteractionAction
             catch (Exception e)
             {
                 Logger.Error(e, "Error while trying to play sound", (object)e);
+                if (Loop > 0) action.Invoke();
             }
 
             if (Loop <= 0) action.Invoke();

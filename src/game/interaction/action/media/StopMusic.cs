@@ -30,6 +30,7 @@ public class StopMusic : InteractionAction
         catch (Exception e)
         {
             Logger.Error(e, "Error while trying to stop music");
+            action.Invoke();
         }
     }
 
