@@ -176,7 +176,7 @@ namespace game.light;
         {
             if (Texture != null)
             {
-                UseTexture(Texture);
+                NeedQuadTextureUpdate = true;
             }
         }
 
