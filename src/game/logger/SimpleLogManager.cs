@@ -26,15 +26,15 @@ namespace game.logger
 
         public bool IsOff => LogLevel.Ordinal <= SimpleLogger.LogLevel.OFF.Ordinal;
 
-        public bool IsTrace => LogLevel.Ordinal <= SimpleLogger.LogLevel.TRACE.Ordinal;
+        public bool IsTrace => !IsOff && LogLevel.Ordinal <= SimpleLogger.LogLevel.TRACE.Ordinal;
 
-        public bool IsDebug => LogLevel.Ordinal <= SimpleLogger.LogLevel.DEBUG.Ordinal;
+        public bool IsDebug => !IsOff && LogLevel.Ordinal <= SimpleLogger.LogLevel.DEBUG.Ordinal;
 
-        public bool IsInfo => LogLevel.Ordinal <= SimpleLogger.LogLevel.INFO.Ordinal;
+        public bool IsInfo => !IsOff && LogLevel.Ordinal <= SimpleLogger.LogLevel.INFO.Ordinal;
 
-        public bool IsWarn => LogLevel.Ordinal <= SimpleLogger.LogLevel.WARN.Ordinal;
+        public bool IsWarn => !IsOff && LogLevel.Ordinal <= SimpleLogger.LogLevel.WARN.Ordinal;
 
-        public bool IsError => LogLevel.Ordinal <= SimpleLogger.LogLevel.ERROR.Ordinal;
+        public bool IsError => !IsOff && LogLevel.Ordinal <= SimpleLogger.LogLevel.ERROR.Ordinal;
 
         public void SetToTrace()
         {
