@@ -72,6 +72,7 @@ namespace game.xml
             catch (Exception ex)
             {
                 onError?.Invoke("Xml Sax Parser : Error while parsing", ex);
+                return false;
             }
 
             return true;
