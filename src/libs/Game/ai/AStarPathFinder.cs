@@ -326,8 +326,8 @@ public class AStarPathFinder
 
         if (pathRule.Optimize || _actor.InteractiveObject.Solid == InteractiveObject.SolidFalse)
         {
-            var zone = _actor.Zones[0];
-            if (_actor.InteractiveObject.Solid == InteractiveObject.SolidFalse ||
+            var zone = _actor.Zones.Count > 0 ? _actor.Zones[0] : null;
+            if (_actor.InteractiveObject.Solid == InteractiveObject.SolidFalse || zone != null &&
                 InteractivesComponent.Instance.TestIfWayClearBetweenPointsForActorZone(_actor, zone,
                     zone.CenterX, zone.CenterY, _endNode.CenterX, _endNode.CenterY))
             {
