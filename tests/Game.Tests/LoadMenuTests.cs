@@ -59,6 +59,41 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void EnterAfterTheMouseMovedOffTheRowsLoadsNothing()
+        {
+            _game.LoadLevel("game_start", 10, 10);
+            var saved = _game.Run(() =>
+            {
+                PersistenceManager.Instance.SaveState();
+                return PersistenceManager.Instance.ListPojoByDate().Last().Name;
+            });
+            try
+            {
+                var menu = _game.Run(() => UiComponent.Instance.ShowLoadMenu(() => UiComponent.Instance.ShowStartMenu()));
+                Assert.True(_game.WaitFor(() => UiComponent.Instance.CurrentUiComponentInstanceOf(typeof(LoadMenu)), 10000));
+                _game.Run(() =>
+                {
+                    // the first move of the mouse unselects the rows
+                    menu.MouseListener.MouseMoved(new MouseEvent());
+                    menu.KeyListener.KeyPressed(new KeyEvent { Key = Keys.Enter, Pressed = true });
+                    return 0;
+                });
+
+                Assert.True(_game.Run(() => UiComponent.Instance.CurrentUiComponentInstanceOf(typeof(LoadMenu)) && LevelComponent.Instance.CurrentMap?.Name == "game_start"));
+            }
+            finally
+            {
+                _game.Run(() =>
+                {
+                    PersistenceManager.Instance.DeleteState(saved);
+                    UiComponent.Instance.QuitGame();
+                    return 0;
+                });
+                _game.WaitFor(() => UiComponent.Instance.CurrentUiComponentInstanceOf(typeof(StartMenu)), 10000);
+            }
+        }
+
+        [Fact]
         public void TheLastRowLoadsTheGlitchCorridorAndTheGamePlaysOn()
         {
             // the row shows once a save exists

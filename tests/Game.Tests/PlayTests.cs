@@ -119,6 +119,21 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void UpAsTheFirstKeyOnTheKeyBindingScreenGoesRoundToDone()
+        {
+            _game.Run(() => { UiComponent.Instance.QuitGame(); return 0; });
+            Assert.True(_game.WaitFor(() => Shown<StartMenu>(), 10000));
+            var screen = _game.Run(() => UiComponent.Instance.ShowBindKeyScreen());
+            Assert.True(_game.WaitFor(() => Shown<BindKeyScreen>() && screen.Inputable, 10000));
+            _game.Run(() => Press(Keys.Up));
+            _game.Run(() => Press(Keys.Enter));
+
+            Assert.True(_game.WaitFor(() => !Shown<BindKeyScreen>(), 10000));
+            _game.Run(() => { UiComponent.Instance.QuitGame(); return 0; });
+            Assert.True(_game.WaitFor(() => Shown<StartMenu>(), 10000));
+        }
+
+        [Fact]
         public void TheNurseTalksThenTakesTheChosenAnswer()
         {
             ReachAndActivate(14, 8, "nurse");
@@ -223,6 +238,38 @@ namespace Game.Tests
             Assert.Equal((8, 9), tile);
             Assert.Equal(2, candy);
             Assert.True(saved);
+        }
+
+        [Fact]
+        public void ASavedVariableListMayStartWithAVariableSetToNothing()
+        {
+            var records = new Records<string>();
+            records["set_to_nothing"] = null;
+            records["play_test"] = "saved";
+            var stream = new System.IO.MemoryStream();
+            records.Export(new BinarySerializer(stream));
+            stream.Position = 0;
+            var read = new Records<string>();
+            read.Import(new BinaryDeserializer(stream));
+
+            Assert.Equal("saved", read["play_test"]);
+        }
+
+        [Fact]
+        public void ALevelThatFailsToLoadLeavesTheNextDoorWorking()
+        {
+            Load("game_start", 10, 10);
+            _game.Run(() => { LevelComponent.Instance.LoadLevel("no_such_level", 1, 1, 0, 0, false, false); return 0; });
+            _game.Run(() => { LevelComponent.Instance.ChangeLevelOnNextUpdate("room_two", 5, 7, 0, 0, false, false); return 0; });
+
+            Assert.True(_game.WaitFor(() => LevelComponent.Instance.CurrentMap?.Name == "room_two" && InputComponent.Instance.Enabled, 20000));
+        }
+
+        [Fact]
+        public void AnItemTheGameDoesNotKnowIsNotAdded()
+        {
+            Load("game_start", 10, 10);
+            Assert.Null(_game.Run(() => Inventory.ChangeItem("no_such_item", 1)));
         }
 
         [Fact]
