@@ -1,6 +1,5 @@
 using System;
 using NLog;
-using LManager = NLog.LogManager;
 
 namespace game.logger
 {
@@ -48,7 +47,7 @@ namespace game.logger
         {
             get
             {
-                _testLogger ??= LManager.GetLogger(typeof(NLogManager).Name);
+                _testLogger ??= NLog.LogManager.GetLogger(typeof(NLogManager).Name);
                 return !_testLogger.IsFatalEnabled;
             }
         }
@@ -60,7 +59,7 @@ namespace game.logger
         {
             get
             {
-                _testLogger ??= LManager.GetLogger(typeof(NLogManager).Name);
+                _testLogger ??= NLog.LogManager.GetLogger(typeof(NLogManager).Name);
                 return _testLogger.IsTraceEnabled;
             }
         }
@@ -72,7 +71,7 @@ namespace game.logger
         {
             get
             {
-                _testLogger ??= LManager.GetLogger(typeof(NLogManager).Name);
+                _testLogger ??= NLog.LogManager.GetLogger(typeof(NLogManager).Name);
                 return _testLogger.IsDebugEnabled;
             }
         }
@@ -84,7 +83,7 @@ namespace game.logger
         {
             get
             {
-                _testLogger ??= LManager.GetLogger(typeof(NLogManager).Name);
+                _testLogger ??= NLog.LogManager.GetLogger(typeof(NLogManager).Name);
                 return _testLogger.IsInfoEnabled;
             }
         }
@@ -96,7 +95,7 @@ namespace game.logger
         {
             get
             {
-                _testLogger ??= LManager.GetLogger(typeof(NLogManager).Name);
+                _testLogger ??= NLog.LogManager.GetLogger(typeof(NLogManager).Name);
                 return _testLogger.IsWarnEnabled;
             }
         }
@@ -108,7 +107,7 @@ namespace game.logger
         {
             get
             {
-                _testLogger ??= LManager.GetLogger(typeof(NLogManager).Name);
+                _testLogger ??= NLog.LogManager.GetLogger(typeof(NLogManager).Name);
                 return _testLogger.IsErrorEnabled;
             }
         }
@@ -165,14 +164,14 @@ namespace game.logger
         {
             if (level == LogLevel.Off)
             {
-                LManager.DisableLogging();
+                NLog.LogManager.DisableLogging();
             }
             else
             {
-                if (!LManager.IsLoggingEnabled())
-                    LManager.EnableLogging();
+                if (!NLog.LogManager.IsLoggingEnabled())
+                    NLog.LogManager.EnableLogging();
 
-                var rules = LManager.Configuration.LoggingRules;
+                var rules = NLog.LogManager.Configuration.LoggingRules;
                 foreach (var rule in rules)
                 {
                     for (int i = LogLevel.Trace.Ordinal; i < level.Ordinal; i++)
@@ -185,7 +184,7 @@ namespace game.logger
                     }
                 }
             }
-            LManager.ReconfigExistingLoggers();
+            NLog.LogManager.ReconfigExistingLoggers();
         }
     }
 }

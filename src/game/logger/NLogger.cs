@@ -1,5 +1,4 @@
 using NLog;
-using LManager = NLog.LogManager;
 
 namespace game.logger
 {
@@ -13,7 +12,7 @@ namespace game.logger
 
         internal NLogger(string name)
         {
-            _logger = LManager.GetLogger(name);
+            _logger = NLog.LogManager.GetLogger(name);
         }
 
 
