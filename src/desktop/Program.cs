@@ -13,7 +13,7 @@ namespace game
     {
         public static void Main(string[] args)
         {
-            LogManager.LogManagr = new NLogManager(false);
+            LogManager.Manager = new NLogManager(false);
             manager.NativeManager.Instance.NativeManagerImpl = new DesktopNativeManager();
             MonogameProgram.Run(args);
         }

@@ -30,7 +30,7 @@ namespace Game.Tests
         {
             _thread = new Thread(() =>
             {
-                LogManager.LogManagr = new NLogManager(false);
+                LogManager.Manager = new NLogManager(false);
                 game.manager.NativeManager.Instance.NativeManagerImpl = new DesktopNativeManager();
                 MonogameProgram.Run(new[] { "-windowed", "-msaa", "false" }, g =>
                 {

@@ -4,53 +4,53 @@ namespace game.logger
     public abstract class LogManager
     {
 
-        public static ILogManager LogManagr = new SimpleLogManager();
+        public static ILogManager Manager = new SimpleLogManager();
 
         public static Logger GetLogger(System.Type type)
         {
-            return LogManagr.GetLogger(type);
+            return Manager.GetLogger(type);
         }
 
         public static Logger GetLogger(string name)
         {
-            return LogManagr.GetLogger(name);
+            return Manager.GetLogger(name);
         }
 
-        public static bool IsOff { get { return LogManagr.IsOff; } }
-        public static bool IsTrace { get { return LogManagr.IsTrace; } }
-        public static bool IsDebug { get { return LogManagr.IsDebug; } }
-        public static bool IsInfo { get { return LogManagr.IsInfo; } }
-        public static bool IsWarn { get { return LogManagr.IsWarn; } }
-        public static bool IsError { get { return LogManagr.IsError; } }
+        public static bool IsOff { get { return Manager.IsOff; } }
+        public static bool IsTrace { get { return Manager.IsTrace; } }
+        public static bool IsDebug { get { return Manager.IsDebug; } }
+        public static bool IsInfo { get { return Manager.IsInfo; } }
+        public static bool IsWarn { get { return Manager.IsWarn; } }
+        public static bool IsError { get { return Manager.IsError; } }
 
         public static void SetToOff()
         {
-            LogManagr.SetToOff();
+            Manager.SetToOff();
         }
 
         public static void SetToTrace()
         {
-            LogManagr.SetToTrace();
+            Manager.SetToTrace();
         }
 
         public static void SetToDebug()
         {
-            LogManagr.SetToDebug();
+            Manager.SetToDebug();
         }
 
         public static void SetToInfo()
         {
-            LogManagr.SetToInfo();
+            Manager.SetToInfo();
         }
 
         public static void SetToWarn()
         {
-            LogManagr.SetToWarn();
+            Manager.SetToWarn();
         }
 
         public static void SetToError()
         {
-            LogManagr.SetToError();
+            Manager.SetToError();
         }
 
     }
