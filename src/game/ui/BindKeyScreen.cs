@@ -12,7 +12,7 @@ using game.ui;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Input;
 
-namespace Microsoft.Xna.Framework.Input {
+namespace game.ui {
     public class BindKeyScreen : UiItem {
         private static readonly Logger Logger = LogManager.GetLogger(typeof(BindKeyScreen));
 

@@ -74,7 +74,7 @@ public class UiComponent : MonogameDrawableComponent
     private InGameMenu _inGameMenu;
     private DeathMenu _deathMenu;
     private GammaScreen _gammaScreen;
-    private Microsoft.Xna.Framework.Input.BindKeyScreen _bindKeyScreen;
+    private BindKeyScreen _bindKeyScreen;
     private GamepadScreen _gamepadScreen;
     private AchievementScreen _achievementScreen;
     private VideosScreen _videosScreen;
@@ -975,13 +975,13 @@ public class UiComponent : MonogameDrawableComponent
         return _creditsScreen;
     }
 
-    public Microsoft.Xna.Framework.Input.BindKeyScreen ShowBindKeyScreen()
+    public BindKeyScreen ShowBindKeyScreen()
     {
         Logger.Debug("Showing bind key wizard");
 
         if (_bindKeyScreen == null)
         {
-            _bindKeyScreen = new Microsoft.Xna.Framework.Input.BindKeyScreen();
+            _bindKeyScreen = new BindKeyScreen();
         }
 
         SetNextComponent(_bindKeyScreen);
