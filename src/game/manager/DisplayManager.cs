@@ -184,8 +184,8 @@ namespace game.manager
                 doResize = true;
             }
 
-            bool doSomething = false;
-            bool doNative = false;
+            bool displayChanged = false;
+            bool gameResized = false;
 
             // change fullscreen parameter
             if (GraphicsDeviceManager.IsFullScreen != fullscreen)
@@ -193,7 +193,7 @@ namespace game.manager
                 Logger.Info("Toggling fullscreen/windowed");
                 GraphicsDeviceManager.ToggleFullScreen();
                 doApply = false;
-                doSomething = true;
+                displayChanged = true;
             }
             else if (doResize && GraphicsDeviceManager.IsFullScreen)
             {
@@ -210,7 +210,7 @@ namespace game.manager
             {
                 Logger.Info("Applying graphic changes");
                 GraphicsDeviceManager.ApplyChanges();
-                doSomething = true;
+                displayChanged = true;
             }
 
             // change viewport
@@ -218,10 +218,10 @@ namespace game.manager
             {
                 Logger.Info("Triggering game resize");
                 ((Game)Game).ForceResize();
-                doNative = true;
+                gameResized = true;
             }
 
-            if (doSomething || doNative)
+            if (displayChanged || gameResized)
             {
                 Logger.Info("Changed display done :");
                 // change windows position only in windowed mode
