@@ -514,14 +514,14 @@ namespace game.actor
             return Resolve(InteractiveObject.GetEventForType(BeingEventType.ON_HEAL), hitter);
         }
 
-        private bool Resolve(BeingEvent evente, Actor activator)
+        private bool Resolve(BeingEvent beingEvent, Actor activator)
         {
             bool ret = false;
-            if (evente != null)
+            if (beingEvent != null)
             {
-                Logger.Debug("resolving {0} for {1} by {2}", evente as object, Id, activator as object);
+                Logger.Debug("resolving {0} for {1} by {2}", beingEvent as object, Id, activator as object);
                 ret = true;
-                evente.Resolve(activator, this);
+                beingEvent.Resolve(activator, this);
             }
 
             return ret;

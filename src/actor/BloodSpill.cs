@@ -14,7 +14,7 @@ namespace game.actor
         private static readonly TexturePack BloodSpill3TexturePack = TexturePackManager.Instance.GetTexturePack("hero_blood_03");
         private static readonly TexturePack BloodSpill4TexturePack = TexturePackManager.Instance.GetTexturePack("hero_blood_04");
 
-        public BloodSpill(Being hittedBeing, OrientationType hitOrientation) : base(0, 0, hittedBeing.Z, 200)
+        public BloodSpill(Being hitBeing, OrientationType hitOrientation) : base(0, 0, hitBeing.Z, 200)
         {
             Id = "bloodspill_" + GameTimer.TotalMilliseconds;
             switch(RandomUtil.Random(4)) {
@@ -32,8 +32,8 @@ namespace game.actor
                     break;
             }
 
-            X = (float)hittedBeing.Zones[0].CenterX;
-            Y = (float)hittedBeing.Zones[0].CenterY;
+            X = (float)hitBeing.Zones[0].CenterX;
+            Y = (float)hitBeing.Zones[0].CenterY;
 
             TileX = Sprite.CalculateTileXFromDrawX(X);
             TileY = Sprite.CalculateTileYFromDrawY(Y);
@@ -51,18 +51,18 @@ namespace game.actor
             {
                 TileX = 0;
             }
-            else if (TileX >= hittedBeing.ParentGrid.Width)
+            else if (TileX >= hitBeing.ParentGrid.Width)
             {
-                TileX = hittedBeing.ParentGrid.Width - 1;
+                TileX = hitBeing.ParentGrid.Width - 1;
             }
 
             if (TileY < 0)
             {
                 TileY = 0;
             }
-            else if (TileY >= hittedBeing.ParentGrid.Height)
+            else if (TileY >= hitBeing.ParentGrid.Height)
             {
-                TileY = hittedBeing.ParentGrid.Height - 1;
+                TileY = hitBeing.ParentGrid.Height - 1;
             }
 
             SetCurrentOrientation(hitOrientation);
@@ -70,7 +70,7 @@ namespace game.actor
             Loop = false;
 
             UseTexture();
-            TileLayerComponent.Instance.AddSprite(hittedBeing.ParentGrid, this);
+            TileLayerComponent.Instance.AddSprite(hitBeing.ParentGrid, this);
             UpdateQuadPosition();
             Update(0);
             TileLayerComponent.Instance.InitTile(ParentGrid, this);

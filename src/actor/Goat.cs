@@ -98,9 +98,9 @@ namespace game.actor
             _amuletExpressionPack.Update(elapsedMilliseconds);
         }
 
-        public void SetAmuletExpressionVisible(bool visibl)
+        public void SetAmuletExpressionVisible(bool visible)
         {
-            _amuletExpressionPack.Hidden = !visibl;
+            _amuletExpressionPack.Hidden = !visible;
         }
 
         public override bool Visible

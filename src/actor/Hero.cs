@@ -320,11 +320,11 @@ namespace game.actor
             }
         }
 
-        public void ActivateObject(InteractiveObject objec)
+        public void ActivateObject(InteractiveObject interactiveObject)
         {
-            if (objec != null)
+            if (interactiveObject != null)
             {
-                StateAction action = new StateAction(ActorStateMachine, BeingTransitions.USE, new ActivateCallback {objec = objec, hero = this});
+                StateAction action = new StateAction(ActorStateMachine, BeingTransitions.USE, new ActivateCallback {interactiveObject = interactiveObject, hero = this});
                 ActorStateMachine.TriggerAction(action);
             }
         }
@@ -434,8 +434,8 @@ namespace game.actor
                 InteractivesComponent.Instance.GetInteractiveObjectsIntersectingActor(this, 0f, 0f, false, TmpInteractiveObjects, true);
                 for (int i = 0; i < TmpInteractiveObjects.Count; i++)
                 {
-                    InteractiveObject objec = TmpInteractiveObjects[i];
-                    if (objec.Id != null && objec.Id.StartsWith(ItemManager.GLOWSTICK))
+                    InteractiveObject interactiveObject = TmpInteractiveObjects[i];
+                    if (interactiveObject.Id != null && interactiveObject.Id.StartsWith(ItemManager.GLOWSTICK))
                     {
                         _hasGlowstickOnFloor = true;
                         break;
@@ -510,21 +510,21 @@ namespace game.actor
 
                 if (glowstick.MaxCount == 0 || glowstick.Count != glowstick.MaxCount)
                 {
-                    InteractiveObject objec = null;
+                    InteractiveObject interactiveObject = null;
                     InteractivesComponent.Instance.GetInteractiveObjectsIntersectingActor(this, 0f, 0f, false, TmpInteractiveObjects, true);
                     foreach (InteractiveObject item in TmpInteractiveObjects)
                     {
                         if (item.Id != null && item.Id.StartsWith(ItemManager.GLOWSTICK))
                         {
-                            objec = item;
+                            interactiveObject = item;
                             break;
                         }
                     }
 
-                    if (objec != null)
+                    if (interactiveObject != null)
                     {
-                        Logger.Debug("picking glowstick stick " + objec.Id);
-                        ActorStateMachine.TriggerChange(new PickGlowstickOnTheFloorChange(this, objec));
+                        Logger.Debug("picking glowstick stick " + interactiveObject.Id);
+                        ActorStateMachine.TriggerChange(new PickGlowstickOnTheFloorChange(this, interactiveObject));
                     }
                 }
             }
@@ -1097,11 +1097,11 @@ namespace game.actor
         private class ActivateCallback : SimpleSuccessCallback
         {
             internal Hero hero;
-            internal InteractiveObject objec;
+            internal InteractiveObject interactiveObject;
 
             public override void OnSuccess()
             {
-                objec.OnActivate(hero);
+                interactiveObject.OnActivate(hero);
             }
 
             public override void OnFailure()

@@ -82,8 +82,8 @@ namespace game.component
                     int virtualWidth = gridWidth * CirclePrecision;
                     int virtualHeight = gridHeight * CirclePrecision;
                     for (int x = 0; x <= gridWidth; x++) {
-                        int xEextract = x * CirclePrecision;
-                        DrawLine(xEextract, 0, xEextract, virtualHeight, _drawLevelLinesColor);
+                        int xExtract = x * CirclePrecision;
+                        DrawLine(xExtract, 0, xExtract, virtualHeight, _drawLevelLinesColor);
                     }
 
                     for (int y = 0; y <= gridHeight; y++) {

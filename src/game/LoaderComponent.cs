@@ -36,7 +36,7 @@ public class LoaderComponent : MonogameDrawableComponent
     private Matrix _worldMatrix = Matrix.Identity;
     private Matrix _projectionMatrix = Matrix.Identity;
     private Matrix _viewMatrix = Matrix.Identity;
-    private int quadFrontWitdh = 230;
+    private int quadFrontWidth = 230;
     private int quadFrontHeight = 10;
     
     
@@ -108,8 +108,8 @@ public class LoaderComponent : MonogameDrawableComponent
         _batchesLoad = new Batches("LoaderComponent_Load", 1, 512, false);
         _batchesLoad.Id = "Load";
         _batchesLoad.SetNoTexture();
-        _quadFrontLoad = new Quad((windowWidth - quadFrontWitdh * _scale) / 2, _quadLogo.Y + quadFrontHeight * _scale,
-            -10, quadFrontWitdh * _scale, quadFrontHeight * _scale, null, Color.Green);
+        _quadFrontLoad = new Quad((windowWidth - quadFrontWidth * _scale) / 2, _quadLogo.Y + quadFrontHeight * _scale,
+            -10, quadFrontWidth * _scale, quadFrontHeight * _scale, null, Color.Green);
         _quadFrontLoad.ComputeVerticesPosition();
 
         var textureLoadTask = new LoadTask("Texture Load Task", () =>

@@ -86,11 +86,11 @@ namespace Game.Tests
         public void ComparatorsAreReadFromTheOperatorAttribute()
         {
             Assert.Equal(ConditionComparatorType.SUPERIOR_OR_EQUAL,
-                ((TestVariableInt)Condition("<condition type='general_test_variable_int' name='a' value='2' operator='superior_or_equal'/>")).Operatr);
+                ((TestVariableInt)Condition("<condition type='general_test_variable_int' name='a' value='2' operator='superior_or_equal'/>")).Operator);
             Assert.Equal(ConditionComparatorType.EQUAL,
-                ((TestVariableInt)Condition("<condition type='general_test_variable_int' name='a' value='2'/>")).Operatr);
+                ((TestVariableInt)Condition("<condition type='general_test_variable_int' name='a' value='2'/>")).Operator);
             var health = (game.interaction.condition.being.HasHealth)Condition("<condition type='being_has_health' id='nurse' health='50' operator='inferior'/>");
-            Assert.Equal(ConditionComparatorType.INFERIOR, health.operatr);
+            Assert.Equal(ConditionComparatorType.INFERIOR, health.comparator);
             Assert.Equal(50, health.health);
         }
 

@@ -112,7 +112,7 @@ namespace game.actor.mine
                                 }
                             }
                         }
-                        Parent.OnExploseCallback?.Invoke(Parent, objectInteractive.Actor);
+                        Parent.OnExplodeCallback?.Invoke(Parent, objectInteractive.Actor);
                     }
                 }
                 collidingObjects.Clear();

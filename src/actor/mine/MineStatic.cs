@@ -22,7 +22,7 @@ namespace game.actor.mine
         protected Light light;
         protected ColorChangingLightFx lightFx;
         protected bool on;
-        protected Action<MineStatic, Actor> onExploseCallback;
+        protected Action<MineStatic, Actor> onExplodeCallback;
         protected Action<MineStatic> onDeactivatedCallback;
         private MineStateMachine mineStateMachine;
 
@@ -188,10 +188,10 @@ namespace game.actor.mine
             get { return zonesWarn; }
         }
 
-        public Action<MineStatic, Actor> OnExploseCallback
+        public Action<MineStatic, Actor> OnExplodeCallback
         {
-            get { return onExploseCallback; }
-            set { onExploseCallback = value; }
+            get { return onExplodeCallback; }
+            set { onExplodeCallback = value; }
         }
 
         public Action<MineStatic> OnDeactivatedCallback

@@ -212,7 +212,7 @@ namespace game.actor.spider
             
             
             
-            mine.OnExploseCallback = (mineStatic, actor) =>
+            mine.OnExplodeCallback = (mineStatic, actor) =>
             {
                 if (actor == this)
                 {

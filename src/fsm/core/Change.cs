@@ -137,7 +137,7 @@ public abstract class Change
         return state == ChangeState.DONE;
     }
 
-    public bool IsInterupted()
+    public bool IsInterrupted()
     {
         return state == ChangeState.INTERRUPTED;
     }

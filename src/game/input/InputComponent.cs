@@ -196,7 +196,7 @@ namespace game.input
 
       public override void Update(GameTime gameTime)
       {
-         int elaspedTimeMs = GameTimer.ElapsedMilliseconds;
+         int elapsedTimeMs = GameTimer.ElapsedMilliseconds;
 
          _isRunPressed = KeyboardManager.Instance.IsKeyPressed(KEY_RUN) || GamepadManager.Instance.IsButtonPressed(BUTTON_RUN);
 
@@ -208,7 +208,7 @@ namespace game.input
             }
             else
             {
-               _activateLongPressTime += elaspedTimeMs;
+               _activateLongPressTime += elapsedTimeMs;
                if (_activateLongPressTime > TIME_LONG_ACTIVATE) // long activate
                {
                   if (_actionToDispatch == null)
@@ -279,7 +279,7 @@ namespace game.input
          else
          {
             // Inputable
-            _timeBeforeInputable -= elaspedTimeMs;
+            _timeBeforeInputable -= elapsedTimeMs;
             if (_timeBeforeInputable <= 0)
             {
                Logger.Debug("Time's up for blocking inputable");
@@ -287,7 +287,7 @@ namespace game.input
                Inputable = true;
             }
 
-            _timeBeforeInputable2 -= elaspedTimeMs;
+            _timeBeforeInputable2 -= elapsedTimeMs;
             if (_timeBeforeInputable2 <= 0)
             {
                _timeBeforeInputable2 = 0;

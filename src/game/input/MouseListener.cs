@@ -49,7 +49,7 @@ namespace game.input {
         public Action<MouseEvent> MouseMovedAction;
         public Action<MouseEvent> MouseEnteredAction;
         public Action<MouseEvent> MouseExitedAction;
-        public Action<MouseEvent> MouseScrolleddAction;
+        public Action<MouseEvent> MouseScrolledAction;
 
         public override void MousePressed(MouseEvent e) {
             MousePressedAction?.Invoke(e);
@@ -84,7 +84,7 @@ namespace game.input {
         }
 
         public override void MouseScrolled(MouseEvent e) {
-            MouseScrolleddAction?.Invoke(e);
+            MouseScrolledAction?.Invoke(e);
         }
     }
 

@@ -143,14 +143,14 @@ namespace game.interactive {
             return interaction;
         }
 
-        protected bool Resolve(TileEvent evente, Actor activator) {
+        protected bool Resolve(TileEvent tileEvent, Actor activator) {
             bool resolved = false;
-            if (evente != null) {
-                Logger.Debug("Checking to resolve event {0} for {1} by {2}", evente, Id, activator);
+            if (tileEvent != null) {
+                Logger.Debug("Checking to resolve event {0} for {1} by {2}", tileEvent, Id, activator);
 
-                if (evente is OnActivate) {
+                if (tileEvent is OnActivate) {
                     Logger.Debug(" - oriented activation evente ");
-                    resolved = evente.Interactions.Count > 0 && ((OnActivate) evente).CanBeActivated(this, activator);
+                    resolved = tileEvent.Interactions.Count > 0 && ((OnActivate) tileEvent).CanBeActivated(this, activator);
                     if (resolved) {
                         Logger.Debug(" - oriented activation event is OK ");
                         if (GameTimer.TotalMilliseconds > _lastActivationTime + _activationTimeout) {
@@ -168,14 +168,14 @@ namespace game.interactive {
                 }
 
                 if (resolved) {
-                    Logger.Debug("Resolving {0} event for {1} by {2}", evente, Id, activator);
-                    if (evente is OnActivate) {
+                    Logger.Debug("Resolving {0} event for {1} by {2}", tileEvent, Id, activator);
+                    if (tileEvent is OnActivate) {
                         Logger.Debug(" - timing next activation evente");
                         _lastActivationTime = GameTimer.TotalMilliseconds;
                     }
-                    evente.Resolve(activator, _actor);
+                    tileEvent.Resolve(activator, _actor);
                 } else {
-                    Logger.Debug("No {0} event to resolve for {1} by {2}", evente, Id, activator);
+                    Logger.Debug("No {0} event to resolve for {1} by {2}", tileEvent, Id, activator);
                 }
             }
             return resolved;

@@ -723,10 +723,10 @@ namespace game.level
                         currentLight.HorizontalAlignCenter = "center" == horizontalAlignementValue;
                         currentLight.HorizontalAlignRight = "right" == horizontalAlignementValue;
 
-                        var verticalAlignementalue = node.GetAttribute( "verticalAlignement", null );
-                        currentLight.VerticalAlignTop = "top" == verticalAlignementalue;
-                        currentLight.VerticalAlignMiddle = "middle" == verticalAlignementalue;
-                        currentLight.VerticalAlignBottom = "bottom" == verticalAlignementalue;
+                        var verticalAlignementValue = node.GetAttribute( "verticalAlignement", null );
+                        currentLight.VerticalAlignTop = "top" == verticalAlignementValue;
+                        currentLight.VerticalAlignMiddle = "middle" == verticalAlignementValue;
+                        currentLight.VerticalAlignBottom = "bottom" == verticalAlignementValue;
 
                         ((Actor) _currentTile).Lights.Add( currentLight );
                         LightComponent.Instance.AddLight( currentLight );

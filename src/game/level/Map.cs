@@ -108,10 +108,10 @@ namespace game.level
 			{
 				if (customEvent.ParentJavaEvent != null && customEvent.ParentJavaEvent == this)
 				{
-					var eventestlocal = customEvent;
+					var eventTestLocal = customEvent;
 					var timedCallback = new timer.TimedCallbackImpl(customEvent.Timer, -1, true);
 					timedCallback.Action = (() => {
-					if (eventestlocal.Resolve() && !eventestlocal.Repeat)
+					if (eventTestLocal.Resolve() && !eventTestLocal.Repeat)
 					{
 								timedCallback.Done = true;
 					}
@@ -184,11 +184,11 @@ namespace game.level
 			return Resolve(GetEventForType(MapEventType.ON_ITEM_EAT), activator, activated);
 		}
 
-		private bool Resolve(MapEvent evente, Actor activator, Actor activated)
+		private bool Resolve(MapEvent mapEvent, Actor activator, Actor activated)
 		{
-			if (evente != null)
+			if (mapEvent != null)
 			{
-				evente.Resolve(activator, activated);
+				mapEvent.Resolve(activator, activated);
 				return true;
 			}
 

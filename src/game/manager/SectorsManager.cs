@@ -77,7 +77,7 @@ namespace game.manager
             sectors.UpdateZones(zones);
         }
 
-        private void GetCollidingZonesforZones(Sectors sectors, Zones zones, int offsetTileX, int offsetTileY, bool rangeTest, System.Collections.Generic.List<Zones> listToFill)
+        private void GetCollidingZonesForZones(Sectors sectors, Zones zones, int offsetTileX, int offsetTileY, bool rangeTest, System.Collections.Generic.List<Zones> listToFill)
         {
             var zonesList = _poolZonesList.Get(out var index);
 
@@ -97,13 +97,13 @@ namespace game.manager
                 {
                     for (var y = fromY; y <= toY; y++)
                     {
-                        GetCollidingZonesforZones(sectors, zones, x, y, zonesList);
+                        GetCollidingZonesForZones(sectors, zones, x, y, zonesList);
                     }
                 }
             }
             else
             {
-                GetCollidingZonesforZones(sectors, zones, offsetTileX, offsetTileY, zonesList);
+                GetCollidingZonesForZones(sectors, zones, offsetTileX, offsetTileY, zonesList);
             }
 
             for (var j = 0; j < zonesList.Count; j++)
@@ -140,7 +140,7 @@ namespace game.manager
             _poolZonesList.GiveBack(zonesList, index);
         }
 
-        private void GetCollidingZonesforZones(Sectors sectors, Zones zones, int offsetTileX, int offsetTileY, System.Collections.Generic.List<Zones> listToFill)
+        private void GetCollidingZonesForZones(Sectors sectors, Zones zones, int offsetTileX, int offsetTileY, System.Collections.Generic.List<Zones> listToFill)
         {
             for (var i = 0; i < zones.OccupiedTilesCoordinates.Count; i++)
             {
@@ -198,7 +198,7 @@ namespace game.manager
 
         public void GetCollidingMapZonesForZones(Zones zones, int offsetTileX, int offsetTileY, bool rangeTest, System.Collections.Generic.List<Zones> listToFill)
         {
-            GetCollidingZonesforZones(_mapSectors, zones, offsetTileX, offsetTileY, rangeTest, listToFill);
+            GetCollidingZonesForZones(_mapSectors, zones, offsetTileX, offsetTileY, rangeTest, listToFill);
         }
 
         // Interactives sectors
@@ -262,7 +262,7 @@ namespace game.manager
 
         public void GetCollidingInteractiveZonesForZones(Zones zones, int offsetTileX, int offsetTileY, bool rangeTest, System.Collections.Generic.List<Zones> listToFill)
         {
-            GetCollidingZonesforZones(_interactiveSectors, zones, offsetTileX, offsetTileY, rangeTest, listToFill);
+            GetCollidingZonesForZones(_interactiveSectors, zones, offsetTileX, offsetTileY, rangeTest, listToFill);
         }
     }
 }

@@ -94,25 +94,25 @@ namespace game.pool {
 			}
 		}
 
-		public void GiveBack(T objet, int indexToGiveBack, String logId = null, String logReason = null) {
+		public void GiveBack(T obj, int indexToGiveBack, String logId = null, String logReason = null) {
 			lock (_syncLock) {
-				_GiveBack(objet, indexToGiveBack, logId, logReason);
+				_GiveBack(obj, indexToGiveBack, logId, logReason);
 			}
 		}
 
-		private void _GiveBack(T objet, int indexToGiveBack, String logId = null, String logReason = null) {
+		private void _GiveBack(T obj, int indexToGiveBack, String logId = null, String logReason = null) {
 			if (indexToGiveBack == -1 || indexToGiveBack >= _locked.Length) {
 				String message = String.Format("Wrong index #{2} to return object to pool {0} of size {1}", Id, _locked.Length, indexToGiveBack);
 				Logger.Error(message);
 				throw new IndexOutOfRangeException(message);
 			}
 
-			if (!Equals(_locked[indexToGiveBack], objet)) {
+			if (!Equals(_locked[indexToGiveBack], obj)) {
 				Logger.Warn("Pool {0} : Given back object at index #{1} is not identical to expected. Reason : {2}:{3}", this.Id, indexToGiveBack.ToString(), logId, logReason);
 			}
 			_locked[indexToGiveBack] = null;
 			_lastGivenBackIndex = indexToGiveBack;
-			_builder.Reset(objet);
+			_builder.Reset(obj);
 			if (Log) {
 				if (LogManager.IsDebug) {
 					Logger.Debug("Pool {0} : Given back object at index #{1}. Reason : {2}:{3}", this.Id, indexToGiveBack.ToString(), logId, logReason);
@@ -127,9 +127,9 @@ namespace game.pool {
 			}
 			lock (_syncLock) {
 				for (var i = 0; i < objects.Count; i++) {
-					var objet = objects[i];
-					if (objet != null) {
-						_GiveBack(objet, Array.IndexOf(_locked, objet), logId, logReason);
+					var obj = objects[i];
+					if (obj != null) {
+						_GiveBack(obj, Array.IndexOf(_locked, obj), logId, logReason);
 					}
 				}
 			}
@@ -141,9 +141,9 @@ namespace game.pool {
 			}
 			lock (_syncLock) {
 				for (var i = 0; i < _locked.Length; i++) {
-					var objet = _locked[i];
-					if (objet != null) {
-						_GiveBack(objet, i, logId, logReason);
+					var obj = _locked[i];
+					if (obj != null) {
+						_GiveBack(obj, i, logId, logReason);
 					}
 				}
 				_lastGivenBackIndex = -1;

@@ -3,7 +3,7 @@ using System;
 namespace game.pool {
 	public abstract class PoolObjectBuilder<T> {
 		protected internal abstract T Build();
-		protected internal abstract T Reset(T objet);
+		protected internal abstract T Reset(T obj);
 
 	}
 	public class PoolObjectBuilderImpl<T> : PoolObjectBuilder<T> {
@@ -19,8 +19,8 @@ namespace game.pool {
 			return _buildFunc();
 		}
 
-		protected internal override T Reset(T objet) {
-			return _resetFunc(objet);
+		protected internal override T Reset(T obj) {
+			return _resetFunc(obj);
 		}
 	}
 }

@@ -98,10 +98,10 @@ namespace game.pool
         /// <summary>
         /// Give back a previously taken object
         /// </summary>
-        /// <param name="objet"></param>
-        public void GiveBack(T objet, string logId = null, string logReason = null)
+        /// <param name="obj"></param>
+        public void GiveBack(T obj, string logId = null, string logReason = null)
         {
-            if (objet == null)
+            if (obj == null)
             {
                 if (Log && logger.LogManager.IsDebug)
                 {
@@ -109,8 +109,8 @@ namespace game.pool
                 }
                 return;
             }
-            _builder.Reset(objet);
-            _stack.Enqueue(objet);
+            _builder.Reset(obj);
+            _stack.Enqueue(obj);
             if (Log)
             {
                 if (logger.LogManager.IsDebug) Logger.Debug("Pool {0} : Given back object. Count : {1}. Reason : {2}:{3}", Id, _stack.Count, logId, logReason);

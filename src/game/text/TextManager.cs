@@ -204,11 +204,11 @@ public class TextManager
         return tb;
     }
 
-    public string GetText(string name, string defaut = null,  bool throwExIfNotFound = false, bool raw = false)
+    public string GetText(string name, string defaultText = null,  bool throwExIfNotFound = false, bool raw = false)
     {
         if (LogManager.IsTrace)
         {
-            Logger.Trace("Looking for text with key '{0}', defaulting to '{1}' if not found", name, defaut ?? name);
+            Logger.Trace("Looking for text with key '{0}', defaulting to '{1}' if not found", name, defaultText ?? name);
         }
         if (SettingsManager.Instance.Locale != _currentLanguage)
         {
@@ -259,15 +259,15 @@ public class TextManager
                 throw new KeyNotFoundException();
             }
 
-            if (defaut == null)
+            if (defaultText == null)
             {
                 Logger.Debug("text not found, default is null, using key - {0}", name);
                 result = name;
             }
             else
             {
-                Logger.Debug("text not found, using default - {0}", defaut);
-                result = defaut;
+                Logger.Debug("text not found, using default - {0}", defaultText);
+                result = defaultText;
             }
         }
 

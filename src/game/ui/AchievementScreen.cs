@@ -257,7 +257,7 @@ namespace game.ui
             };
             _menu.ContentItem.MouseListener = new MouseAdapter()
             {
-                MouseScrolleddAction = evnt =>
+                MouseScrolledAction = evnt =>
                 {
                     if (evnt.ScrollEvent && evnt.ScrollVDiff != 0)
                     {

@@ -126,18 +126,18 @@ namespace game.ui
             _title.AddChildComponent(titleText);
             _title.AddChildComponent(titleImageLeft);
             _title.AddChildComponent(titleImageRight);
-            int titleWitdh = imageTitleSeparate;
+            int titleWidth = imageTitleSeparate;
             int titleHeight = 0;
             titleImageLeft.X = imageTitleSeparate;
             titleImageLeft.Y = titleHeight;
-            titleWitdh += titleImageLeft.Width + imageTitleSeparate;
-            titleText.X = titleWitdh;
+            titleWidth += titleImageLeft.Width + imageTitleSeparate;
+            titleText.X = titleWidth;
             titleText.Y = titleHeight;
-            titleWitdh += titleText.Width + imageTitleSeparate;
-            titleImageRight.X = titleWitdh;
+            titleWidth += titleText.Width + imageTitleSeparate;
+            titleImageRight.X = titleWidth;
             titleImageRight.Y = titleHeight;
-            titleWitdh += titleImageRight.Width + imageTitleSeparate;
-            _title.Width = titleWitdh;
+            titleWidth += titleImageRight.Width + imageTitleSeparate;
+            _title.Width = titleWidth;
             _title.Height = titleImageLeft.Height + titleData.InsetTop + titleData.InsetBottom;
 
             BitmapFontData legendBitmapFontData = BitmapFontsManager.Instance.GetFont();

@@ -155,16 +155,16 @@ namespace game.ui {
                                          };
 
             MouseListener = new MouseAdapter {
-                                                     MouseScrolleddAction = evet => {
-                                                             if (evet.ScrollVDiff > 0) {
+                                                     MouseScrolledAction = evt => {
+                                                             if (evt.ScrollVDiff > 0) {
                                                                      OnInputUp();
-                                                             } else if (evet.ScrollVDiff < 0) {
+                                                             } else if (evt.ScrollVDiff < 0) {
                                                                      OnInputDown();
                                                              }
                                                              Inputable = false;
                                                              timeBeforeInputable = InputBlockTime;
                                                      },
-                                                     MouseClickedAction = evet => {
+                                                     MouseClickedAction = evt => {
                                                              if (Inputable) {
                                                                      if (!arrowDownDetail.IsMouseOver() && !arrowUpDetail.IsMouseOver()) {
                                                                              OnInputDown();

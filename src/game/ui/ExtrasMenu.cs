@@ -210,11 +210,11 @@ namespace game.ui
             titleImg.X = titlePadding;
             titleImg.Y = 0;
 
-            string retourLabel = $"<   {TextManager.Instance.GetText("button.back")}";
-            Label tmpLabelClose = new Label("dummy", buttonBitmapFontData, retourLabel, 0, 0);
+            string backLabel = $"<   {TextManager.Instance.GetText("button.back")}";
+            Label tmpLabelClose = new Label("dummy", buttonBitmapFontData, backLabel, 0, 0);
             _closeButton = new TextButton("back",
                 ninepatchDataPink, ninepatchDataBlue,
-                retourLabel,
+                backLabel,
                 buttonBitmapFontData, Color.White, Blue, 0, 0, 0, tmpLabelClose.Width + titlePadding * 4, buttonBitmapFontData.UiHeight + ninepatchDataPink.InsetBottom + ninepatchDataPink.InsetTop);
             _closeButton.Callback = () => { UiComponent.Instance.ShowStartMenu(); };
             _buttons.Add(_closeButton);

@@ -272,7 +272,7 @@ namespace game.ui
             };
             ContentNinepatch.MouseListener = new MouseAdapter
             {
-                MouseScrolleddAction = evnt =>
+                MouseScrolledAction = evnt =>
                 {
                     if (evnt.ScrollEvent && evnt.ScrollVDiff != 0)
                     {

@@ -65,7 +65,7 @@ public class InGameMenu : UiItem
 
         _buttonWidth = BUTTON_WIDTH;
         var width = new string[] { "button.resume", "button.load", "button.inventory", "button.options", "button.startMenu.quit", "button.exit" }
-                            .Select(texte => new Label("", buttonBitmapFontData, TextManager.Instance.GetText(texte), 0, 0, 0))
+                            .Select(textKey => new Label("", buttonBitmapFontData, TextManager.Instance.GetText(textKey), 0, 0, 0))
                             .Select(label => label.Width).Max();
         _buttonWidth = width + 40;
 
@@ -122,13 +122,13 @@ public class InGameMenu : UiItem
         _menu = new Ninepatch("menu-ninepatch", _menuNinepatchData, 0, 0, DEFAULT_Z, menuWidth, menuHeight);
         AddChildComponent(_menu);
 
-        int xPostion = (menuWidth - _buttonWidth) / 2;
+        int xPosition = (menuWidth - _buttonWidth) / 2;
         int yPosition = BUTTON_SEPARATE;
         for (int i = _buttons.Count - 1; i >= 0; i--)
         {
             TextButton button = _buttons[i];
 
-            button.X = xPostion;
+            button.X = xPosition;
             button.Y = yPosition;
             _menu.AddChildComponent(button);
 

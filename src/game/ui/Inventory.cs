@@ -59,7 +59,7 @@ namespace game.ui
         private readonly InventoryItemDetail _itemInventoryDetail;
         private readonly Ninepatch _buttonsContainer;
         private readonly Lifebar _lifebar;
-        private readonly ImageButton _exitbutton;
+        private readonly ImageButton _exitButton;
         private readonly Image _gamepadButtonOk;
         private readonly Label _gamepadTextOk;
         private readonly Image _gamepadButtonCancel;
@@ -157,18 +157,18 @@ namespace game.ui
             _buttonsContainer.Visible = false;
             AddChildComponent(_buttonsContainer);
             Texture exitTexture = TextureManager.Instance.GetTexture("ui_inventory2_ico_exit");
-            _exitbutton = new ImageButton("inventory-exit-button", exitTexture, Color.White, Color.Gray, Color.Gray,
+            _exitButton = new ImageButton("inventory-exit-button", exitTexture, Color.White, Color.Gray, Color.Gray,
                 CONTENT_WIDTH - exitTexture.Width,
                 Y + Height - exitTexture.Height,
                 DEFAULT_Z);
-            _exitbutton.Callback = () => {
+            _exitButton.Callback = () => {
                 if(_closeCallback != null) {
                     _closeCallback();
                 } else {
                     UiComponent.Instance.HideCurrentComponent();
                 }
             };
-            AddChildComponent(_exitbutton);
+            AddChildComponent(_exitButton);
             _lifebar = new Lifebar(80);
             AddChildComponent(_lifebar);
             BitmapFontData font = BitmapFontsManager.Instance.GetFont();
@@ -213,7 +213,7 @@ namespace game.ui
                     Logger.Debug("receiving key : {0}", e);
                     if(e.ShiftDown || e.AltDown || e.CtrlDown) return;
                     if(InputComponent.KEY_INVENTORY.IsTriggeredFor(e)) {
-                        _exitbutton.OnUse();
+                        _exitButton.OnUse();
                     } else if(e.Key == Keys.PageUp) {
                         SelectNextTab(-1);
                         FocusOnItems();
@@ -234,7 +234,7 @@ namespace game.ui
                                 FocusOnItems();
                                 _itemInventoryContent.ResetItemIndex(0);
                             } else if(e.Key == Keys.Escape) {
-                                _exitbutton.OnUse();
+                                _exitButton.OnUse();
                             }
                         }
                     } else if(_focusIsOnItems) {
@@ -249,7 +249,7 @@ namespace game.ui
                         } else if(e.Key == Keys.Enter || InputComponent.KEY_INTERACT.IsTriggeredFor(e)) {
                             ValidateItem(_selectedItem, true);
                         } else if(e.Key == Keys.Escape) {
-                            _exitbutton.OnUse();
+                            _exitButton.OnUse();
                         } else if(Game.Debug) {
                             int change = 0;
                             if(e.Key == Keys.Home) {
@@ -311,14 +311,14 @@ namespace game.ui
                 }
             };
             MouseListener = new MouseAdapter {
-                MouseScrolleddAction = (MouseEvent evet) => {
-                    if(evet.ScrollEvent && evet.ScrollVDiff != 0) {
+                MouseScrolledAction = (MouseEvent evt) => {
+                    if(evt.ScrollEvent && evt.ScrollVDiff != 0) {
                         if(_focusIsOnMenu) {
                             FocusOnItems();
                         }
-                        if(evet.ScrollVDiff > 0) {
+                        if(evt.ScrollVDiff > 0) {
                             _itemInventoryContent.PreviousItemLine(false);
-                        } else if(evet.ScrollVDiff < 0) {
+                        } else if(evt.ScrollVDiff < 0) {
                             _itemInventoryContent.NextItemLine();
                         }
                    }
@@ -330,7 +330,7 @@ namespace game.ui
                     Logger.Debug("receiving button : {0}",gamepadEvent);
                     if(InputComponent.BUTTON_INVENTORY.IsTriggeredFor(gamepadEvent) ||
                         InputComponent.BUTTON_MENU.IsTriggeredFor(gamepadEvent)) {
-                        _exitbutton.OnUse();
+                        _exitButton.OnUse();
                     } else if(InputComponent.BUTTON_PREVIOUS.IsTriggeredFor(gamepadEvent)) {
                         if(Game.Debug &&
                             GamepadManager.Instance.IsButtonPressed(GamepadButton.X) &&
@@ -366,7 +366,7 @@ namespace game.ui
                                 FocusOnItems();
                                 _itemInventoryContent.ResetItemIndex(0);
                             } else if(InputComponent.BUTTON_UI_BACK.IsTriggeredFor(gamepadEvent)) {
-                                _exitbutton.OnUse();
+                                _exitButton.OnUse();
                             }
                         }
                     } else if(_focusIsOnItems) {
@@ -381,7 +381,7 @@ namespace game.ui
                         } else if(InputComponent.BUTTON_UI_SELECT.IsTriggeredFor(gamepadEvent)) {
                             ValidateItem(_selectedItem, true);
                         } else if(InputComponent.BUTTON_UI_BACK.IsTriggeredFor(gamepadEvent)) {
-                            _exitbutton.OnUse();
+                            _exitButton.OnUse();
                         } 
                     } else if(_focusIsOnMenu) {
                         if(InputComponent.BUTTON_LEFT.IsTriggeredFor(gamepadEvent)) {
@@ -523,19 +523,19 @@ namespace game.ui
                 }
             }
             _buttonsContainer.Visible = _focusIsOnMenu;
-            _exitbutton.X = _suitcaseBackground.X + _suitcaseBackground.Width - _exitbutton.Width;
-            _exitbutton.Y = _suitcaseBackground.Y + _suitcaseBackground.Height - _exitbutton.Height + 2;
-            _lifebar.X = _exitbutton.X - _lifebar.Width - 6;
-            _lifebar.Y = _exitbutton.Y - 7;
+            _exitButton.X = _suitcaseBackground.X + _suitcaseBackground.Width - _exitButton.Width;
+            _exitButton.Y = _suitcaseBackground.Y + _suitcaseBackground.Height - _exitButton.Height + 2;
+            _lifebar.X = _exitButton.X - _lifebar.Width - 6;
+            _lifebar.Y = _exitButton.Y - 7;
 
             // Bottom
-            int textura_y = _inventoryContainer.Y - _gamepadButtonOk.Height - 22;
+            int textureY = _inventoryContainer.Y - _gamepadButtonOk.Height - 22;
             _gamepadButtonOk.X = _inventoryContainer.X;
-            _gamepadButtonOk.Y = textura_y;
+            _gamepadButtonOk.Y = textureY;
             _gamepadTextOk.X = _gamepadButtonOk.X + _gamepadButtonOk.Width;
-            _gamepadTextOk.Y = textura_y + (_gamepadButtonOk.Height - _gamepadTextOk.Height) / 2;
+            _gamepadTextOk.Y = textureY + (_gamepadButtonOk.Height - _gamepadTextOk.Height) / 2;
             _gamepadButtonCancel.X = _inventoryContainer.X + _inventoryContainer.Width - _gamepadButtonCancel.Width;
-            _gamepadButtonCancel.Y = textura_y;
+            _gamepadButtonCancel.Y = textureY;
             _gamepadTextCancel.X = _gamepadButtonCancel.X - _gamepadTextCancel.Width;
             _gamepadTextCancel.Y = _gamepadTextOk.Y;
             base.Update(elapsedMilliseconds);

@@ -23,7 +23,7 @@ namespace game.ui
 
         private readonly InventoryItemItem[] itemInventoryContainers;
         private readonly InventoryItemItem[] oldItemInventoryContainers;
-        private readonly List<item.Item> tmpitems;
+        private readonly List<item.Item> tmpItems;
 
         private int itemIndexOnThisPage;
         private int itemCountOnThisPage;
@@ -45,7 +45,7 @@ namespace game.ui
 
             this.itemInventoryContainers = new InventoryItemItem[itemCountPerPage];
             this.oldItemInventoryContainers = new InventoryItemItem[itemCountPerPage];
-            this.tmpitems = new List<item.Item>();
+            this.tmpItems = new List<item.Item>();
 
             previousButton = new ImageButton("previous-button",
                 TextureManager.Instance.GetTexture("ui_inventory2_arrow_up_on"),
@@ -95,10 +95,10 @@ namespace game.ui
         public void DisplayItems()
         {
             Array.Copy(itemInventoryContainers, 0, oldItemInventoryContainers, 0, itemCountPerPage);
-            tmpitems.Clear();
+            tmpItems.Clear();
 
             isLastPage = !PersistenceManager.Instance.InventoryPersistenceManager.FilterItem(
-                tmpitems, pageIndex, itemCountPerPage, ((InventoryItemTab)inventory.TabSelected).ItemTypes, true);
+                tmpItems, pageIndex, itemCountPerPage, ((InventoryItemTab)inventory.TabSelected).ItemTypes, true);
 
             int x_step = 10;
             int y_step = 8;
@@ -110,9 +110,9 @@ namespace game.ui
                 int y_num = i / itemCountPerRow;
 
                 item.Item item = null;
-                if (i < tmpitems.Count)
+                if (i < tmpItems.Count)
                 {
-                    item = tmpitems[i];
+                    item = tmpItems[i];
                 }
 
                 if (item != null)
@@ -218,7 +218,7 @@ namespace game.ui
 
         public void PreviousItem()
         {
-            if (tmpitems.Count == 0)
+            if (tmpItems.Count == 0)
             {
                 return;
             }
@@ -240,7 +240,7 @@ namespace game.ui
 
         public void NextItem()
         {
-            if (tmpitems.Count == 0)
+            if (tmpItems.Count == 0)
             {
                 return;
             }
@@ -324,9 +324,9 @@ namespace game.ui
 
         public void FindItem(item.Item item)
         {
-            PersistenceManager.Instance.InventoryPersistenceManager.FilterItem(tmpitems, 0, 100,
+            PersistenceManager.Instance.InventoryPersistenceManager.FilterItem(tmpItems, 0, 100,
                 ((InventoryItemTab)inventory.TabSelected).ItemTypes, true);
-            var itemIndex = tmpitems.IndexOf(item);
+            var itemIndex = tmpItems.IndexOf(item);
             if (itemIndex != -1)
             {
                 var pageIndex = itemIndex / this.itemCountPerPage;

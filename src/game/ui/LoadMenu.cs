@@ -261,7 +261,7 @@ namespace game.ui
             };
             LoadNinepatch.MouseListener = new MouseAdapter
             {
-                MouseScrolleddAction = evnt =>
+                MouseScrolledAction = evnt =>
                 {
                     if (evnt.ScrollEvent && evnt.ScrollVDiff != 0)
                     {

@@ -302,7 +302,7 @@ namespace game.ui
             };
             ContentNinepatch.MouseListener = new MouseAdapter()
             {
-                MouseScrolleddAction = evnt =>
+                MouseScrolledAction = evnt =>
                 {
                     if (evnt.ScrollEvent && evnt.ScrollVDiff != 0)
                     {

@@ -66,13 +66,13 @@ namespace game.ui
             };
             MouseListener = new MouseAdapter
             {
-                MouseScrolleddAction = evet =>
+                MouseScrolledAction = evt =>
                 {
-                    if (evet.ScrollVDiff > 0)
+                    if (evt.ScrollVDiff > 0)
                     {
                         OnInputUp();
                     }
-                    else if (evet.ScrollVDiff < 0)
+                    else if (evt.ScrollVDiff < 0)
                     {
                         OnInputDown();
                     }

@@ -61,14 +61,14 @@ namespace game.ui
             Visible = false;
             Inputable = false;
 
-            Texture texturenew = TextureManager.Instance.GetTexture("ui_subtitle_background");
+            Texture newTexture = TextureManager.Instance.GetTexture("ui_subtitle_background");
             _container = new Image("container", 
-                texturenew,
+                newTexture,
                 0,
                 0,
                 0,
-                texturenew.Width,
-                texturenew.Height);
+                newTexture.Width,
+                newTexture.Height);
             
             AddChildComponent(_container);
            

@@ -278,7 +278,7 @@ namespace game.ui
 
             ContentNinepatch.MouseListener = new MouseAdapter
             {
-                MouseScrolleddAction = evnt =>
+                MouseScrolledAction = evnt =>
                 {
                     if (evnt.ScrollEvent && evnt.ScrollVDiff != 0)
                     {

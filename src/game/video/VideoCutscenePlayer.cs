@@ -38,7 +38,7 @@ namespace game.video
         private bool _requestPause;
         private bool _requestStop;
         private double _videoPlayerTotalElapsedMilliseconds;
-        private int _videoPlayerTotalElapsedMilliscondsForSubtitles;
+        private int _videoPlayerTotalElapsedMillisecondsForSubtitles;
         public static Texture2D VideoTexture;
         public static Texture2D VideoTextureDefault;
         private double _timer;
@@ -178,12 +178,12 @@ namespace game.video
                         elapsed = GameTimer.ElapsedMilliseconds;
                     }
                     int step = (int)elapsed;
-                    _videoPlayerTotalElapsedMilliscondsForSubtitles += step;
-                    int drift = (int)(_videoPlayerTotalElapsedMilliseconds - _videoPlayerTotalElapsedMilliscondsForSubtitles);
+                    _videoPlayerTotalElapsedMillisecondsForSubtitles += step;
+                    int drift = (int)(_videoPlayerTotalElapsedMilliseconds - _videoPlayerTotalElapsedMillisecondsForSubtitles);
                     if (drift > 1)
                     {
                         step += drift;
-                        _videoPlayerTotalElapsedMilliscondsForSubtitles += drift;
+                        _videoPlayerTotalElapsedMillisecondsForSubtitles += drift;
                     }
                     if (_subtitlePlayer != null)
                     {

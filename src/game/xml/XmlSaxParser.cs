@@ -42,14 +42,14 @@ namespace game.xml
                         // Exit Node
                         if (text.StartsWith("</"))
                         {
-                            Xmlnode enterdNode = (Xmlnode)treeStack.Pop();
-                            if (enterdNode.Name != node.Name)
+                            Xmlnode enteredNode = (Xmlnode)treeStack.Pop();
+                            if (enteredNode.Name != node.Name)
                             {
-                                onError?.Invoke($"Unexpected exit node with name {node.Name} instead of expected {enterdNode.Name}", null);
+                                onError?.Invoke($"Unexpected exit node with name {node.Name} instead of expected {enteredNode.Name}", null);
                             }
                             else
                             {
-                                onExit?.Invoke(enterdNode);
+                                onExit?.Invoke(enteredNode);
                             }
 
                         }

@@ -88,7 +88,7 @@ namespace game.interaction.condition.advanced
 
 			// parse the components from 5-5-5 to conditions[] and operators[] like for "5==5 && 5==5"
 			List<ConditionOperator> operators = new List<ConditionOperator>(components.Count / 2 + 1);
-			List<bool> conditonsResults = new List<bool>(operators.Count);
+			List<bool> conditionsResults = new List<bool>(operators.Count);
 
 			for (int j = components.Count - 1; j >= 0; j--)
 			{
@@ -132,15 +132,15 @@ namespace game.interaction.condition.advanced
 						conditionResult = !conditionResult;
 					}
 
-					conditonsResults.Insert(0, conditionResult);
+					conditionsResults.Insert(0, conditionResult);
 				}
 			}
 
-			result = conditonsResults[0];
+			result = conditionsResults[0];
 			for (int j = 0; j < operators.Count; j++)
 			{
 				ConditionOperatorType op = operators[j].Type;
-				bool conditionResult = conditonsResults[j + 1];
+				bool conditionResult = conditionsResults[j + 1];
 				if (op == ConditionOperatorType.OPERATOR_AND)
 				{
 					result &= conditionResult;

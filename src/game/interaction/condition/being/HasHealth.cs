@@ -9,7 +9,7 @@ namespace game.interaction.condition.being
 	{
 		public string id;
 		public int health;
-		public ConditionComparatorType operatr;
+		public ConditionComparatorType comparator;
 
 		public HasHealth() : base(ConditionType.BEING_HAS_HEALTH)
 		{
@@ -25,23 +25,23 @@ namespace game.interaction.condition.being
 			if (interactiveObject != null && ActorType.CHARACTER == interactiveObject.Type && interactiveObject.Actor is Being being)
 			{
 				int currentHealth = being.Health;
-				if (ConditionComparatorType.INFERIOR == this.operatr)
+				if (ConditionComparatorType.INFERIOR == this.comparator)
 				{
 					result = currentHealth < this.health;
 				}
-				else if (ConditionComparatorType.INFERIOR_OR_EQUAL == this.operatr)
+				else if (ConditionComparatorType.INFERIOR_OR_EQUAL == this.comparator)
 				{
 					result = currentHealth <= this.health;
 				}
-				else if (ConditionComparatorType.EQUAL == this.operatr)
+				else if (ConditionComparatorType.EQUAL == this.comparator)
 				{
 					result = currentHealth == this.health;
 				}
-				else if (ConditionComparatorType.SUPERIOR_OR_EQUAL == this.operatr)
+				else if (ConditionComparatorType.SUPERIOR_OR_EQUAL == this.comparator)
 				{
 					result = currentHealth >= this.health;
 				}
-				else if (ConditionComparatorType.SUPERIOR == this.operatr)
+				else if (ConditionComparatorType.SUPERIOR == this.comparator)
 				{
 					result = currentHealth > this.health;
 				}
@@ -56,11 +56,11 @@ namespace game.interaction.condition.being
 			health = node.GetIntAttribute("health");
 			try
 			{
-				this.operatr = EnumUtil.ParseEnum<ConditionComparatorType>(node.GetAttribute("operator"), true);
+				this.comparator = EnumUtil.ParseEnum<ConditionComparatorType>(node.GetAttribute("operator"), true);
 			}
 			catch (Exception)
 			{
-				operatr = ConditionComparatorType.EQUAL;
+				comparator = ConditionComparatorType.EQUAL;
 			}
 		}
 	}

@@ -14,7 +14,7 @@ namespace game.interaction.condition.being
 		public override bool Test(Actor activator, Actor activated)
 		{
 			var interactiveObject = GetInteractiveObjectForId(this.id, activator, activated);
-			return (interactiveObject is InteractiveCharacter interactiveChacrater) && interactiveChacrater.Sneaking;
+			return (interactiveObject is InteractiveCharacter interactiveCharacter) && interactiveCharacter.Sneaking;
 		}
 
 		public override void ImportFromXmlAttributes(Xmlnode node)

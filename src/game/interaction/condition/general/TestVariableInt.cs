@@ -11,7 +11,7 @@ namespace game.interaction.condition.general
 		static readonly Logger Logger = LogManager.GetLogger(typeof(TestVariableInt));
 		public string Name;
 		public int Value;
-		public ConditionComparatorType Operatr;
+		public ConditionComparatorType Operator;
 
 		public TestVariableInt() : base(ConditionType.GENERAL_TEST_VARIABLE_INT)
 		{
@@ -33,23 +33,23 @@ namespace game.interaction.condition.general
 				}
 
 				bool result = false;
-				if (ConditionComparatorType.INFERIOR == this.Operatr)
+				if (ConditionComparatorType.INFERIOR == this.Operator)
 				{
 					result = varInt < this.Value;
 				}
-				else if (ConditionComparatorType.INFERIOR_OR_EQUAL == this.Operatr)
+				else if (ConditionComparatorType.INFERIOR_OR_EQUAL == this.Operator)
 				{
 					result = varInt <= this.Value;
 				}
-				else if (ConditionComparatorType.EQUAL == this.Operatr)
+				else if (ConditionComparatorType.EQUAL == this.Operator)
 				{
 					result = varInt == this.Value;
 				}
-				else if (ConditionComparatorType.SUPERIOR_OR_EQUAL == this.Operatr)
+				else if (ConditionComparatorType.SUPERIOR_OR_EQUAL == this.Operator)
 				{
 					result = varInt >= this.Value;
 				}
-				else if (ConditionComparatorType.SUPERIOR == this.Operatr)
+				else if (ConditionComparatorType.SUPERIOR == this.Operator)
 				{
 					result = varInt > this.Value;
 				}
@@ -68,11 +68,11 @@ namespace game.interaction.condition.general
 			Value = node.GetIntAttribute("value");
 			try
 			{
-				this.Operatr = EnumUtil.ParseEnum<ConditionComparatorType>(node.GetAttribute("operator"), true);
+				this.Operator = EnumUtil.ParseEnum<ConditionComparatorType>(node.GetAttribute("operator"), true);
 			}
 			catch (Exception)
 			{
-				Operatr = ConditionComparatorType.EQUAL;
+				Operator = ConditionComparatorType.EQUAL;
 			}
 		}
 	}
