@@ -153,10 +153,10 @@ namespace game.input
       // false : input disable, the action are not dispatch anymore
       private bool _inputable;
 
-      private int _timeBeforeInputable2 = 0;
+      private int _timeBeforeDialogInputable = 0;
       // true : input enable for character, hero moving, dialog, etc..
       // false : input disable, the action are not dispatch anymore
-      private bool _inputable2;
+      private bool _dialogInputable;
 
       private GameAction _moveAction;
 
@@ -243,7 +243,7 @@ namespace game.input
             _forceMenu = false;
             UiComponent.Instance.ShowInGameMenu();
          }
-         if (_inputable && _inputable2)
+         if (_inputable && _dialogInputable)
          {
             if (_registeredListeners != null)
             {
@@ -287,11 +287,11 @@ namespace game.input
                Inputable = true;
             }
 
-            _timeBeforeInputable2 -= elapsedTimeMs;
-            if (_timeBeforeInputable2 <= 0)
+            _timeBeforeDialogInputable -= elapsedTimeMs;
+            if (_timeBeforeDialogInputable <= 0)
             {
-               _timeBeforeInputable2 = 0;
-               _inputable2 = true;
+               _timeBeforeDialogInputable = 0;
+               _dialogInputable = true;
             }
 
             _actionToDispatch = null;
@@ -963,19 +963,19 @@ namespace game.input
       {
          if (freeze)
          {
-            _inputable2 = !freeze; // immediate
-            _timeBeforeInputable2 = int.MaxValue;
+            _dialogInputable = !freeze; // immediate
+            _timeBeforeDialogInputable = int.MaxValue;
          }
          else
          {
-            _timeBeforeInputable2 = UiComponent.InputBlockTime;
+            _timeBeforeDialogInputable = UiComponent.InputBlockTime;
          }
          
       }
 
       public bool Inputable
       {
-         get => _inputable && _inputable2;
+         get => _inputable && _dialogInputable;
          set
          {
             if (_inputable != value)
