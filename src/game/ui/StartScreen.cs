@@ -30,7 +30,7 @@ namespace game.ui
         private Label _gamepadTextStart;
 
         private bool _startPressed = false;
-        private bool _startPressed2 = false;
+        private bool _startPressedLastUpdate = false;
         private GamepadEvent _startPressedEvent;
 
         public StartScreen() : base("start-screen-container", 0, 0, DefaultZ, 10000, 10000)
@@ -157,10 +157,10 @@ namespace game.ui
             if (_startPressed)
             {
                     _startPressed = false;
-                    _startPressed2 = true;
-            } else if (_startPressed2)
+                    _startPressedLastUpdate = true;
+            } else if (_startPressedLastUpdate)
             {
-                _startPressed2 = false;
+                _startPressedLastUpdate = false;
                 if (Game.AfterPushStartAction != null)
                         Game.AfterPushStartAction((Game)UiComponent.Instance.Game, _startPressedEvent);
                 UiComponent.Instance.ShowStartMenu();
