@@ -56,20 +56,20 @@ namespace game.manager
             Logger.Debug("Computing best zoom for height {0} for resolution {1}x{2}", VIRTUAL_HEIGHT, width, height);
 
             // try first zoom based on height
-            float accurateZoom = height / (float)VIRTUAL_HEIGHT;
-            accurateZoom = accurateZoom < 1 ? 1 : accurateZoom;
-            Logger.Debug("Accurate zoom for height is {0}", accurateZoom);
+            float accurateZoomHeight = height / (float)VIRTUAL_HEIGHT;
+            accurateZoomHeight = accurateZoomHeight < 1 ? 1 : accurateZoomHeight;
+            Logger.Debug("Accurate zoom for height is {0}", accurateZoomHeight);
 
             // second zoom based on width
             float virtualWidth = VIRTUAL_HEIGHT * 16 / 10.0f;
             Logger.Debug("Computing best zoom for width {0} for resolution {1}x{2}", virtualWidth, width, height);
 
-            float accurateZoom2 = width / virtualWidth;
-            accurateZoom2 = accurateZoom2 < 1 ? 1 : accurateZoom2;
-            Logger.Debug("Accurate zoom for width is {0}", accurateZoom2);
+            float accurateZoomWidth = width / virtualWidth;
+            accurateZoomWidth = accurateZoomWidth < 1 ? 1 : accurateZoomWidth;
+            Logger.Debug("Accurate zoom for width is {0}", accurateZoomWidth);
 
             // pickup the smallest zoom for none stretching
-            var res = (int)System.Math.Round(accurateZoom <= accurateZoom2 ? accurateZoom : accurateZoom2);
+            var res = (int)System.Math.Round(accurateZoomHeight <= accurateZoomWidth ? accurateZoomHeight : accurateZoomWidth);
 
             Logger.Info("Computed scale : {0}", res);
             return res;
