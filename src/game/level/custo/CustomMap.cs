@@ -11,7 +11,6 @@ using game.logger;
 using game.persistence;
 using game.ui;
 using game.util;
-using int32 = System.Int32;
 
 namespace game.level.custo
 {
@@ -80,7 +79,7 @@ namespace game.level.custo
 		});
 		}
 
-		public virtual void Update(int32 elapsedMilliseconds)
+		public virtual void Update(int elapsedMilliseconds)
 		{
 		}
 

@@ -15,7 +15,6 @@ using game.sprite;
 using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework;
 using System.Linq.Expressions;
-using XnaRectangle = Microsoft.Xna.Framework.Rectangle;
 using game.texture;
 using game.action;
 using game.interaction;
