@@ -47,8 +47,7 @@ public class TextureManager
     public Texture2D LoadTexture(string assetPath)
     {
         Logger.Info("Loading texture : {0}", assetPath);
-        var texture2D = ContentManager.Load<Texture2D>($"{SettingsGlobal.ContentDirectory}/{assetPath}");
-        return texture2D;
+        return ContentManager.Load<Texture2D>($"{SettingsGlobal.ContentDirectory}/{assetPath}");
     }
 
     public Texture GetTexture(String textureName)

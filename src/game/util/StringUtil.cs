@@ -22,8 +22,7 @@ namespace game.util
 		    {
 			int place = source.IndexOf(find, StringComparison.Ordinal);
 			if ( place < 0 ) return source;
-			string result = source.Remove(place, find.Length).Insert(place, replace);
-			return result;
+			return source.Remove(place, find.Length).Insert(place, replace);
 		    }
 
 
@@ -34,8 +33,7 @@ namespace game.util
 		    {
 			int place = source.LastIndexOf(find, StringComparison.Ordinal);
 			if ( place < 0 ) return source;
-			string result = source.Remove(place, find.Length).Insert(place, replace);
-			return result;
+			return source.Remove(place, find.Length).Insert(place, replace);
 		    }
 	    }
 }
