@@ -97,7 +97,7 @@ namespace game.ui
             {
                 int width = _menu.ContentItem.Width - (_contentPadding * 2);
                 int x = _contentPadding;
-                int height = 224 - 50;
+                int height = MenuHeight - 50;
                 int y = _closeButton.Y + _closeButton.Height + _contentPadding;
                 _achNinepatch = new Ninepatch("load-container", NinepatchManager.Instance.GetNinepatchData("ui_box_blue2"), x, y, DefaultZ, width, height, false);
                 _menu.AddChildComponent(_achNinepatch);
