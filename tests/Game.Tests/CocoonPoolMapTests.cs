@@ -8,7 +8,7 @@ using Xunit;
 
 namespace Game.Tests
 {
-    /// <summary>Issue 12: the cocoon and the pool maps, each in its level loaded as a door loads it.</summary>
+    /// <summary>The cocoon and the pool maps, each in its level loaded as a door loads it.</summary>
     [Collection("game")]
     public class CocoonPoolMapTests
     {

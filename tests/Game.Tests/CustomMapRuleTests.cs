@@ -14,7 +14,7 @@ using Xunit;
 
 namespace Game.Tests
 {
-    /// <summary>Issue 12 (second half): each custom map runs in its level and keeps a rule of its own.</summary>
+    /// <summary>Each custom map runs in its level and keeps a rule of its own.</summary>
     [Collection("game")]
     public class CustomMapRuleTests
     {

@@ -17,7 +17,7 @@ using Xunit;
 
 namespace Game.Tests
 {
-    /// <summary>Issue 11: the enemies' state machines in the enemies level, each against the hero.</summary>
+    /// <summary>The enemies' state machines in the enemies level, each against the hero.</summary>
     [Collection("game")]
     public class EnemyTests
     {
