@@ -315,7 +315,11 @@ namespace game.component
             TileLayerComponent.Instance.GetTileGridSet(heroGridSet).NeedCullingUpdate = true;
 
             // on init calls
-            if (heroExisting)
+            if (!heroExisting)
+            {
+                return;
+            }
+
             foreach (var interaction in hero.InteractiveObject.Events.Interactions)
             {
                 if (interaction is OnInit)
