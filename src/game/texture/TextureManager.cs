@@ -150,10 +150,10 @@ public class TextureManager
             };
             foreach (var textureMapByAnimName in textureMapByAtlasByAnimName.Values)
             {
-                foreach (var textures in textureMapByAnimName.Values)
+                foreach (var (animName, textures) in textureMapByAnimName)
                 {
                     textures.Sort(comparison);
-                    _animatedTextureMap[textures[0].Name.Substring(0, textures[0].Name.LastIndexOf(SUFFIX_FRAME, StringComparison.Ordinal)) + SUFFIX_FRAME1] = textures.ToArray();
+                    _animatedTextureMap[animName + SUFFIX_FRAME1] = textures.ToArray();
                 }
             }
 
