@@ -75,7 +75,6 @@ namespace game.sound;
     private UpdatableCallback       _chainedCallbackMusicChannel2;
     private Sound _soundMusic1;
     private Sound _soundMusic2;
-    private bool _skipMusicIntro;
 
     #endregion
 
@@ -937,24 +936,11 @@ namespace game.sound;
         }
     }
 
-    private Channel? PlayWithoutIntro(MusicPlay musicPlay, Action finishedCallback)
-    {
-        _skipMusicIntro = true;
-        try
-        {
-            return Play(musicPlay, finishedCallback);
-        }
-        finally
-        {
-            _skipMusicIntro = false;
-        }
-    }
-
     /**
      * Play the music
      * return the sound player
      */
-    private Channel? Play(MusicPlay musicPlay, Action finishedCallback)
+    private Channel? Play(MusicPlay musicPlay, Action finishedCallback, bool skipIntro = false)
     {
         try
         {
@@ -971,7 +957,7 @@ namespace game.sound;
             }
 
             Channel playingChannel;
-            if (music.HasIntro && !_skipMusicIntro)
+            if (music.HasIntro && !skipIntro)
             {
                 // Load the intro music
                 string intro = Path.Combine(music.ForcedPath == null ? "music" : music.ForcedPath, music.FileIntroName);
@@ -991,7 +977,7 @@ namespace game.sound;
                 sound.Loops = 1;
                 playingChannel = sound.Play(_channelGroupMusic, true);
                 playingChannel.Loops = 0;
-                MusicFinishedCallback introFinishedCallback = new(playingChannel, () => PlayWithoutIntro(musicPlay, finishedCallback), true);
+                MusicFinishedCallback introFinishedCallback = new(playingChannel, () => Play(musicPlay, finishedCallback, true), true);
                 TimerComponent.Instance.AddUpdatableCallback(introFinishedCallback);
 
                 // register the music and intro channel
