@@ -174,14 +174,7 @@ namespace game.logger
                 var rules = NLog.LogManager.Configuration.LoggingRules;
                 foreach (var rule in rules)
                 {
-                    for (int i = LogLevel.Trace.Ordinal; i < level.Ordinal; i++)
-                    {
-                        rule.DisableLoggingForLevel(LogLevel.FromOrdinal(i));
-                    }
-                    for (int i = level.Ordinal; i <= LogLevel.Fatal.Ordinal; i++)
-                    {
-                        rule.EnableLoggingForLevel(LogLevel.FromOrdinal(i));
-                    }
+                    rule.SetLoggingLevels(level, LogLevel.Fatal);
                 }
             }
             NLog.LogManager.ReconfigExistingLoggers();
