@@ -67,7 +67,7 @@ namespace game.util
 
         protected override void ExpandArray()
             {
-            int size = Math.Max(_data1.Length + 1, (int)( _data1.Length * IncrementSizeFactor ));
+            int size = ExpandedLength(_data1.Length);
 
             Logger.Warn("Expanding array {2} from size {0} to size {1}", _data1.Length.ToString(), size.ToString(), Id);
 

@@ -91,6 +91,11 @@ namespace game.util
             get { return _incrementSizeFactor; }
             private set { _incrementSizeFactor = value; }
         }
+
+        protected int ExpandedLength(int length)
+        {
+            return Math.Max(length + 1, (int) (length * IncrementSizeFactor));
+        }
     }
 
     public class ListArrayStruct<T>
@@ -126,7 +131,7 @@ namespace game.util
 
         protected override void ExpandArray()
         {
-            var newLength = Math.Max(_data.Length + 1, (int) (_data.Length * IncrementSizeFactor));
+            var newLength = ExpandedLength(_data.Length);
             Logger.Debug("Expanding array {2} from size {0} to size {1}", _data.Length.ToString(), newLength.ToString(),
                 Id);
             _dataSwap = _data;
@@ -226,7 +231,7 @@ namespace game.util
 
         protected override void ExpandArray()
         {
-            var newLength = Math.Max(_data1.Length + 1, (int) (_data1.Length * IncrementSizeFactor));
+            var newLength = ExpandedLength(_data1.Length);
             Logger.Warn("Expanding array {2} from size {0} to size {1}", _data1.Length.ToString(), newLength.ToString(),
                 Id);
             _dataSwap = _data1;
@@ -433,7 +438,7 @@ namespace game.util
 
         protected override void ExpandArray()
         {
-            var newLength = Math.Max(_data.Length + 1, (int) (_data.Length * IncrementSizeFactor));
+            var newLength = ExpandedLength(_data.Length);
             Logger.Debug("Expanding array {2} from size {0} to size {1}", _data.Length.ToString(), newLength.ToString(),
                 Id);
             _dataSwap = _data;
@@ -575,7 +580,7 @@ namespace game.util
 
         protected override void ExpandArray()
         {
-            var newLength = Math.Max(_data1.Length + 1, (int) (_data1.Length * IncrementSizeFactor));
+            var newLength = ExpandedLength(_data1.Length);
             Logger.Warn("Expanding array {2} from size {0} to size {1}", _data1.Length.ToString(), newLength.ToString(),
                 Id);
             _data1Swap = _data1;
