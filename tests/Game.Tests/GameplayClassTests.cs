@@ -10,6 +10,7 @@ using game.light;
 using game.persistence;
 using game.sprite;
 using game.ui;
+using game.zone;
 using Xunit;
 
 namespace Game.Tests
@@ -53,6 +54,13 @@ namespace Game.Tests
 
             Assert.True(_game.WaitFor(() => InteractivesComponent.Instance.GetHero(true).Health == 80, 10000), "macro_mimic_attack hurts the hero");
             _game.Run(() => InteractivesComponent.Instance.GetHero(true).Health = 100);
+        }
+
+        [Fact]
+        public void AClonedTileZoneKeepsItsType()
+        {
+            var zones = new Zones { new TileZone(0, 0, 32, 32) { ZoneType = ZoneType.HIT } }.Clone();
+            Assert.Equal(ZoneType.HIT, zones[0].ZoneType);
         }
 
         [Fact]

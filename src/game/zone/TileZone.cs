@@ -33,6 +33,7 @@ namespace game.zone
             Right = zoneToClone.Right;
             Top = zoneToClone.Top;
             Bottom = zoneToClone.Bottom;
+            ZoneType = zoneToClone.ZoneType;
         }
 
         /// <summary>
