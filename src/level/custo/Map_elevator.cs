@@ -352,9 +352,9 @@ public class Map_elevator : CustomMap, IActionListener, IAllInputListener
             {
                 Logger.Warn("Stop the spamming already");
             }
-
-            base.Update(elapsedMilliseconds);
         }
+
+        base.Update(elapsedMilliseconds);
     }
 
     public override void ExitCustomMap()
