@@ -20,6 +20,7 @@ namespace game.fx {
         }
 
         public override void Update(int elapsedMilliseconds) {
+            base.Update(elapsedMilliseconds);
             if (On && _blinks != null) {
                 elapsedTime += elapsedMilliseconds;
                 if (elapsedTime >= timeBetweenFrame) {

@@ -64,6 +64,7 @@ public class ColorChangingActorFx : LoopActorFx
 
     public override void Update(int elapsedMilliseconds)
     {
+        base.Update(elapsedMilliseconds);
         if (On)
         {
             elapsedTime += elapsedMilliseconds;
@@ -93,15 +94,19 @@ public class ColorChangingActorFx : LoopActorFx
 
                     if (Math.Abs(_targetColor.R - Actor.Color.R) <= 1) {
                         color.R = _targetColor.R;
+                        _currentIncrRed = 0;
                     }
                     if (Math.Abs(_targetColor.G - Actor.Color.G) <= 1) {
                         color.G = _targetColor.G;
+                        _currentIncrGreen = 0;
                     }
                     if (Math.Abs(_targetColor.B - Actor.Color.B) <= 1) {
                         color.B = _targetColor.B;
+                        _currentIncrBlue = 0;
                     }
                     if (Math.Abs(_targetColor.A - Actor.Color.A) <= 1) {
                         color.A = _targetColor.A;
+                        _currentIncrAlpha = 0;
                     }
 
                     Actor.Color = color;

@@ -68,6 +68,7 @@ namespace game.fx
 
         public override void Update(int elapsedMilliseconds)
         {
+            base.Update(elapsedMilliseconds);
             // fx has a posibility to be already removed from actor (cf. LoopFx with loop and removeOnLoopEnd)
             if (On)
             {

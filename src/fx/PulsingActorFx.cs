@@ -69,6 +69,7 @@ public class PulsingActorFx : LoopActorFx
 
     public override void Update(int elapsedMilliseconds)
     {
+        base.Update(elapsedMilliseconds);
         if (On)
         {
             elapsedTime += elapsedMilliseconds;

@@ -105,7 +105,7 @@ namespace game.light
                     _blinks[i] = "1" == tmp[i];
                 }
             }
-            _loop = int.Parse(node.GetAttribute("loop", null));
+            _loop = node.GetIntAttribute("loop", 0);
             _backAndForth = node.GetBoolAttribute("backforth", false);
         }
 

@@ -5,6 +5,7 @@ using System.Reflection;
 using game.actor;
 using game.component;
 using game.fsm.core;
+using game.fx;
 using game.input;
 using game.interaction;
 using game.interaction.action;
@@ -18,10 +19,12 @@ using game.interaction.condition.advanced;
 using game.interaction.condition.item;
 using game.interaction.evnt.tile;
 using game.level;
+using game.light;
 using game.persistence;
 using game.ui;
 using game.video;
 using game.xml;
+using Microsoft.Xna.Framework;
 using Xunit;
 
 namespace Game.Tests
@@ -63,6 +66,33 @@ namespace Game.Tests
             });
             Assert.True(_game.WaitFor(() => Variables.IsVarHasValue("scripting_loops", "3"), 30000), "the stages end");
             _game.Run(() => { UiComponent.Instance.UnfreezeGame(); return 0; });
+        }
+
+        [Fact]
+        public void AColourChangeStartsEndsAndLeavesItsActorAsAskedAndABlinkingLightNeedsNoLoopCount()
+        {
+            Load();
+            // the crate's colour, set by the actor stage, is 255-120-120-255: its channels reach transparent at different steps
+            var started = false;
+            var (effect, effects) = _game.Run(() =>
+            {
+                var crate = InteractivesComponent.Instance.GetInteractiveObject("crate").Actor;
+                var fx = new ColorChangingActorFx(crate) { Color1 = crate.Color, Color2 = Color.Transparent, Speed = 8f, Fps = 24, Loop = 1, Smooth = true,
+                    On = true, RemoveOnLoopEnd = true, OnLoopStartCallback = () => started = true };
+                fx.Init();
+                crate.Fxs.Add(fx);
+                return (fx, crate.Fxs);
+            });
+            Assert.True(_game.WaitFor(() => !effects.Contains(effect), 10000), "the effect reaches its colour and leaves the crate");
+            Assert.True(started, "the effect's start is called");
+
+            var node = new Xmlnode { Name = "light_fx" };
+            node.Attributes["type"] = "blink";
+            node.Attributes["fps"] = "10";
+            node.Attributes["blinks"] = "1-0";
+            var blink = (BlinkingLightFx)LightFx.GetLightFx(LightFxType.BLINK, null);
+            blink.ImportAttributes(node);
+            Assert.Equal(0, blink.Loop);
         }
 
         [Fact]
